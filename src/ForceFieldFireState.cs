@@ -1,0 +1,31 @@
+using System;
+
+[Serializable]
+public class ForceFieldFireState : IntelligenceStateBase
+{
+    public IEnemyDetectionState EnemyDetectionState { set; get; }
+
+    public int ReloadLevel;
+
+    [ComponentReference]
+    private IFireController FireController;
+
+    [ComponentReference]
+    private ForceFieldFireController ForceFieldFireController;
+
+    protected override void OnUpdateState()
+    {
+        if(EnemyDetectionState.NearEnemyCount > 0)
+        {
+            FireController.Fire();
+            // Grows without bound; ForceFieldFireController receives the running count.
+            ReloadLevel++;
+            ForceFieldFireController.SetReloadLevel(ReloadLevel);
+        }
+    }
+
+    protected override void OnRegister()
+    {
+        ComponentReference.Init(this);
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IAmmoListener
+{
+    void OnAmmoSupply(bool value);
+}

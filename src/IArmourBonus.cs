@@ -1,0 +1,6 @@
+public interface IArmourBonus
+{
+    float GetArmourBonus(float armour);
+
+    float GetImmobilizeLevelBonus(float level);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IAssetPrototype
+{
+    void InitPrototype(GameObject source);
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IAssetSource
+{
+    GameObject AssetInstantiate(Vector3 position, Quaternion rotation, Transform transform);
+
+    GameObject AssetInstantiate(Vector3 position, Quaternion rotation);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IBomberFireController : IFireController
+{
+    Vector3 BombAnchor { get; }
+}

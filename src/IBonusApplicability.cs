@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IBonusApplicability
+{
+    float CheckBonus(GameObject g);
+}

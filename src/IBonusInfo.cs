@@ -1,0 +1,10 @@
+public interface IBonusInfo
+{
+    string BonusName { get; }
+
+    float? PointBonus { get; }
+
+    float? PercentageBonus { get; }
+
+    string ApplicabilityDesc { get; }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IBrakeController
+{
+    float Brake { get; }
+
+    void SetBrake(float brake);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IBulletCollisionListener
+{
+    void OnBulletCollision(Collision collision);
+}

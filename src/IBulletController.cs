@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IBulletController
+{
+    GameObject FirstHitTarget { get; }
+
+    bool AlreadyHit { get; }
+}

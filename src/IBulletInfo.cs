@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public interface IBulletInfo
+{
+    float DamageAmount { get; }
+
+    float? DamageRange { get; }
+
+    ArmourPiercingIdent? ArmourPiercing_ { get; }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IBurstInfo
+{
+    float BurstInterval { get; }
+
+    int BurstLength { get; }
+}

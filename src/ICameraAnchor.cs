@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public interface ICameraAnchor
+{
+    ICameraPerspective CameraPerspective { get; }
+
+    float StartZoom { get; }
+
+    Quaternion StartRotation { get; }
+
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ICrashListener
+{
+    void OnCrash(GameObject ramSource = null);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IDamageListener
+{
+    void OnDamage(float amount, ArmourPiercingIdent piercing);
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IDamageable
+{
+    IDamageable ParentDamageable { get; }
+
+    void AddDamage(float amount, ArmourPiercingIdent piercing);
+}

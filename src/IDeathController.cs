@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IDeathController
+{
+    bool IsDead { get; }
+
+    void Die();
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IDeathListener
+{
+    void OnDeath();
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public interface IEngineController : IThrottleController
+{
+    bool IsEngineOn { get; }
+
+    float EngineRPM { get; }
+
+    float MaxEngineRPM { get; }
+
+    float MinEngineRPM { get; }
+
+    void SetEngineOn(bool value);
+}

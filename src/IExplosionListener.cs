@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IExplosionListener
+{
+    void OnExplosion(Vector3 position);
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public interface IFireController
+{
+    void Fire();
+
+    void CeaseFire();
+
+    bool IsReady { get; }
+
+    bool IsFiring { get; }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IFireListener
+{
+    void OnFire(GameObject bullet);
+
+    void OnCeaseFire();
+}

@@ -1,0 +1,6 @@
+public interface IFlammableListener
+{
+    void OnIgnition();
+
+    void OnExtinghished();
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IFuelListener
+{
+    void OnRefuel(bool isRefueling);
+
+    void OnEmptyTank();
+}
