@@ -232,6 +232,7 @@ public class GameManager : MonoBehaviour
         {
             CampaignState.Team = GameTeam.TeamBlue;
             SceneState = SceneState.CampaignLevelMenu;
+            PlayState = PlayState.Campaign;
         }
         else if (sceneName == "SovietCampaignLevelMenu")
         {
@@ -799,7 +800,7 @@ public class GameManager : MonoBehaviour
         {
             GoToMainMenu();
         }
-        else if (SceneState == SceneState.MultiplayerLobby)
+        else if (SceneState == SceneState.MultiplayerLobby || SceneState == SceneState.MultiplayerLogin)
         {
             GoToMainMenu();
         }

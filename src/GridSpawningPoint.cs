@@ -95,4 +95,9 @@ public class GridSpawningPoint : SpawningPointBase
         return newObjects;
 
     }
+
+    void Awake()
+    {
+        ComponentReference.Init(this);
+    }
 }

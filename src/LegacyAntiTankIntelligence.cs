@@ -314,9 +314,3 @@ public class LegacyAntiTankIntelligence : MonoBehaviour, IUnitIntelligence
         ComponentReference.Init(this);
     }
 }
-
-public enum BehaviourMode
-{
-    AtEase,
-    Engaged
-}

@@ -1,12 +1,6 @@
 using UnityEngine;
 using System.Linq;
 
-public enum BehaviourMode {
-    AtEase,
-    Engaged,
-    Panic
-}
-
 /// <summary>
 /// Drives an artillery truck: detection, target choice, mode switching and movement each tick. Runs
 /// from FixedUpdate under super speed, otherwise from Update.

@@ -12,6 +12,7 @@ public class PreinstSpawningPoint : SpawningPointBase {
     private GameObject[] _ObjectList;
 
     void Awake() {
+        ComponentReference.Init(this);
         // Works on a copy, so clearing it never changes the serialized ObjectList.
         _ObjectList = (GameObject[])ObjectList.Clone();
     }

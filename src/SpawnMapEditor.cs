@@ -251,6 +251,7 @@ public class SpawnMapEditor : MonoBehaviour {
                             //found wildcard;
                             found = true;
                             foundIdent = false;
+                            brush = someBrush;
                         }
                     }
                 }

@@ -1,0 +1,8 @@
+public interface IImmobilizable
+{
+    bool IsImmobilized { get; }
+
+    bool IsUnitImmobilizable { get; }
+
+    void Immobilize();
+}

@@ -1,0 +1,4 @@
+public interface IImmobilizeListener
+{
+    void OnImmobilized(bool value);
+}

@@ -1,0 +1,4 @@
+public interface IRepairListener
+{
+    void OnRepair(bool isRepairing);
+}

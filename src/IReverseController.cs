@@ -1,0 +1,10 @@
+public interface IReverseController
+{
+    bool IsReverse { get; }
+
+    bool IsInPlace { get; }
+
+    void SwitchReverse(bool isReverse);
+
+    void SwitchInPlace(bool inPlace);
+}

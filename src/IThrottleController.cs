@@ -1,0 +1,6 @@
+public interface IThrottleController
+{
+    float Throttle { get; }
+
+    void SetThrottle(float throttle);
+}

@@ -1,0 +1,4 @@
+public interface ITrumpListener
+{
+    void OnGamePlayEnded(GamePlayStats stats);
+}

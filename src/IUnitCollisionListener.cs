@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IUnitCollisionListener
+{
+    void OnUnitCollision(GameObject other);
+}

@@ -1,0 +1,4 @@
+public interface IVehicleInfo
+{
+    float? TopSpeed { get; }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IWheelCollisionListener
+{
+    void OnWheelCollision(GameObject vehicle);
+}

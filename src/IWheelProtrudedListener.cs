@@ -1,0 +1,4 @@
+public interface IWheelProtrudedListener
+{
+    void OnWheelProtruded(bool protruded);
+}
