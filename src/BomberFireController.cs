@@ -62,6 +62,7 @@ public class BomberFireController : MonoBehaviour, IBomberFireController, IWeapo
         if (ammoController != null && !ammoController.UseAmmo())
             return;
 
+        Reload = 0;
         var bomb = GameObject.Instantiate(BombPrefab, BombAnchor, transform.rotation) as GameObject;
         var bombRigidBody = bomb.GetComponent<Rigidbody>();
 
@@ -102,6 +103,18 @@ public class BomberFireController : MonoBehaviour, IBomberFireController, IWeapo
         {
             Reload = 1;
         }
+    }
+
+    void FixedUpdate()
+    {
+        if (UseFixedUpdate)
+            UpdateReload();
+    }
+
+    void Update()
+    {
+        if (!UseFixedUpdate)
+            UpdateReload();
     }
 
     /// <summary>

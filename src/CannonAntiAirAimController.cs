@@ -59,7 +59,7 @@ public class CannonAntiAirAimController : MonoBehaviour, ICannonAimController {
                 ITeamAssignment ta = root.GetComponent<ITeamAssignment>();
                 // A live ally of the target also counts as a hit, so blocking units of the
                 // target's side do not stop fire.
-                return (root == target || ((dc == null || !dc.IsDead) && ta != null && ta.IsAlly(target)));
+                return (root == target.transform.root || ((dc == null || !dc.IsDead) && ta != null && ta.IsAlly(target)));
             } else {
                 return false;
             }

@@ -80,7 +80,7 @@ public class CannonDirectAimController : MonoBehaviour, ICannonAimController {
                 IDeathController dc = root.GetComponent<IDeathController>();
                 ITeamAssignment ta = root.GetComponent<ITeamAssignment>();
                 // A live ally of the target also counts, so its own escorts do not block the shot.
-                return (root == target || ((dc == null || !dc.IsDead) && ta != null && ta.IsAlly(target)));
+                return (root == target.transform.root || ((dc == null || !dc.IsDead) && ta != null && ta.IsAlly(target)));
             } else {
                 return false;
             }

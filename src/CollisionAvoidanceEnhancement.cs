@@ -46,20 +46,8 @@ public class CollisionAvoidanceEnhancement : MonoBehaviour, ISteeringEnhancement
     void FixedUpdate()
     {
         var origin = VehicleController.Position + Vector3.up * Height;
-        LastHitResult = false;
-        foreach (var hit in Physics.RaycastAll(origin, VehicleController.Direction, Distance, LayerMask))
-        {
-            // The vehicle's own colliders are not obstacles.
-            if (hit.transform.root == transform.root)
-            {
-                continue;
-            }
-            if (!LastHitResult || hit.distance < LastHit.distance)
-            {
-                LastHit = hit;
-                LastHitResult = true;
-            }
-        }
+        // A ray starting inside the vehicle's own collider does not hit it.
+        LastHitResult = Physics.Raycast(origin, VehicleController.Direction, out LastHit, Distance, LayerMask);
     }
 
     void Awake()

@@ -96,12 +96,14 @@ public class IRCChannelController : MonoBehaviour, IIRCChannelContainer
         IrcMessageData data = args.Data;
         string message;
 
-        if (args.Data.Nick == IRCManager.Nick)
+        // The kicked user is the KICK line's second parameter; Data.Nick is the kicker.
+        string kicked = data.RawMessageArray[3];
+        if (kicked == IRCManager.Nick)
         {
             message = "You were kicked out.";
         }
         else
-            message = "User @" + args.Data.Nick + " was kicked out.";
+            message = "User @" + kicked + " was kicked out.";
 
         data = new IrcMessageData(data.Irc, data.From, data.Nick, data.Ident, data.Host, data.Channel,
             message, data.RawMessage, data.Type, data.ReplyCode, data.Tags);
@@ -111,7 +113,7 @@ public class IRCChannelController : MonoBehaviour, IIRCChannelContainer
     public void OnIrcKick(object sender, Meebey.SmartIrc4net.KickEventArgs args)
     {
         Joined = false;
-        Kicked = false;
+        Kicked = true;
     }
 
     public void OnIrcQueryMessage(object sender, IrcEventArgs args)

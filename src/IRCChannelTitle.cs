@@ -13,7 +13,7 @@ using UnityEngine.UI;
 /// </summary>
 public class IRCChannelTitle : OnIRCChannelBase
 {
-	public string Pattern = "<channel><if(unread_count)> (<unread_count>)<endif>";
+	public string Pattern = "<channel><if(user_count)> (<user_count>)<endif>";
 	
     Text Text
 	{

@@ -1,10 +1,9 @@
-using System;
 using UnityEngine;
 
 /// <summary>
-/// The unit prefab a TeamUnitSpawner spawns for one team.
+/// The unit prefab a team spawns (TeamUnitSpawner).
 /// </summary>
-[Serializable]
+[System.Serializable]
 public class TeamPrefab
 {
     public GameTeam Team;

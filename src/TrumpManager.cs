@@ -27,7 +27,7 @@ public class TrumpManager : MonoBehaviour
         public bool IsExplosive;
         public bool CanTakeOver;
         public bool CanImmobilize;
-        public bool HasIntelligence;
+        public bool IsLandMine;
         public IDeathController DeathController;
         public IImmobilizable Immobilizable;
         public IRepairable Repairable;
@@ -85,7 +85,7 @@ public class TrumpManager : MonoBehaviour
             IsExplosive = type == UnitType.LandMine || type == UnitType.HeavyLandMine || type == UnitType.TrackedMine,
             CanTakeOver = spawn.GetComponent<ITakeOverController>() != null,
             CanImmobilize = immobilizable != null && immobilizable.IsUnitImmobilizable,
-            HasIntelligence = spawn.GetComponent<IUnitIntelligence>() != null,
+            IsLandMine = type == UnitType.LandMine || type == UnitType.HeavyLandMine,
             DeathController = spawn.GetComponent<IDeathController>(),
             Immobilizable = immobilizable,
             Repairable = spawn.GetComponent<IRepairable>(),
@@ -115,12 +115,12 @@ public class TrumpManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Something to fight with: a living unit with a brain, still on its team, and mobile or
-    /// being repaired. Land mines and bases have no brain.
+    /// Something to fight with: a living unit, mobile or being repaired, that is neither a land
+    /// mine nor a base to take over (bases change side rather than fight).
     /// </summary>
     private bool CanFight(Registration unit)
     {
-        if (!unit.HasIntelligence || IsKilled(unit) || IsTakenOver(unit))
+        if (unit.IsLandMine || unit.CanTakeOver || IsKilled(unit))
             return false;
         return !IsImmobilized(unit) || (unit.Repairable != null && unit.Repairable.IsRepairing);
     }

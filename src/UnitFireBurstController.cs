@@ -4,7 +4,7 @@ using UnityEngine;
 /// Weapon heat; each shot adds heat, and at MaxTemperature firing stops until the CoolOffTimeout
 /// passes and heat resets to zero.
 /// </summary>
-public class UnitFireBurstController : MonoBehaviour, IFireBurstController, IFireListener
+public class UnitFireBurstController : MonoBehaviour, IFireBurstController, IFireListener, IBurstInfo
 {
 	public float Temperature;
 	public float MaxTemperature = 300.0f;
@@ -18,6 +18,16 @@ public class UnitFireBurstController : MonoBehaviour, IFireBurstController, IFir
 	/// </summary>
 	private bool UseFixedUpdate { get { return GameSpeedManager.Instance.SuperSpeed; } }
 	private float DeltaTime { get { return UseFixedUpdate ? Time.fixedDeltaTime : Time.deltaTime; } }
+
+	/// <summary>
+	/// The pause after a burst: heat resets once the cool-off timeout has passed.
+	/// </summary>
+	public float BurstInterval { get { return CoolOffTimeout; } }
+
+	/// <summary>
+	/// Shots until the heat passes MaxTemperature, leaving out the cooling between shots.
+	/// </summary>
+	public int BurstLength { get { return Mathf.FloorToInt(MaxTemperature / FireTemperatureJump) + 1; } }
 
 	public bool CanFire()
 	{

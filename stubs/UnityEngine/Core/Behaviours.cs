@@ -23,6 +23,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         [NonSerialized] internal bool m_Awoken, m_Started, m_EnableCalled;
+        [NonSerialized] internal Messages m_Messages;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {

@@ -31,7 +31,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public string tag { get { return m_Tag; } set { m_Tag = value; } }
         public bool CompareTag(string tag) { return m_Tag == tag; }
-        public SceneManagement.Scene scene { get { return new SceneManagement.Scene(SceneHandle); } }
         internal int SceneHandle { get { return transform.root.gameObject.m_Scene; } }
         internal bool IsLive { get { return !m_Destroyed && SceneHandle != Engine.PrefabScene; } }
 

@@ -55,7 +55,7 @@ namespace UnityEngine
         {
             var p = m_Parent == null ? position : m_Parent.InverseTransformPoint(position);
             p = Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition);
-            return new Vector3(p.x / m_LocalScale.x, p.y / m_LocalScale.y, p.z / m_LocalScale.z);
+            return Vector3.Scale(p, InverseSafe(m_LocalScale));
         }
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
         public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
@@ -101,11 +101,14 @@ namespace UnityEngine
             if (worldPositionStays)
             {
                 rotation = rot; position = pos;
-                var ps = parent == null ? Vector3.one : parent.lossyScaleApprox;
-                m_LocalScale = new Vector3(scale.x / ps.x, scale.y / ps.y, scale.z / ps.z);
+                m_LocalScale = parent == null ? scale : Vector3.Scale(scale, InverseSafe(parent.lossyScaleApprox));
             }
             if (go.IsLive && wasLive && wasActive != go.activeInHierarchy) Engine.ActiveChanged(go, !wasActive);
+            else if (wasLive && !go.IsLive)   // moved under a prefab: it is part of the prefab now
+                foreach (var mb in go.GetComponentsInChildren<MonoBehaviour>(true)) { Engine.Deactivate(mb); Coroutines.StopAll(mb); }
         }
+        // As the engine: a zero scale inverts to zero rather than to infinity.
+        static Vector3 InverseSafe(Vector3 s) { return new Vector3(s.x == 0 ? 0 : 1 / s.x, s.y == 0 ? 0 : 1 / s.y, s.z == 0 ? 0 : 1 / s.z); }
         // Scale without the skew the engine's lossyScale also leaves out.
         Vector3 lossyScaleApprox { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScaleApprox, m_LocalScale); } }
     }

@@ -5,12 +5,12 @@ namespace UnityEngine
 {
     public static class Random
     {
-        public struct State { internal uint s0, s1, s2, s3; }
+        struct State { internal uint s0, s1, s2, s3; }
         static State s = Seeded(Environment.TickCount);
 
         static State Seeded(int seed)
         {
-            // Seeding as the engine does: a Mersenne-Twister-style initialiser for the four words.
+            // A Mersenne-Twister-style initialiser spreads the seed over the four words.
             var st = new State { s0 = (uint)seed };
             st.s1 = st.s0 * 1812433253u + 1u;
             st.s2 = st.s1 * 1812433253u + 1u;
@@ -18,7 +18,6 @@ namespace UnityEngine
             return st;
         }
         public static void InitState(int seed) { s = Seeded(seed); }
-        public static State state { get => s; set => s = value; }
 
         static uint Next()
         {
@@ -37,30 +36,6 @@ namespace UnityEngine
             if (minInclusive < maxExclusive) return (int)(minInclusive + Next() % (uint)(maxExclusive - minInclusive));
             if (minInclusive > maxExclusive) return (int)(minInclusive - Next() % (uint)(minInclusive - maxExclusive));
             return minInclusive;
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float z = Range(-1f, 1f), a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(1f - z * z);
-                return new Vector3(r * Mathf.Cos(a), r * Mathf.Sin(a), z);
-            }
-        }
-        public static Vector3 insideUnitSphere => onUnitSphere * Mathf.Pow(value, 1f / 3f);
-        public static Vector2 insideUnitCircle
-        {
-            get { float a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value); return new Vector2(r * Mathf.Cos(a), r * Mathf.Sin(a)); }
-        }
-        public static Quaternion rotation
-        {
-            get
-            {
-                // Uniform random rotation (Shoemake).
-                float u1 = value, u2 = value * 2f * Mathf.PI, u3 = value * 2f * Mathf.PI;
-                float a = Mathf.Sqrt(1f - u1), b = Mathf.Sqrt(u1);
-                return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
-            }
         }
     }
 }

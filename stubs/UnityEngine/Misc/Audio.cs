@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine (audio): AudioSource keeps its settings and plays silently, on unscaled time, until stopped or the clip's end.
+using System;
 namespace UnityEngine
 {
     public sealed class AudioClip : Object
@@ -20,9 +21,9 @@ namespace UnityEngine
         [SerializeField] private AudioClip m_Clip;
         [SerializeField] private float m_Volume = 1f, m_Pitch = 1f, m_SpatialBlend;
         [SerializeField] private bool m_Loop, m_Mute;
-        private float m_Time;          // play position when the current run started (or when not running)
-        private float m_Started;       // unscaled time at which the current run started
-        private bool m_Running, m_Paused;
+        [NonSerialized] private float m_Time;          // play position when the current run started (or when not running)
+        [NonSerialized] private float m_Started;       // unscaled time at which the current run started
+        [NonSerialized] private bool m_Running, m_Paused;
 
         public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }

@@ -28,8 +28,8 @@ namespace UnityEngine
         [SerializeField] private uint m_RandomSeed;
         private readonly List<Particle> m_Particles = new List<Particle>();
         private readonly float m_Created = Time.time;
-        private bool m_Woken, m_Playing, m_Paused;
-        private float m_Time, m_Started;   // clock when the current run started, and the game time it started at
+        [NonSerialized] private bool m_Woken, m_Playing, m_Paused;
+        [NonSerialized] private float m_Time, m_Started;   // clock when the current run started, and the game time it started at
 
         public MainModule main { get { return new MainModule(this); } }
         [Obsolete] public int maxParticles { get { return m_MaxParticles; } set { m_MaxParticles = value; } }

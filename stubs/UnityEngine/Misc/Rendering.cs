@@ -8,7 +8,7 @@ namespace UnityEngine
     {
         [SerializeField] private bool m_Enabled = true;
         [SerializeField] private Material[] m_Materials = new Material[0];
-        private List<Material> m_Instances;   // copies this renderer made through material(s)
+        [NonSerialized] private List<Material> m_Instances;   // copies this renderer made through material(s)
         private MaterialPropertyBlock m_Block;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
@@ -76,6 +76,13 @@ namespace UnityEngine
         [SerializeField] private Mesh m_Mesh;
         public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
         internal override Mesh BoundsMesh { get { return m_Mesh; } }
+        [SerializeField] private List<float> m_BlendShapeWeights = new List<float>();
+        public float GetBlendShapeWeight(int index) { return index < m_BlendShapeWeights.Count ? m_BlendShapeWeights[index] : 0f; }
+        public void SetBlendShapeWeight(int index, float value)
+        {
+            while (m_BlendShapeWeights.Count <= index) m_BlendShapeWeights.Add(0f);
+            m_BlendShapeWeights[index] = value;
+        }
     }
 
     public class TrailRenderer : Renderer
@@ -87,7 +94,7 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         [SerializeField] private Mesh m_Mesh;
-        private Mesh m_Instance;
+        [NonSerialized] private Mesh m_Instance;
         public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
 
         // Reading mesh gives this filter its own copy of the shared mesh, made once.

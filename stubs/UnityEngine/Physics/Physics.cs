@@ -29,7 +29,7 @@ namespace UnityEngine
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers,
             QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Overlap(layerMask, queryTriggerInteraction, position, radius, b => b.SqrDistance(position) <= radius * radius);
+            Overlap(layerMask, queryTriggerInteraction, new Bounds(position, 2f * new Vector3(radius, radius, radius)), b => b.SqrDistance(position) <= radius * radius);
 
         public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = AllLayers,
             QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -38,7 +38,7 @@ namespace UnityEngine
                 az = orientation * new Vector3(0f, 0f, halfExtents.z);
             var box = new Bounds(center, 2f * new Vector3(Math.Abs(ax.x) + Math.Abs(ay.x) + Math.Abs(az.x),
                 Math.Abs(ax.y) + Math.Abs(ay.y) + Math.Abs(az.y), Math.Abs(ax.z) + Math.Abs(ay.z) + Math.Abs(az.z)));
-            return Overlap(layerMask, queryTriggerInteraction, center, box.extents.y, b => b.Intersects(box));
+            return Overlap(layerMask, queryTriggerInteraction, box, b => b.Intersects(box));
         }
         public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents) => OverlapBox(center, halfExtents, Quaternion.identity);
 
@@ -60,44 +60,85 @@ namespace UnityEngine
         // The physics scene: the live colliders with their world bounds and bodies as of the last step, as
         // the engine's is when transforms are not synced at once; a new or re-enabled collider, or
         // SyncTransforms, has it rebuilt at the next query.
-        internal sealed class Entry { public Collider c; public Bounds b; public Rigidbody body; public bool wheel; }
+        internal sealed class Entry { public Collider c; public Bounds b; public Rigidbody body; public bool wheel; public int stamp; }
         static readonly List<Entry> s_Scene = new List<Entry>();
         static readonly Dictionary<Collider, Entry> s_Index = new Dictionary<Collider, Entry>();
         static readonly Dictionary<Rigidbody, List<Entry>> s_ByBody = new Dictionary<Rigidbody, List<Entry>>();
+        static readonly List<TerrainCollider> s_Terrains = new List<TerrainCollider>();
         internal static bool s_Dirty = true;
 
         public static void SyncTransforms() { s_Dirty = true; }
 
-        static List<Entry> Scene()
+        // The colliders whose bounds may meet `area`: terrains, and the others by a grid of 32 m cells over x and z.
+        const float Cell = 32f;
+        static readonly Dictionary<(int, int), List<Entry>> s_Grid = new Dictionary<(int, int), List<Entry>>();
+        static readonly List<Entry> s_Large = new List<Entry>();
+        static int s_Stamp;
+        static List<Entry> Near(Bounds area)
         {
             if (s_Dirty) Rebuild();
-            return s_Scene;
+            var found = new List<Entry>(s_Large);
+            Vector3 lo = area.min, hi = area.max;
+            int x0 = Mathf.FloorToInt(lo.x / Cell), x1 = Mathf.FloorToInt(hi.x / Cell), z0 = Mathf.FloorToInt(lo.z / Cell), z1 = Mathf.FloorToInt(hi.z / Cell);
+            if ((long)(x1 - x0 + 1) * (z1 - z0 + 1) > s_Grid.Count)
+            {
+                foreach (var e in s_Scene) if (!s_Large.Contains(e) && area.Intersects(e.b)) found.Add(e);
+                return found;
+            }
+            s_Stamp++;
+            for (int x = x0; x <= x1; x++)
+                for (int z = z0; z <= z1; z++)
+                    if (s_Grid.TryGetValue((x, z), out var cell))
+                        foreach (var e in cell)
+                            if (e.stamp != s_Stamp && area.Intersects(e.b)) { e.stamp = s_Stamp; found.Add(e); }
+            return found;
+        }
+        static void BuildGrid()
+        {
+            s_Grid.Clear();
+            s_Large.Clear();
+            foreach (var e in s_Scene)
+            {
+                Vector3 lo = e.b.min, hi = e.b.max;
+                int x0 = Mathf.FloorToInt(lo.x / Cell), x1 = Mathf.FloorToInt(hi.x / Cell), z0 = Mathf.FloorToInt(lo.z / Cell), z1 = Mathf.FloorToInt(hi.z / Cell);
+                if (e.c is TerrainCollider || (long)(x1 - x0 + 1) * (z1 - z0 + 1) > 64) { s_Large.Add(e); continue; }
+                for (int x = x0; x <= x1; x++)
+                    for (int z = z0; z <= z1; z++)
+                    {
+                        if (!s_Grid.TryGetValue((x, z), out var cell)) s_Grid[(x, z)] = cell = new List<Entry>();
+                        cell.Add(e);
+                    }
+            }
         }
         static void Rebuild()
         {
             s_Dirty = false;
             Collider.All.RemoveAll(c => c.m_Destroyed);
-            s_Scene.Clear(); s_Index.Clear(); s_ByBody.Clear();
+            s_Scene.Clear(); s_Index.Clear(); s_ByBody.Clear(); s_Terrains.Clear();
             foreach (var c in Collider.All)
             {
                 if (!c.Live) continue;
                 var e = new Entry { c = c, b = c.bounds, body = c.attachedRigidbody, wheel = c is WheelCollider };
                 s_Scene.Add(e);
                 s_Index[c] = e;
+                if (c is TerrainCollider tc) s_Terrains.Add(tc);
                 if (e.body == null) continue;
                 if (!s_ByBody.TryGetValue(e.body, out var list)) s_ByBody[e.body] = list = new List<Entry>();
                 list.Add(e);
             }
+            BuildGrid();
         }
 
         static bool Selectable(Entry e, int layerMask, bool triggers) =>
             !e.wheel && (triggers || !e.c.isTrigger) && (layerMask & (1 << e.c.gameObject.layer)) != 0 && e.c.Live;
 
-        static Collider[] Overlap(int layerMask, QueryTriggerInteraction q, Vector3 center, float down, Func<Bounds, bool> touches)
+        static Collider[] Overlap(int layerMask, QueryTriggerInteraction q, Bounds area, Func<Bounds, bool> touches)
         {
             bool triggers = HitsTriggers(q);
             var list = new List<Collider>();
-            foreach (var e in Scene())
+            Vector3 center = area.center;
+            float down = area.extents.y;
+            foreach (var e in Near(area))
             {
                 if (e.c is TerrainCollider tc ? !(tc.HeightAt(center.x, center.z, out float h) && center.y - down <= h) : !touches(e.b)) continue;
                 if (Selectable(e, layerMask, triggers)) list.Add(e.c);
@@ -114,11 +155,11 @@ namespace UnityEngine
             var reach = new Bounds(ray.origin, Vector3.zero);
             reach.Encapsulate(ray.GetPoint(Mathf.Min(maxDistance, 1E+05f)));
             reach.Expand(2f * radius);
-            foreach (var e in Scene())
+            foreach (var e in Near(reach))
             {
                 var c = e.c;
                 bool terrain = c is TerrainCollider;
-                if ((!terrain && !reach.Intersects(e.b)) || (exclude != null && e.body == exclude) || !Selectable(e, layerMask, triggers)) continue;
+                if ((exclude != null && e.body == exclude) || !Selectable(e, layerMask, triggers)) continue;
                 RaycastHit h;
                 if (terrain)
                 {
@@ -171,6 +212,7 @@ namespace UnityEngine
             Rigidbody.All.RemoveAll(b => b.m_Destroyed);
             var moves = new List<(Rigidbody body, Entry e, Vector3 from)>();
             var none = new List<Entry>();
+            bool moved = false;
             foreach (var body in Rigidbody.All.ToArray())
             {
                 if (!body.gameObject.IsLive || !body.gameObject.activeInHierarchy || body.GetComponent<Joint>() != null) continue;
@@ -178,10 +220,13 @@ namespace UnityEngine
                 var from = own.ConvertAll(e => e.b.center);
                 if (!body.Integrate(step)) continue;
                 foreach (var e in own) e.b = e.c.bounds;
+                moved = true;
                 body.SleepIfStill(RestOnTerrain(body, own));
                 for (int i = 0; i < own.Count; i++)
                     if (!own[i].wheel) moves.Add((body, own[i], from[i]));
             }
+
+            if (moved) BuildGrid();
 
             // Pairs that stopped touching (checked before this step's new pairs are added).
             var events = new List<(string message, Collider a, Collider b, ContactPoint contact)>();
@@ -198,9 +243,9 @@ namespace UnityEngine
             {
                 var swept = e.b;
                 swept.Encapsulate(new Bounds(from, e.b.size));
-                foreach (var o in s_Scene)
+                foreach (var o in Near(swept))
                 {
-                    if (o.wheel || o == e || (o.body == body) || (!(o.c is TerrainCollider) && !swept.Intersects(o.b))) continue;
+                    if (o.wheel || o == e || o.body == body) continue;
                     var key = Key(e.c, o.c);
                     if (s_Touching.ContainsKey(key) || !Sweep(e, from, o, out ContactPoint contact)) continue;
                     s_Touching[key] = (e.c, o.c);
@@ -228,8 +273,8 @@ namespace UnityEngine
             foreach (var e in own)
             {
                 if (e.c.isTrigger) continue;
-                foreach (var t in s_Scene)
-                    if (t.c is TerrainCollider tc && tc.HeightAt(e.b.center.x, e.b.center.z, out float h)) lift = Mathf.Max(lift, h - e.b.min.y);
+                foreach (var t in s_Terrains)
+                    if (t.HeightAt(e.b.center.x, e.b.center.z, out float h)) lift = Mathf.Max(lift, h - e.b.min.y);
             }
             if (lift < -0.01f) return false;
             if (lift > 0f)

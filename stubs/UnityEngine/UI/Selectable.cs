@@ -157,7 +157,7 @@ namespace UnityEngine.UI
         [SerializeField] private string m_Text = "";
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        private bool m_AllowInput;
+        [NonSerialized] private bool m_AllowInput;
 
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }

@@ -20,7 +20,7 @@ namespace UnityEngine
             OnDisable = Find(type, "OnDisable", 0); OnDestroy = Find(type, "OnDestroy", 0);
         }
 
-        internal static Messages Of(MonoBehaviour mb) { return s_Cache.GetOrAdd(mb.GetType(), t => new Messages(t)); }
+        internal static Messages Of(MonoBehaviour mb) { return mb.m_Messages ?? (mb.m_Messages = s_Cache.GetOrAdd(mb.GetType(), t => new Messages(t))); }
 
         // The most derived declaration of a method with that name and at most maxParams parameters.
         static MethodInfo Find(Type type, string name, int maxParams)

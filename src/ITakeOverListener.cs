@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ITakeOverListener
+{
+    void OnTakeOver(GameObject other, ITeamAssignment team, TakeOverStatus status);
+}

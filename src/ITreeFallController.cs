@@ -1,0 +1,7 @@
+/// <summary>
+/// Fells a tree; a tree falls only once.
+/// </summary>
+public interface ITreeFallController
+{
+    void TreeFall();
+}

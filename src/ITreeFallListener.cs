@@ -1,0 +1,7 @@
+/// <summary>
+/// Told once when the tree it sits on falls.
+/// </summary>
+public interface ITreeFallListener
+{
+    void OnTreeFall();
+}
