@@ -179,6 +179,8 @@ public class DiveBomberIntelligence : StateMachineIntelligenceBase, IUnitIntelli
         machine.RegisterTransition(Landing, DiveBomb, ShouldCancelLanding);
         //Из состояния "срочная посадка" в "взлет"
         machine.RegisterTransition(Landing, TakeOff, ShouldTakeOff);
+        machine.RegisterTransition(RandomWander, Landing, ShouldLand);
+        machine.RegisterTransition(RandomWander, DiveBomb, ShouldBomb);
         #endregion
     }
 }

@@ -40,6 +40,7 @@ public class PlaneYawController : MonoBehaviour, IPlaneYawController, IDeathList
 
     public void SetYaw(float amount) {
         if (DeathController.IsDead || Immobilizable.IsImmobilized) return;
+        YawAmount = amount;
     }
 
     #region IDeathListener implementation

@@ -48,6 +48,8 @@ public class RepairInBase : MonoBehaviour {
             DoUpdate();
     }
 
-
+    void Awake() {
+        ComponentReference.Init(this);
+    }
 
 }

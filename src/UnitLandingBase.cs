@@ -246,7 +246,7 @@ public class UnitLandingBase : MonoBehaviour, ILandingBase, ISpawnBlocker, ITake
         if (Reservations.ContainsKey(team))
             return;
 
-        Reservations[team] = new Reservation(g, ReservationDuration);
+        Reservations[team] = new Reservation(g, Time.time + ReservationDuration);
     }
 
     /// <summary>
@@ -281,7 +281,7 @@ public class UnitLandingBase : MonoBehaviour, ILandingBase, ISpawnBlocker, ITake
 
         Reservations.TryGetValue(team, out res);
 
-        if (Time.time < res.Until)
+        if (Time.time >= res.Until)
         {
             Reservations.Remove(team);
             return null;
@@ -294,9 +294,9 @@ public class UnitLandingBase : MonoBehaviour, ILandingBase, ISpawnBlocker, ITake
     {
         foreach (var r in Reservations)
         {
-            if (Time.time < r.Value.Until)
+            if (Time.time >= r.Value.Until)
             {
-                Reservations = Reservations.Where(p => Time.time >= p.Value.Until)
+                Reservations = Reservations.Where(p => Time.time < p.Value.Until)
                                            .ToDictionary(p => p.Key, p => p.Value);
 
                 break;

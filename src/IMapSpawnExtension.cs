@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IMapSpawnExtension
+{
+	void OnNewSpawn(GameObject spawn, SpawnMap.Entry entry);
+}

@@ -1,0 +1,6 @@
+public interface IPlanePitchController
+{
+	void SetPitch(float amount);
+
+	float PitchAmount { get; }
+}

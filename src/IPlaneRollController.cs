@@ -1,0 +1,6 @@
+public interface IPlaneRollController
+{
+	void SetRoll(float amount);
+
+	float RollAmount { get; }
+}

@@ -1,0 +1,6 @@
+public interface IPlaneYawController
+{
+	void SetYaw(float amount);
+
+	float YawAmount { get; }
+}

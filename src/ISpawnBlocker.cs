@@ -1,0 +1,4 @@
+public interface ISpawnBlocker
+{
+	bool CanSpawn();
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ISpawnExtension
+{
+	void OnNewSpawn(GameObject spawn);
+}

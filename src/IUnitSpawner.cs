@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IUnitSpawner
+{
+	GameObject SpawnUnit();
+
+	GameObject SpawnPrefab { get; }
+}
