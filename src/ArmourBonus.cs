@@ -13,6 +13,9 @@ public abstract class ArmourBonusBase : MonoBehaviour, IArmourBonus
     // Get the new value after this bonus is applied to it
     public abstract float GetArmourBonus(float armour);
     public abstract float GetImmobilizeLevelBonus(float level);
+    // The armour change as IBonusInfo shows it: null where it changes nothing
+    public abstract float? PointBonus { get; }
+    public abstract float? PercentageBonus { get; }
 }
 
 /// <summary>
@@ -26,6 +29,9 @@ public class SimpleArmourBonus : ArmourBonusBase, IArmourBonus
 
     public float ArmourMultiplier = 1.0f;
     public float ImmobilizeLevelMultiplier = 1.0f;
+
+    public override float? PointBonus { get { return ArmourAdd != 0 ? ArmourAdd : (float?)null; } }
+    public override float? PercentageBonus { get { return ArmourMultiplier != 1.0f ? (ArmourMultiplier - 1.0f) * 100.0f : (float?)null; } }
 
     public override float GetArmourBonus(float armour)
     {

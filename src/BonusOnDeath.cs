@@ -8,7 +8,7 @@ using UnityEngine;
 /// <summary>
 /// Bonus setting for bonuses that trigger on death
 /// </summary>
-public class BonusOnDeath : MonoBehaviour, IDeathListener
+public class BonusOnDeath : MonoBehaviour, IDeathListener, IBonusInfo
 {
     public FireBonusBase FireBonus;
     public ArmourBonusBase ArmourBonus;
@@ -25,6 +25,12 @@ public class BonusOnDeath : MonoBehaviour, IDeathListener
     /// </summary>
     public int FireBonusHandle = -1;
     public int ArmourBonusHandle = -1;
+
+    // The preview panel's bonus row: the fire bonus, or else the armour bonus
+    string IBonusInfo.BonusName { get { return (FireBonus != null ? "Fire" : "Armour") + (IsPenalty ? " penalty" : " bonus") + " on death"; } }
+    float? IBonusInfo.PointBonus { get { return FireBonus != null ? FireBonus.PointBonus : ArmourBonus.PointBonus; } }
+    float? IBonusInfo.PercentageBonus { get { return FireBonus != null ? FireBonus.PercentageBonus : ArmourBonus.PercentageBonus; } }
+    string IBonusInfo.ApplicabilityDesc { get { return Applicability.ApplicabilityDesc; } }
     
     // On death register the respective bonuses with the bonus manager
     void IDeathListener.OnDeath()

@@ -243,9 +243,8 @@ public class CameraManager : MonoBehaviour {
 
 			firstCheck = false;
 
-			// Only a positive change advances; with a negative change the type never moves, so the
-			// loop just spends remainingChecks and returns.
-			if (change > 0) {
+			// Either sign steps to the next or previous type, as in DoSwitchGroupCamera.
+			if (change != 0) {
 				int utIndex = Array.IndexOf(unitTypes, ut);
 				ut = unitTypes[(utIndex + change + unitTypes.Length) % unitTypes.Length];
 			}
@@ -369,6 +368,9 @@ public class CameraManager : MonoBehaviour {
 			UnitCameras[unit] = new Dictionary<CameraManager.PerspectiveIdent, ICameraAnchor>();
 		}
 		UnitCameras[unit][perspectiveIdent] = camera;
+		if (!DefaultUnitCameras.ContainsKey(unit)) {
+			DefaultUnitCameras[unit] = perspectiveIdent;
+		}
 		TeamCount[team].Add(unit);
 
 		CameraGroupIdent groupIdent = GetCameraGroupIdent(unit);
@@ -562,6 +564,7 @@ public class CameraManager : MonoBehaviour {
 		// Both teams get empty entries here so the switching code can index them without checking
 		// for a key.
 		UnitCameras = new Dictionary<GameObject, Dictionary<PerspectiveIdent,ICameraAnchor>>();
+		DefaultUnitCameras = new Dictionary<GameObject, PerspectiveIdent>();
 		TeamCount = new Dictionary<GameTeam, HashSet<GameObject>>();
 		TeamCount[GameTeam.TeamBlue] = new HashSet<GameObject>();
 		TeamCount[GameTeam.TeamRed] = new HashSet<GameObject>();

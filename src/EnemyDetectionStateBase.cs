@@ -212,6 +212,7 @@ public abstract class EnemyDetectionStateBase : IntelligenceStateBase, IEnemyDet
         if (FarEnemyCount == 0) return null;
 
         if (!IsValidTarget(FarEnemies[0])) {
+            FarEnemies[0] = null;
             for (int i = 1; i < FarEnemyCount; i++) {
                 GameObject g = FarEnemies[i];
                 if (IsValidTarget(g)) {

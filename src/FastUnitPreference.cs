@@ -147,7 +147,7 @@ public class FastUnitPreference {
                 // Skip anything specified inside of the exclude list
                 if (preference.UnitSet.ExcludeUnitTypes.Contains(unitType) || preference.UnitSet.ExcludeMobilityTypes.Contains(mobilityType)) continue;
                 // Skip all entries of unitTypes, because it has already been added
-                if (preference.UnitSet.IncludeUnitTypes.Contains(unitType)) continue;
+                if (unitTypes.Contains(unitType)) continue;
 
                 RandomValue[] temp = PreferenceLookup[(int)unitType, (int)mobilityType];
                 RandomValue[] n = new RandomValue[temp.Length + 1];

@@ -13,6 +13,9 @@ public abstract class FireBonusBase : MonoBehaviour, IFireBonus
     public abstract float GetAccuracyBonus(float inaccuracy);
     public abstract float GetFireBonus(float damage);
     public abstract float GetFireRPMBonus(float rpm);
+    // The damage change as IBonusInfo shows it: null where it changes nothing
+    public abstract float? PointBonus { get; }
+    public abstract float? PercentageBonus { get; }
 }
 
 /// <summary>
@@ -28,6 +31,9 @@ public class SimpleFireBonus : FireBonusBase, IFireBonus
     public float InaccuracyMultiplier = 1.0f;
     public float FireMultiplier = 1.0f;
     public float RPMMultiplier = 1.0f;
+
+    public override float? PointBonus { get { return FireAdd != 0 ? FireAdd : (float?)null; } }
+    public override float? PercentageBonus { get { return FireMultiplier != 1.0f ? (FireMultiplier - 1.0f) * 100.0f : (float?)null; } }
 
     public override float GetAccuracyBonus(float inaccuracy)
     {

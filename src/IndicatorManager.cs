@@ -148,9 +148,10 @@ public class IndicatorManager : MonoBehaviour
 
 		GameObject indicator;
 		indicators.TryGetValue (bonus, out indicator);
-		// A null lookup covers both a missing entry and a destroyed object; here only the missing
-		// case can Add without throwing.
+		// A null lookup covers both a missing entry and a destroyed object; a destroyed one is
+		// removed first, as on the activity path.
 		if(indicator == null) {
+			indicators.Remove (bonus);
 			HUDManager hUDManager = HUDManager.Instance;
 			indicator = Instantiate(BonusIndicatorPrefab, indicatorGroup.indicatorParent.transform);
 			indicator.transform.localScale = new Vector3(1, 1, 1);

@@ -313,6 +313,7 @@ public class LegacyOfficerCarIntelligence : MonoBehaviour, IUnitIntelligence
     void DoUpdate()
     {
         UpdateDetection();
+        UpdateBehaviourMode();
         UpdateBehaviour();
     }
 

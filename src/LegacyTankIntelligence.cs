@@ -158,15 +158,15 @@ public class LegacyTankIntelligence : MonoBehaviour, IUnitIntelligence, IFlammab
 	{
 		TargetManager instance = TargetManager.Instance;
 
-		// Sorted ascending by preference, so lower scores come first; the random 0.8 to 1.2 factor
+		// Sorted by preference, highest first; the random 0.8 to 1.2 factor
 		// jitters distance so equally placed tanks do not all pick the same enemy.
 		NearEnemies = instance.ValidTargets.Where(g => IsValidTarget(g) && IsAwareOf(g))
-			.OrderBy(g => GetPreference(g))
+			.OrderByDescending(g => GetPreference(g))
 			.ThenBy(g => Vector3.Distance(g.transform.position, gameObject.transform.position) * UnityEngine.Random.Range(0.8f, 1.2f))
 			.Take(6).ToArray();
 
 		FarEnemies = instance.ValidTargets.Where(g => IsValidTarget(g) && !IsAwareOf(g))
-			.OrderBy(g => GetPreference(g))
+			.OrderByDescending(g => GetPreference(g))
 			.ThenBy(g => Vector3.Distance(g.transform.position, gameObject.transform.position) * UnityEngine.Random.Range(0.8f, 1.2f))
 			.Take(6).ToArray();
 

@@ -25,4 +25,6 @@ public class ObjectListApplicability : BonusApplicabilityBase, IBonusApplicabili
         // on this lookup.
         return ObjectSet.Contains(g) ? 1.0f : 0.0f;
     }
+
+    public override string ApplicabilityDesc { get { return "listed units"; } }
 }

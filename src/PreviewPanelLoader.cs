@@ -682,7 +682,7 @@ public class PreviewPanelLoader : MonoBehaviour
             content += " ";
         }
 
-        content += "(" + bonusInfo.ApplicabilityDesc + ")";
+        content += "(" + bonusInfo.ApplicabilityDesc + ")\n";
     }
 
     /// <summary>

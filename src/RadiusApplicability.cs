@@ -73,6 +73,8 @@ public class RadiusApplicability : BonusApplicabilityBase, IBonusApplicability, 
         return DoCheckBonus(g);
     }
 
+    public override string ApplicabilityDesc { get { return (UseTeam ? "allies" : "units") + " within " + Mathf.RoundToInt(Radius) + " m"; } }
+
 
     #region Implementation
 

@@ -277,13 +277,14 @@ public class TerrainTreeController : MonoBehaviour
         {
             ReplaceWithRealTrees(PreAddCenter, PreAddRadius);
             OptimizeTrees();
+            StartTreeIndex();
         }
     }
 
     /// <summary>
     /// Compacts the tree array by dropping hidden trees. Run after the pre-add step, this shrinks
-    /// the terrain's tree array and changes tree indices, so TreeIndexByCoords is not valid for the
-    /// dropped trees' cells.
+    /// the terrain's tree array and changes tree indices, so PreAddTrees rebuilds TreeIndexByCoords
+    /// after it.
     /// </summary>
     private void OptimizeTrees()
     {

@@ -13,7 +13,7 @@ public class TutorialStepController : MonoBehaviour
     /// <summary>
     /// Fires the animator's Active or Inactive trigger; the animator must define both.
     /// </summary>
-    private void SetActiveStep(bool value)
+    public void SetActiveStep(bool value)
     {
         if (value)
         {

@@ -8,7 +8,7 @@ using UnityEngine;
 /// <summary>
 /// Unit lifetime bonus
 /// </summary>
-public class UnitLifetimeBonus : MonoBehaviour, IDeathListener
+public class UnitLifetimeBonus : MonoBehaviour, IDeathListener, IBonusInfo
 {
     public FireBonusBase FireBonus;
     public ArmourBonusBase ArmourBonus;
@@ -23,6 +23,12 @@ public class UnitLifetimeBonus : MonoBehaviour, IDeathListener
     /// </summary>
     public int FireBonusHandle = -1;
     public int ArmourBonusHandle = -1;
+
+    // The preview panel's bonus row: the fire bonus, or else the armour bonus
+    string IBonusInfo.BonusName { get { return (FireBonus != null ? "Fire" : "Armour") + (IsPenalty ? " penalty" : " bonus") + ""; } }
+    float? IBonusInfo.PointBonus { get { return FireBonus != null ? FireBonus.PointBonus : ArmourBonus.PointBonus; } }
+    float? IBonusInfo.PercentageBonus { get { return FireBonus != null ? FireBonus.PercentageBonus : ArmourBonus.PercentageBonus; } }
+    string IBonusInfo.ApplicabilityDesc { get { return Applicability.ApplicabilityDesc; } }
     
     // Register the respective bonuses with the bonus manager
     void Start()

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -14,7 +16,7 @@ static class BattleKit
 
     /// <summary>
     /// The MechanicsManager with a table for tank armour: tank shells deal full damage, machine
-    /// guns none.
+    /// guns none; and a particle for explosions.
     /// </summary>
     public static MechanicsManager Mechanics()
     {
@@ -32,26 +34,26 @@ static class BattleKit
                 } } }
         };
         go.SetActive(true);
+        ParticleManager.Instance.RegisterParticle(new[] { ParticleTag.TreeExplosion }, 0, ParticleManager.MAX_SIZE, EngineHost.NewPrefab("Blast"));
         return mechanics;
     }
 
     /// <summary>
-    /// A tank: 100 hit points behind 50 armour; it dies, is immobilised, crashes and explodes (once
-    /// dead, when hit again) with splash damage, a sound, a particle and a layer change.
+    /// A tank on the given (inactive or prefab) object: 100 hit points behind 50 armour; it dies,
+    /// is immobilised, crashes and explodes (once dead, when hit again) with splash damage, a
+    /// sound, a particle and a layer change.
     /// </summary>
-    public static GameObject Tank(string name, Vector3 position, UnitType type = UnitType.MediumTank)
+    public static GameObject Tank(GameObject go, UnitType type = UnitType.MediumTank, GameTeam team = GameTeam.TeamRed)
     {
-        var go = new GameObject(name);
-        go.SetActive(false);
         go.tag = "Unit";
         go.layer = LayerMask.NameToLayer("Unit");
-        go.transform.position = position;
-        go.AddComponent<BoxCollider>().size = new Vector3(3, 2, 5);
-        var body = go.AddComponent<Rigidbody>();
-        body.useGravity = false;
+        var box = go.AddComponent<BoxCollider>();
+        box.size = new Vector3(3, 2, 5);
+        box.center = new Vector3(0, 1, 0);                          // standing on its pivot
+        go.AddComponent<Rigidbody>().useGravity = false;
         var unitClass = go.AddComponent<UnitClass>();
         unitClass.UnitType = type;
-        unitClass.UnitIdent = new UnitIdent { SpawnableUnit = new SpawnableUnitIdent { UnitType = type }, BaseIdent = "" };
+        unitClass.UnitIdent = new UnitIdent { SpawnableUnit = new SpawnableUnitIdent(team, type), BaseIdent = "" };
         go.AddComponent<SimpleUnitInfo>();
         var damage = go.AddComponent<SimpleDamageController>();
         damage._HitPoints = 100;
@@ -67,10 +69,22 @@ static class BattleKit
         go.AddComponent<ChangeLayerOnExplosion>();
         var sound = go.AddComponent<PlayOnExplosion>();
         sound.AudioSource = go.AddComponent<AudioSource>();
-        sound.AudioSource.pitch = 0;                                // a random pitch of 0.8 to 1.2 is set to play
+        sound.AudioSource.pitch = 0;                                // playing sets a random pitch of 0.8 to 1.2
         sound.AudioClip = AudioClip.Create("boom", 44100, 1, 44100, false);
+        var particle = go.AddComponent<ParticleOnExplosion>();
+        particle.ParticleTags = new[] { ParticleTag.TreeExplosion };
         go.AddComponent<UnitCollisionController>();
         go.AddComponent<CrashOnUnitCollision>();
+        return go;
+    }
+
+    /// <summary>A tank standing in the scene.</summary>
+    public static GameObject Tank(string name, Vector3 position)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        go.transform.position = position;
+        Tank(go);
         go.SetActive(true);
         return go;
     }
@@ -101,25 +115,105 @@ static class BattleKit
         EngineHost.Run(0.3f);
     }
 
-    /// <summary>A land mine that explodes when a unit runs onto it.</summary>
-    public static GameObject Mine(Vector3 position)
+    /// <summary>A land mine that explodes when a unit runs onto it or over it.</summary>
+    public static GameObject Mine(GameObject go, GameTeam team = GameTeam.TeamBlue)
     {
-        var go = new GameObject("mine");
-        go.SetActive(false);
         go.tag = "Unit";
         go.layer = LayerMask.NameToLayer("MineEnvironment");
-        go.transform.position = position;
         go.AddComponent<BoxCollider>().size = new Vector3(1, 0.3f, 1);
         var unitClass = go.AddComponent<UnitClass>();
         unitClass.UnitType = UnitType.LandMine;
-        unitClass.UnitIdent = new UnitIdent { SpawnableUnit = new SpawnableUnitIdent { UnitType = UnitType.LandMine }, BaseIdent = "" };
+        unitClass.UnitIdent = new UnitIdent { SpawnableUnit = new SpawnableUnitIdent(team, UnitType.LandMine), BaseIdent = "" };
+        go.AddComponent<SimpleUnitInfo>();
         go.AddComponent<LandMineDamageController>();
         go.AddComponent<ExplosiveController>();
         go.AddComponent<ExplodeOnUnitCollision>();
         go.AddComponent<UnitCollisionController>();
-        go.SetActive(true);
         return go;
     }
+
+    static SpawnMapBrush Brush(List<GameManager.BrushAssignment> brushes, GameTeam team, UnitType type, GameObject prefab)
+    {
+        var brush = StartWorld.Brush(team, type, 100, 2, 2);
+        var unit = ScriptableObject.CreateInstance<SpawnableUnit>();
+        unit.UnitIdent = brush.UnitIdent;
+        unit.Prefab = prefab;
+        brushes.Add(new GameManager.BrushAssignment { Brush = brush, Unit = unit });
+        return brush;
+    }
+
+    /// <summary>
+    /// The flat battle scene: terrain at height 5, the mechanics, and per team a MapSpawningPoint
+    /// fed its map by a GameManagerLoader, registering each spawn with its team and as a target.
+    /// </summary>
+    public static void FlatBattleScene()
+    {
+        var data = new TerrainData { heightmapResolution = 33, size = new Vector3(1000, 50, 1000) };
+        var terrainObject = new GameObject("Terrain");
+        terrainObject.SetActive(false);
+        terrainObject.transform.position = new Vector3(-500, 5, -500);
+        terrainObject.AddComponent<TerrainCollider>().terrainData = data;
+        terrainObject.AddComponent<Terrain>().terrainData = data;
+        terrainObject.AddComponent<TerrainController>();
+        terrainObject.SetActive(true);
+        Mechanics();
+        foreach (var (team, z, map) in new[] { (GameTeam.TeamRed, -150f, "GetCurrentRedMap"), (GameTeam.TeamBlue, 150f, "GetCurrentBlueMap") })
+        {
+            var go = new GameObject(team + "Spawn");
+            go.SetActive(false);
+            go.transform.position = new Vector3(0, 0, z);
+            var point = go.AddComponent<MapSpawningPoint>();
+            point.Team = team;
+            go.AddComponent<SpawnRegisterTeam>().Team = team;
+            go.AddComponent<SpawnRegisterTarget>();
+            var loader = go.AddComponent<GameManagerLoader>();
+            loader.ManagerPropertyName = map;
+            loader.DependantBehaviour = point;
+            loader.PropertyName = "Map";
+            go.SetActive(true);
+        }
+        var banner = new GameObject("Banner");
+        banner.AddComponent<Text>();
+        StartWorld.Make<BannerOnWinning>("BannerOnWinning", b => { b.Banner = banner; b.BannerText = banner; });
+    }
+
+    /// <summary>
+    /// Boots into the sandbox with tank and mine prefabs, paints red two medium tanks and blue a
+    /// medium tank, a heavy tank and a mine on the flat map, and starts the battle.
+    /// </summary>
+    public static GameManager StartBattle()
+    {
+        TestWorld.Clear();
+        SpawnMapBrush redTank = null, blueTank = null, blueHeavy = null, blueMine = null;
+        var gm = TestWorld.Boot(null, () =>
+        {
+            // Prefabs outlive the engine reset that starts the boot only when made after it.
+            var assignments = new List<GameManager.BrushAssignment>();
+            redTank = Brush(assignments, GameTeam.TeamRed, UnitType.MediumTank, Tank(EngineHost.NewPrefab("RedTank")));
+            blueTank = Brush(assignments, GameTeam.TeamBlue, UnitType.MediumTank, Tank(EngineHost.NewPrefab("BlueTank"), team: GameTeam.TeamBlue));
+            blueHeavy = Brush(assignments, GameTeam.TeamBlue, UnitType.HeavyTank, Tank(EngineHost.NewPrefab("BlueHeavy"), UnitType.HeavyTank, GameTeam.TeamBlue));
+            blueMine = Brush(assignments, GameTeam.TeamBlue, UnitType.LandMine, Mine(EngineHost.NewPrefab("BlueMine")));
+            var go = new GameObject("GameManager");
+            go.SetActive(false);
+            var manager = go.AddComponent<GameManager>();
+            manager.GoToSandboxOnInit = true;
+            manager.Brushes = assignments.ToArray();
+            go.SetActive(true);
+        });
+        TestWorld.OnScene("MainGameFlat", FlatBattleScene);
+        gm.SwitchSandboxMapName("Flat");
+        gm.RedSandboxMapEditor.Draw(redTank, 10, 10);
+        gm.RedSandboxMapEditor.Draw(redTank, 20, 10);
+        gm.BlueSandboxMapEditor.Draw(blueTank, 10, 10);
+        gm.BlueSandboxMapEditor.Draw(blueHeavy, 20, 10);
+        gm.BlueSandboxMapEditor.Draw(blueMine, 30, 10);
+        gm.GoToGamePlay();
+        EngineHost.Run(1.2f);
+        return gm;
+    }
+
+    public static GameObject[] Units(GameTeam team) =>
+        Object.FindObjectsOfType<IdentTeamAssignment>().Where(t => t.Team == team).Select(t => t.gameObject).OrderBy(g => g.transform.position.x).ToArray();
 }
 
 public class BattleTests
@@ -127,9 +221,116 @@ public class BattleTests
     static SimpleDamageController Damage(GameObject unit) => unit.GetComponent<SimpleDamageController>();
     static UnitDeathController Death(GameObject unit) => unit.GetComponent<UnitDeathController>();
     static IExplosive Explosive(GameObject unit) => unit.GetComponent<IExplosive>();
+    static string Banner => GameObject.Find("Banner").GetComponent<Text>().text;
+
+    // Job 7: the battle scene holds each painted unit at its map position on the terrain, with its
+    // team, registered as a target and with the TrumpManager.
+    [Fact]
+    public void GoToGamePlaySpawnsEachMapsUnitsOnTheTerrainWithTheirTeams()
+    {
+        var gm = BattleKit.StartBattle();
+        Assert.Equal("MainGameFlat", StartWorld.Scene);
+
+        var maps = new[] { (GameTeam.TeamRed, gm.GetCurrentRedMap(), -150f), (GameTeam.TeamBlue, gm.GetCurrentBlueMap(), 150f) };
+        foreach (var (team, map, z) in maps)
+        {
+            var expected = map.Units.Select(e => new Vector3(5 * (e.X - map.Width / 2), e.UnitIdent.UnitType == UnitType.LandMine ? 5f : 5.1f, z + 5 * (e.Z - map.Height / 2))).OrderBy(p => p.x).ToArray();
+            var units = BattleKit.Units(team);
+            Assert.Equal(expected.Length, units.Length);
+            for (int i = 0; i < units.Length; i++)
+                Assert.True(Vector3.Distance(expected[i], units[i].transform.position) < 0.01f, units[i].transform.position + " at " + expected[i]);
+            Assert.All(units, u => Assert.Contains(u, TargetManager.Instance.ValidTargets));
+        }
+        Assert.Equal(UnitType.LandMine, BattleKit.Units(GameTeam.TeamBlue)[2].GetComponent<UnitClass>().UnitType);
+        Assert.Null(TrumpManager.Instance.Stats);                   // both teams can fight
+    }
+
+    // Gap 2: grid and pre-placed spawning points run their spawn extensions too.
+    [Fact]
+    public void GridAndPreplacedSpawningPointsRunTheirExtensions()
+    {
+        TestWorld.Clear();
+        BattleKit.Mechanics();
+        var prefab = BattleKit.Tank(EngineHost.NewPrefab("Tank"));
+        var placed = BattleKit.Tank("placed", new Vector3(0, 0, 50));
+        StartWorld.Make<GridSpawningPoint>("Grid", g =>
+        {
+            (g.Prefab, g.Team, g.HorizontalCount, g.VerticalCount, g.Width) = (prefab, GameTeam.TeamRed, 2, 1, 20);
+            g.gameObject.AddComponent<SpawnRegisterTarget>();
+        });
+        StartWorld.Make<PreinstSpawningPoint>("Preinst", p =>
+        {
+            (p.ObjectList, p.Team) = (new[] { placed }, GameTeam.TeamBlue);
+            p.gameObject.AddComponent<SpawnRegisterTarget>();
+        });
+        EngineHost.Run(0.1f);
+
+        Assert.Equal(2, BattleKit.Units(GameTeam.TeamRed).Length);
+        Assert.Equal(new[] { placed }, BattleKit.Units(GameTeam.TeamBlue));
+        Assert.Equal(3, TargetManager.Instance.ValidTargets.Count);
+    }
+
+    // Job 16 and 17: once blue has only a mine left, red wins: the banner names it, GamePlayEnded
+    // records the stats and the stats screen lists each team's units okay, immobilised or killed.
+    [Fact]
+    public void WhenOneTeamHasNothingLeftToFightWithTheOtherWinsAndTheStatsScreenListsTheUnits()
+    {
+        var gm = BattleKit.StartBattle();
+        Text[] column(string name) => new[] { 0, 1 }.Select(i => StartWorld.Make<Text>(name + i, t => { })).ToArray();
+        TestWorld.OnScene("GamePlayStats", () =>
+        {
+            var title = EngineHost.NewPrefab("Title");
+            title.AddComponent<Text>();
+            title.AddComponent<GameStatTitleController>().TitleText = title.GetComponent<Text>();
+            var stat = EngineHost.NewPrefab("Stat");
+            var controller = stat.AddComponent<GameStatController>();
+            controller.Teams = new[] { GameTeam.TeamRed, GameTeam.TeamBlue };
+            (controller.Headers, controller.Okay, controller.Immobilized, controller.Killed) = (column("H"), column("O"), column("I"), column("K"));
+            StartWorld.Make<GameStatListController>("List", l => { l.TitlePrefab = title; l.GameStatPrefab = stat; l.NoGamesPrefab = EngineHost.NewPrefab("None"); });
+            StartWorld.Make<Text>("RedWins", t => t.gameObject.AddComponent<StatSummaryController>().Team = GameTeam.TeamRed);
+        });
+        var red = BattleKit.Units(GameTeam.TeamRed);
+        var blue = BattleKit.Units(GameTeam.TeamBlue);
+
+        Damage(red[0]).AddDamage(60, ArmourPiercingIdent.STANDARD);  // immobilised
+        Death(blue[0]).Die();
+        EngineHost.Run(0.5f);
+        Assert.Null(TrumpManager.Instance.Stats);                   // blue's heavy tank still fights
+        Death(blue[1]).Die();
+        EngineHost.Run(0.5f);
+        Assert.Equal("Soviet victory!", Banner);
+        Assert.Equal(GameTeam.TeamRed, TrumpManager.Instance.Stats.Winner);
+        Assert.Empty(gm.CurrentGamePlayStats);
+
+        EngineHost.Run(3f);
+        Assert.Equal("GamePlayStats", StartWorld.Scene);
+        Assert.Equal(GameTeam.TeamRed, gm.CurrentGamePlayStats.Single().Winner);
+        Assert.Equal("GAME 1", Object.FindObjectOfType<GameStatTitleController>().TitleText.text);
+        var stats = Object.FindObjectOfType<GameStatController>();
+        Assert.Equal(new[] { "Medium tank\n-\n-\n", "Medium tank\nHeavy tank\nLandmine\n" }, stats.Headers.Select(t => t.text));
+        Assert.Equal(new[] { "1 okay\n-\n-\n", "0 okay\n0 okay\n0 expl.\n" }, stats.Okay.Select(t => t.text));
+        Assert.Equal(new[] { "1 imm\n-\n-\n", "0 imm\n0 imm\n1 n. expl.\n" }, stats.Immobilized.Select(t => t.text));
+        Assert.Equal(new[] { "0 killed\n-\n-\n", "1 killed\n1 killed\n\n" }, stats.Killed.Select(t => t.text));
+        Assert.Equal("Soviets: 1", GameObject.Find("RedWins").GetComponent<Text>().text);
+    }
+
+    // The winner rules: a team whose last units die in the same frame as the other's is no winner;
+    // both gone at once is a draw.
+    [Fact]
+    public void WhenNoTeamCanFightTheBattleIsADraw()
+    {
+        var gm = BattleKit.StartBattle();
+        foreach (var unit in BattleKit.Units(GameTeam.TeamRed).Concat(BattleKit.Units(GameTeam.TeamBlue)))
+            unit.GetComponent<IDeathController>()?.Die();
+        EngineHost.Run(0.5f);
+        Assert.Equal("Stalemate :(", Banner);
+        EngineHost.Run(3f);
+        Assert.Null(gm.CurrentGamePlayStats.Single().Winner);
+        Assert.Equal("GamePlayStats", StartWorld.Scene);
+    }
 
     // Job 14: a shell damages by the table, the last hit points kill, the wreck's explosion reaches
-    // its listeners (splash damage, sound, layer change) and a mine explodes under a unit.
+    // its listeners (splash damage, sound, particle, layer change) and a mine explodes under a unit.
     [Fact]
     public void ShellsKillAUnitWhoseExplosionReachesEveryListener()
     {
@@ -149,9 +350,11 @@ public class BattleTests
         Assert.True(Explosive(tank).IsExploded);
         Assert.Equal(LayerMask.NameToLayer("EnvironmentLight"), tank.layer);
         Assert.True(tank.GetComponent<AudioSource>().pitch >= 0.8f);
+        Assert.Contains(tank.GetComponentsInChildren<Transform>(), t => t.name == "Blast(Clone)");
         Assert.Equal(20f, Damage(neighbour).ArmourLeft);           // 30 splash damage
 
-        var mine = BattleKit.Mine(new Vector3(0, 0, 30));
+        var mine = BattleKit.Mine(new GameObject("mine"));
+        mine.transform.position = new Vector3(0, 0, 30);
         neighbour.transform.position = new Vector3(0, 0, 24);
         neighbour.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 10);
         EngineHost.Run(1f);

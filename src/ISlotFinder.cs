@@ -1,0 +1,6 @@
+/// <summary>
+/// Required by the officer car's brain; it has no members.
+/// </summary>
+public interface ISlotFinder
+{
+}

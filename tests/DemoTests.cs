@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MultiplayerPlaceholderTests
+{
+    [Fact]
+    public void LobbyOpensThePlaceholderAndBackReturnsToTheMainMenu()
+    {
+        TestWorld.Clear();
+        var gm = TestWorld.Boot(null, StartWorld.Init(new SpawnMapBrush[0]));
+        gm.GoToMultiplayerLobby();
+        EngineHost.Run(0.1f);
+        Assert.Equal(("MultiplayerPlaceholder", SceneState.MultiplayerLobby, PlayState.Multiplayer), (StartWorld.Scene, gm.SceneState, gm.PlayState));
+        gm.GoBack();
+        EngineHost.Run(0.1f);
+        Assert.Equal("MainMenu", StartWorld.Scene);
+    }
+}
+
+/// <summary>The first commit's demo and debug scripts, each on an object as a demo scene holds it.</summary>
+public class DemoScriptTests
+{
+    [Fact]
+    public void DemoAndDebugScriptsRunAsWritten()
+    {
+        TestWorld.Clear();
+        var cubeA = new GameObject("CubeA").transform;
+        var cubeB = new GameObject("CubeB").transform;
+        cubeB.position = new Vector3(5f, 0f, 0f);
+        StartWorld.Make<Basics>("Basics", b => { b.cubeA = cubeA; b.cubeB = cubeB; });
+        var bullet = StartWorld.Make<Rigidbody>("Bullet", r => r.useGravity = false);
+        bullet.velocity = new Vector3(3f, 4f, 0f);
+        bullet.angularVelocity = new Vector3(0f, 2f * Mathf.PI, 0f);
+        bullet.gameObject.AddComponent<BulletDebug>();
+        EngineHost.NewPrefab("Shell").AddComponent<ExplodeOnUnitCollision>();
+        new GameObject("Mine").AddComponent<ExplodeOnUnitCollision>();
+        new GameObject("Test").AddComponent<Test>();
+        var camera = StartWorld.Make<DemoCamera>("DemoCamera", c => c.move = new Vector3(0f, 0f, 1f));
+        var look = new GameObject("Look").AddComponent<MouseLook>();
+
+        var log = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(log);
+        Input.SetAxis("Mouse X", 1f);
+        try { EngineHost.Step(); }
+        finally { Console.SetOut(console); Input.SetAxis("Mouse X", 0f); }
+
+        var lines = log.ToString().Split('\n').Select(l => l.Trim()).ToArray();
+        Assert.Contains("Bullet speed: 5 m/s", lines);
+        Assert.Equal(1f, float.Parse(lines.First(l => l.StartsWith("Bullet spin: ")).Split(' ')[2]), 3);
+        Assert.Contains("All found assets:", lines);
+        Assert.Contains("Asset: Shell", lines);
+        Assert.Contains("Asset: Mine", lines);
+        Assert.Equal(new Vector3(0f, 0f, 1f), camera.transform.position);
+        Assert.Equal(15f, look.transform.localEulerAngles.y, 3);
+
+        // Basics: both cubes go (-2, 2, 0) from where they stand in a second, and back in the next.
+        EngineHost.Run(1f);
+        Assert.True((cubeA.position - new Vector3(-2f, 2f, 0f)).magnitude < 0.05f, cubeA.position.ToString());
+        Assert.True((cubeB.position - new Vector3(3f, 2f, 0f)).magnitude < 0.05f, cubeB.position.ToString());
+        EngineHost.Run(1f);
+        Assert.True(cubeA.position.magnitude < 0.05f, cubeA.position.ToString());
+        Assert.True((cubeB.position - new Vector3(5f, 0f, 0f)).magnitude < 0.05f, cubeB.position.ToString());
+    }
+}
