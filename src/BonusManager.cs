@@ -111,6 +111,22 @@ public class BonusManager : MonoBehaviour
     }
 
     /// <summary>
+    /// The best chance (0 to 1) with which a bonus of the kind, not a penalty, applies to the unit;
+    /// the unit's indicator shows it.
+    /// </summary>
+    public float GetBonusChance(GameObject unit, BonusIndicator kind)
+    {
+        float chance = 0f;
+        foreach (Bonus bonus in Bonuses.Values)
+        {
+            bool ofKind = kind == BonusIndicator.Armour ? bonus.ArmourBonus != null : bonus.FireBonus != null;
+            if (ofKind && !bonus.IsPenalty && bonus.Applicability != null)
+                chance = Mathf.Max(chance, bonus.Applicability.CheckBonus(unit));
+        }
+        return chance;
+    }
+
+    /// <summary>
     /// The shooter's damage after the fire bonuses, then the fire penalties, that apply to it.
     /// </summary>
     public float GetFireBonus(GameObject shooter, float damage)

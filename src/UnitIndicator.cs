@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The unit's HUD overlay: forwards its activities (repair, resupply, fuel, take-over) and its health
-/// and armour to IndicatorManager, which shows them above the unit, and hides the icons when the
-/// unit dies.
+/// The unit's HUD overlay: forwards its activities (repair, resupply, fuel, take-over), the bonuses
+/// that apply to it and its health and armour to IndicatorManager, which shows them above the unit,
+/// and hides the icons when the unit dies.
 /// </summary>
 public class UnitIndicator : MonoBehaviour, IUnitIndicator, IRepairListener, IAmmoListener, IFuelListener, IDeathListener
 {
@@ -14,6 +14,8 @@ public class UnitIndicator : MonoBehaviour, IUnitIndicator, IRepairListener, IAm
 
     private float LastHitPoints = -1f;
     private float LastArmour = -1f;
+    private float[] LastBonus = new float[] { 0f, 0f };
+    private static readonly BonusIndicator[] Bonuses = new BonusIndicator[] { BonusIndicator.Fire, BonusIndicator.Armour };
 
     public Vector3 AnchorOffset { get { return _AnchorOffset; } }
 
@@ -47,11 +49,28 @@ public class UnitIndicator : MonoBehaviour, IUnitIndicator, IRepairListener, IAm
     }
 
     /// <summary>
+    /// A bonus icon shows while the chance that the bonus applies is above 0, sized by it.
+    /// </summary>
+    private void UpdateBonuses()
+    {
+        for (int i = 0; i < Bonuses.Length; i++)
+        {
+            float chance = BonusManager.Instance.GetBonusChance(gameObject, Bonuses[i]);
+            if (chance != LastBonus[i])
+            {
+                LastBonus[i] = chance;
+                IndicatorManager.Instance.SetBonus(gameObject, Bonuses[i], chance);
+            }
+        }
+    }
+
+    /// <summary>
     /// The bars show what is left of the hit points and armour (0 to 1); they are sent when they
     /// change, so the first frame creates the overlay.
     /// </summary>
     void Update()
     {
+        UpdateBonuses();
         if (DamageController == null)
             return;
         float hitPoints = DamageController.HitPoints > 0 ? DamageController.HitPointsLeft / DamageController.HitPoints : 0f;

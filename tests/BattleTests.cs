@@ -155,6 +155,7 @@ static class BattleKit
         terrainObject.AddComponent<TerrainCollider>().terrainData = data;
         terrainObject.AddComponent<Terrain>().terrainData = data;
         terrainObject.AddComponent<TerrainController>();
+        terrainObject.AddComponent<TerrainTreeController>();
         terrainObject.SetActive(true);
         Mechanics();
         foreach (var (team, z, map) in new[] { (GameTeam.TeamRed, -150f, "GetCurrentRedMap"), (GameTeam.TeamBlue, 150f, "GetCurrentBlueMap") })
@@ -166,6 +167,7 @@ static class BattleKit
             point.Team = team;
             go.AddComponent<SpawnRegisterTeam>().Team = team;
             go.AddComponent<SpawnRegisterTarget>();
+            go.AddComponent<SpawnEraseTrees>().TerrainObject = terrainObject;
             var loader = go.AddComponent<GameManagerLoader>();
             loader.ManagerPropertyName = map;
             loader.DependantBehaviour = point;
@@ -181,7 +183,7 @@ static class BattleKit
     /// Boots into the sandbox with tank and mine prefabs, paints red two medium tanks and blue a
     /// medium tank, a heavy tank and a mine on the flat map, and starts the battle.
     /// </summary>
-    public static GameManager StartBattle()
+    public static GameManager StartBattle(System.Action<GameObject> dress = null, System.Action scene = null)
     {
         TestWorld.Clear();
         SpawnMapBrush redTank = null, blueTank = null, blueHeavy = null, blueMine = null;
@@ -193,6 +195,7 @@ static class BattleKit
             blueTank = Brush(assignments, GameTeam.TeamBlue, UnitType.MediumTank, Tank(EngineHost.NewPrefab("BlueTank"), team: GameTeam.TeamBlue));
             blueHeavy = Brush(assignments, GameTeam.TeamBlue, UnitType.HeavyTank, Tank(EngineHost.NewPrefab("BlueHeavy"), UnitType.HeavyTank, GameTeam.TeamBlue));
             blueMine = Brush(assignments, GameTeam.TeamBlue, UnitType.LandMine, Mine(EngineHost.NewPrefab("BlueMine")));
+            foreach (var a in assignments) dress?.Invoke(a.Unit.Prefab);     // more components on each prefab
             var go = new GameObject("GameManager");
             go.SetActive(false);
             var manager = go.AddComponent<GameManager>();
@@ -200,7 +203,7 @@ static class BattleKit
             manager.Brushes = assignments.ToArray();
             go.SetActive(true);
         });
-        TestWorld.OnScene("MainGameFlat", FlatBattleScene);
+        TestWorld.OnScene("MainGameFlat", () => { FlatBattleScene(); scene?.Invoke(); });
         gm.SwitchSandboxMapName("Flat");
         gm.RedSandboxMapEditor.Draw(redTank, 10, 10);
         gm.RedSandboxMapEditor.Draw(redTank, 20, 10);
@@ -228,17 +231,24 @@ public class BattleTests
     [Fact]
     public void GoToGamePlaySpawnsEachMapsUnitsOnTheTerrainWithTheirTeams()
     {
-        var gm = BattleKit.StartBattle();
+        GameObject tree = null;
+        var gm = BattleKit.StartBattle(scene: () =>
+        {
+            tree = new GameObject("Tree") { tag = "Tree", layer = LayerMask.NameToLayer("Environment") };
+            tree.transform.position = new Vector3(-145, 5, -295);        // where the first red tank goes
+            tree.AddComponent<CapsuleCollider>();
+        });
         Assert.Equal("MainGameFlat", StartWorld.Scene);
+        Assert.True(tree == null);                                  // cleared for the unit
 
         var maps = new[] { (GameTeam.TeamRed, gm.GetCurrentRedMap(), -150f), (GameTeam.TeamBlue, gm.GetCurrentBlueMap(), 150f) };
         foreach (var (team, map, z) in maps)
         {
-            var expected = map.Units.Select(e => new Vector3(5 * (e.X - map.Width / 2), e.UnitIdent.UnitType == UnitType.LandMine ? 5f : 5.1f, z + 5 * (e.Z - map.Height / 2))).OrderBy(p => p.x).ToArray();
+            var expected = map.Units.Select(e => new Vector2(5 * (e.X - map.Width / 2), z + 5 * (e.Z - map.Height / 2))).OrderBy(p => p.x).ToArray();
             var units = BattleKit.Units(team);
-            Assert.Equal(expected.Length, units.Length);
-            for (int i = 0; i < units.Length; i++)
-                Assert.True(Vector3.Distance(expected[i], units[i].transform.position) < 0.01f, units[i].transform.position + " at " + expected[i]);
+            Assert.Equal(expected, units.Select(u => new Vector2(u.transform.position.x, u.transform.position.z)));
+            // On the terrain at height 5; bodies that fall are lifted 0.1 to drop onto it.
+            Assert.All(units, u => Assert.Equal(u.GetComponent<Rigidbody>() != null ? 5.1f : 5f, u.transform.position.y, 3));
             Assert.All(units, u => Assert.Contains(u, TargetManager.Instance.ValidTargets));
         }
         Assert.Equal(UnitType.LandMine, BattleKit.Units(GameTeam.TeamBlue)[2].GetComponent<UnitClass>().UnitType);
@@ -314,8 +324,8 @@ public class BattleTests
         Assert.Equal("Soviets: 1", GameObject.Find("RedWins").GetComponent<Text>().text);
     }
 
-    // The winner rules: a team whose last units die in the same frame as the other's is no winner;
-    // both gone at once is a draw.
+    // The winner rule: when no team can fight any more (all tanks gone in one frame, blue's mine
+    // does not count), it is a draw, shown and recorded as one.
     [Fact]
     public void WhenNoTeamCanFightTheBattleIsADraw()
     {
@@ -330,7 +340,8 @@ public class BattleTests
     }
 
     // Job 14: a shell damages by the table, the last hit points kill, the wreck's explosion reaches
-    // its listeners (splash damage, sound, particle, layer change) and a mine explodes under a unit.
+    // its listeners (splash damage, sound, particle, layer change) and a mine explodes when a unit
+    // runs onto it or its wheels roll over it.
     [Fact]
     public void ShellsKillAUnitWhoseExplosionReachesEveryListener()
     {
@@ -359,6 +370,47 @@ public class BattleTests
         neighbour.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 10);
         EngineHost.Run(1f);
         Assert.True(Explosive(mine).IsExploded);
+
+        var wheelMine = BattleKit.Mine(new GameObject("wheelMine"));     // under the wheels, clear of the hull
+        wheelMine.transform.position = new Vector3(50, -0.1f, 0);
+        DriveKit.Tank(new Vector3(50, 0, 0));
+        EngineHost.Run(0.5f);
+        Assert.True(Explosive(wheelMine).IsExploded);
+    }
+
+    // Job 14, bonuses: an officer's fire bonus holds for allies near it while it lives; its death
+    // swaps it for a penalty that lasts the delay.
+    [Fact]
+    public void AnOfficersBonusLastsItsLifeAndItsDeathLeavesAPenaltyForTheDelay()
+    {
+        TestWorld.Clear();
+        BattleKit.Mechanics();
+        var officer = new GameObject("officer");
+        officer.SetActive(false);
+        BattleKit.Tank(officer);
+        var ally = BattleKit.Tank("ally", new Vector3(10, 0, 0));
+        var enemy = BattleKit.Tank("enemy", new Vector3(0, 0, 10));
+        foreach (var (unit, team) in new[] { (officer, GameTeam.TeamRed), (ally, GameTeam.TeamRed), (enemy, GameTeam.TeamBlue) })
+            unit.AddComponent<IdentTeamAssignment>().Team = team;
+        var area = officer.AddComponent<RadiusApplicability>();
+        area.Radius = 20;
+        var bonus = officer.AddComponent<SimpleFireBonus>();
+        bonus.FireMultiplier = 2;
+        var penalty = officer.AddComponent<SimpleFireBonus>();
+        penalty.FireMultiplier = 0.5f;
+        var lifetime = officer.AddComponent<UnitLifetimeBonus>();
+        (lifetime.FireBonus, lifetime.Applicability) = (bonus, area);
+        var onDeath = officer.AddComponent<BonusOnDeath>();
+        (onDeath.FireBonus, onDeath.Applicability, onDeath.IsPenalty, onDeath.Delay) = (penalty, area, true, 5);
+        officer.SetActive(true);
+        EngineHost.Step();
+        var bonuses = BonusManager.Instance;
+
+        Assert.Equal((20f, 10f), (bonuses.GetFireBonus(ally, 10), bonuses.GetFireBonus(enemy, 10)));
+        Death(officer).Die();
+        Assert.Equal((5f, 10f), (bonuses.GetFireBonus(ally, 10), bonuses.GetFireBonus(enemy, 10)));
+        EngineHost.Run(5.1f);
+        Assert.Equal(10f, bonuses.GetFireBonus(ally, 10));
     }
 
     // The damage rules: armour is taken before hit points, the piercing table scales the damage

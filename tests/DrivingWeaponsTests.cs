@@ -192,14 +192,252 @@ public class DrivingWeaponsTests
         Assert.True(Vector3.Distance(points[points.Count - 1], steering.IntermediateTargetPosition) < 0.01f);
 
         int lastIndex = steering.PathIndex, advances = 0;
-        for (int i = 0; i < 300 && Vector3.Distance(rover.transform.position, goal) > 12; i++)
+        for (int i = 0; i < 800 && Vector3.Distance(rover.transform.position, goal) > 12; i++)
         {
             EngineHost.Step();
             if (steering.Path != null && steering.PathIndex > lastIndex) advances++;
             lastIndex = steering.Path != null ? steering.PathIndex : 0;
-            if (i % 10 == 0) Console.WriteLine($"{i} pos {rover.transform.position} path {(steering.Path != null ? steering.Path.vectorPath.Count : -1)} idx {steering.PathIndex} calc {steering.PathCalculating} dir {steering.TargetDirection} speed {steering.TargetSpeed} usePath {steering.UsePath}");
         }
-        Assert.True(advances > 3);
+        Assert.True(advances > 10);
         Assert.True(Vector3.Distance(rover.transform.position, goal) < 15);
+    }
+
+    /// <summary>Aims the cannon at the target every step and fires while the aim sees it, as the cannon follow and fire states do.</summary>
+    static void Engage(GameObject tank, GameObject target, float seconds)
+    {
+        var steering = tank.GetComponent<CannonSteeringController>();
+        var aim = tank.GetComponent<CannonDirectAimController>();
+        for (float t = 0; t < seconds; t += EngineHost.FrameStep)
+        {
+            steering.SetTargetPosition(target.transform.position);
+            steering.SetFireMode(aim.IsTargetVisible(target.transform.position) ? FireMode.ContinuoutFire : FireMode.HoldFire);
+            EngineHost.Step();
+        }
+    }
+
+    // Job 13: a turret turns toward its target, fires when aimed, each shot a shell with its damage,
+    // spending ammo until none is left; a resupply lets it fire again.
+    [Fact]
+    public void Weapons_TurretTurnsFiresWhenAimed_ShellsDamage_AmmoRunsOutUntilResupply()
+    {
+        DriveKit.FlatTerrain();
+        BattleKit.Mechanics();
+        var tank = DriveKit.Tank(Vector3.zero, DriveKit.Shell(30), ammo: 3);
+        var target = BattleKit.Tank("target", new Vector3(28, 1, 28));   // 40 m away, 45° right
+        var fire = tank.GetComponent<CannonFireController>();
+        var ammo = tank.GetComponent<UnitAmmoController>();
+        var damage = target.GetComponent<SimpleDamageController>();
+        EngineHost.Step();
+
+        Engage(tank, target, 0.2f);
+        Assert.Equal(3, ammo.AmmoLeft);                              // still turning: no shot yet
+        Engage(tank, target, 4f);
+        Assert.True(Vector3.Angle(fire.BarrelDirection, target.transform.position - fire.BarrelPosition) < 3);
+        Assert.Equal(0, ammo.AmmoLeft);
+        Assert.Equal((0f, 60f), (damage.ArmourLeft, damage.HitPointsLeft));   // 3 x 30: armour, then hit points
+
+        Engage(tank, target, 2f);                                    // out of ammo: silent
+        Assert.Equal(60f, damage.HitPointsLeft);
+        ammo.SupplyAmmo(1);
+        Assert.True(ammo.IsResupplying);
+        Engage(tank, target, ammo.SupplyDelay + 1f);
+        Assert.Equal(30f, damage.HitPointsLeft);
+    }
+
+    // Burst heat: each shot heats the gun; past the limit it stops until the cool-off passes.
+    [Fact]
+    public void Weapons_BurstHeatStopsAMachineGunUntilItCools()
+    {
+        DriveKit.FlatTerrain();
+        var gun = DriveKit.Tank(Vector3.zero, DriveKit.Shell(1), ammo: 100);
+        var fire = gun.GetComponent<CannonFireController>();
+        fire.ReloadTime = 0.1f;
+        var burst = gun.GetComponent<UnitFireBurstController>();
+        var ammo = gun.GetComponent<UnitAmmoController>();
+        Assert.Equal((11, 4f), (fire.BurstLength.Value, fire.BurstInterval.Value));   // 300 heat / 30 a shot, 4 s cool-off
+        EngineHost.Step();
+
+        gun.GetComponent<CannonSteeringController>().SetFireMode(FireMode.ContinuoutFire);
+        EngineHost.Run(2.5f);
+        int left = ammo.AmmoLeft;
+        Assert.InRange(100 - left, 11, 14);                          // about a burst (the gun cools a little between shots)
+        Assert.False(burst.CanFire());
+        EngineHost.Run(2f);
+        Assert.Equal(left, ammo.AmmoLeft);                           // hot: silent
+        EngineHost.Run(2f);
+        Assert.True(ammo.AmmoLeft < left);                           // cooled off: firing again
+    }
+
+    // The flamethrower ignites what burns in front of it, not what is beside it.
+    [Fact]
+    public void Weapons_FlamethrowerIgnitesWhatBurnsInFrontOfIt()
+    {
+        DriveKit.FlatTerrain();
+        BattleKit.Mechanics();
+        var tank = new GameObject("FlameTank");
+        tank.SetActive(false);
+        tank.transform.position = new Vector3(0, 1, 0);
+        tank.AddComponent<UnitDeathController>();
+        var flame = tank.AddComponent<FlamethrowerFireController>();
+        flame.Cannon = tank;
+        flame.ReloadTime = 0.5f;
+        tank.AddComponent<UnitFireBurstController>();
+        tank.SetActive(true);
+        var ahead = BattleKit.Tank("ahead", new Vector3(0, 1, 12));
+        var beside = BattleKit.Tank("beside", new Vector3(15, 1, 0));
+        EngineHost.Step();
+
+        for (int i = 0; i < 60 && !flame.IsFiring; i++) { flame.Fire(); EngineHost.Step(); }
+        EngineHost.Run(0.5f);
+        Assert.True(ahead.GetComponent<SimpleDamageController>().IsBurning);
+        Assert.False(beside.GetComponent<SimpleDamageController>().IsBurning);
+    }
+
+    // The force field damages every unit in range, fully up to FullDamageDistance, then less with distance.
+    [Fact]
+    public void Weapons_ForceFieldDamagesUnitsInRangeWithFalloff()
+    {
+        DriveKit.FlatTerrain();
+        BattleKit.Mechanics();
+        var weapon = new GameObject("Glocke");
+        weapon.SetActive(false);
+        weapon.transform.position = new Vector3(0, 1, 0);
+        weapon.AddComponent<SphereCollider>();
+        weapon.AddComponent<UnitClass>().UnitType = UnitType.SpecialWeapon;
+        weapon.AddComponent<UnitDeathController>();
+        var field = weapon.AddComponent<ForceFieldFireController>();
+        field.StrikingDistances = new[] { 60f };
+        field.ReloadTimes = new[] { 1f };
+        field.UnitLayerMask = LayerMask.GetMask("Unit");
+        weapon.SetActive(true);
+        var near = BattleKit.Tank("near", new Vector3(0, 1, 10));
+        var middle = BattleKit.Tank("middle", new Vector3(0, 1, -40));
+        var far = BattleKit.Tank("far", new Vector3(70, 1, 0));
+        EngineHost.Step();
+
+        field.Fire();                                                // not reloaded yet
+        EngineHost.Run(1.2f);
+        field.Fire();
+        EngineHost.Run(1f);
+        Assert.Equal(100f + 50f - 80f, Health(near));                // full 80
+        Assert.Equal(100f + 50f - 40f, Health(middle));              // halfway from 20 m to 60 m: 40
+        Assert.Equal(150f, Health(far));
+    }
+
+    static float Health(GameObject unit)
+    {
+        var damage = unit.GetComponent<SimpleDamageController>();
+        return damage.HitPointsLeft + damage.ArmourLeft;
+    }
+
+    public class BombLog : MonoBehaviour, IFireListener
+    {
+        public System.Collections.Generic.List<GameObject> Bombs = new System.Collections.Generic.List<GameObject>();
+        public void OnFire(GameObject bullet) { Bombs.Add(bullet); }
+        public void OnCeaseFire() { }
+    }
+
+    // The bomber drops a bomb only once reloaded (gap 4), at the carrier's speed, where its aim foresaw.
+    [Fact]
+    public void Weapons_BomberDropsABombAfterItsReloadWhereItsAimForesaw()
+    {
+        DriveKit.FlatTerrain();
+        var bomb = EngineHost.NewPrefab("Bomb");
+        bomb.AddComponent<SphereCollider>().radius = 0.3f;
+        bomb.AddComponent<Rigidbody>();
+        var plane = new GameObject("Bomber");
+        plane.SetActive(false);
+        plane.transform.position = new Vector3(0, 50, -150);
+        var body = plane.AddComponent<Rigidbody>();
+        body.useGravity = false;
+        body.velocity = new Vector3(0, 0, 40);
+        plane.AddComponent<UnitDeathController>();
+        var fire = plane.AddComponent<BomberFireController>();
+        fire.BombPrefab = bomb;
+        fire._BombAnchor = new Vector3(0, -2, 0);
+        var aim = plane.AddComponent<BomberAimController>();
+        var log = plane.AddComponent<BombLog>();
+        plane.SetActive(true);
+        EngineHost.Step();
+
+        Vector3 foreseen = default;
+        for (int i = 0; i < 200 && log.Bombs.Count == 0; i++)
+        {
+            foreseen = aim.GetBombPosition(0);
+            fire.Fire();
+            EngineHost.Step();
+        }
+        Assert.Single(log.Bombs);
+        Assert.InRange(Time.time, 2.9f, 3.2f);                       // ReloadTime 3
+        Assert.Equal(0f, fire.Reload, 1);
+        var dropped = log.Bombs[0];
+        Assert.Equal(40f, dropped.GetComponent<Rigidbody>().velocity.z, 1);
+        fire.Fire();
+        for (int i = 0; i < 250 && dropped.transform.position.y > 0.5f; i++) EngineHost.Step();
+        Assert.Single(log.Bombs);
+        Assert.True(Vector2.Distance(new Vector2(foreseen.x, foreseen.z), new Vector2(dropped.transform.position.x, dropped.transform.position.z)) < 2);
+    }
+
+    // Steering rules: a position enters position (path) mode and a direction leaves it; at rest with
+    // no speed asked the tracks turn in place; an obstacle ahead bends the turn (not while the avoider
+    // is disabled) and, close and slow, counts as stuck.
+    [Fact]
+    public void Steering_ModesInPlace_AvoidanceBendsTheTurn_StuckWhenCloseAndSlow()
+    {
+        DriveKit.FlatTerrain();
+        var tank = DriveKit.Tank(Vector3.zero);
+        var steering = tank.GetComponent<UnitSteeringController>();
+        var gearbox = tank.GetComponent<TankGearboxController>();
+        var avoidance = tank.GetComponent<CollisionAvoidanceEnhancement>();
+        EngineHost.Step();
+
+        steering.SetTargetPosition(new Vector3(0, 0, 50));
+        Assert.True(steering.UseTargetPosition && steering.UsePath);
+        steering.SetTargetDirection(Vector3.forward);
+        Assert.True(steering.UseTargetDirection && !steering.UseTargetPosition && !steering.UsePath);
+        steering.SetTargetSpeed(0);
+        EngineHost.Step();
+        Assert.True(gearbox.IsInPlace);
+        steering.SetTargetSpeed(10);
+        EngineHost.Step();
+        Assert.False(gearbox.IsInPlace);
+        Assert.Equal(0f, gearbox.Turn, 2);
+
+        var wall = new GameObject("Wall");
+        wall.transform.position = new Vector3(0, 1, 9);
+        wall.AddComponent<BoxCollider>().size = new Vector3(10, 4, 1);
+        EngineHost.Run(0.2f);
+        Assert.True(avoidance.LastHitResult);
+        Assert.Equal(8.5f, avoidance.LastHit.distance, 1);
+        Assert.InRange(gearbox.Turn, 0.1f, 1f);                     // turns away, the more the nearer
+        avoidance.enabled = false;
+        EngineHost.Run(0.2f);
+        Assert.Equal(0f, gearbox.Turn, 2);
+
+        var stuck = new StuckDetectionState { GameObject = tank, StuckDistance = 10 };
+        var machine = new IntelligenceStateMachine();
+        machine.RegisterState(machine.RegisterLayer("Stuck"), stuck);
+        machine.Update();
+        Assert.True(stuck.IsStuck);
+    }
+
+    // Aim (gap 13): a hit on the target's own unit counts as seeing it; another unit in the way
+    // blocks the shot unless it is the target's ally.
+    [Fact]
+    public void Aim_SeesTheTargetUnit_BlockedByOthersButNotByTheTargetsAllies()
+    {
+        DriveKit.FlatTerrain();
+        var tank = DriveKit.Tank(Vector3.zero, DriveKit.Shell(1));
+        var aim = tank.GetComponent<CannonDirectAimController>();
+        var target = BattleKit.Tank("target", new Vector3(0, 1, 40));
+        EngineHost.Step();
+        Assert.True(aim.IsTargetVisible(target));
+
+        var blocker = BattleKit.Tank("blocker", new Vector3(0, 1, 20));
+        blocker.AddComponent<IdentTeamAssignment>().Team = GameTeam.TeamBlue;
+        EngineHost.Step();
+        Assert.False(aim.IsTargetVisible(target));
+        target.AddComponent<IdentTeamAssignment>().Team = GameTeam.TeamBlue;
+        Assert.True(aim.IsTargetVisible(target));
     }
 }

@@ -90,32 +90,123 @@ static class PlaneKit
         return block.GetColor("_Color");
     }
 
+    static FreeSpinWheelCollider Wheel(GameObject plane, Vector3 position, bool free)
+    {
+        var go = new GameObject("Wheel");
+        go.transform.SetParent(plane.transform, false);
+        go.transform.localPosition = position;
+        var wheel = go.AddComponent<FreeSpinWheelCollider>();
+        wheel.LayerMask = 1;
+        wheel.FreeDirection = free;
+        wheel.SuspensionDistance = 0.5f;
+        return wheel;
+    }
+
     /// <summary>A plane without a brain: body, engine, aero, steering, fuel and its home base.</summary>
     public static GameObject Plane(GameObject go, GameTeam team, UnitType type)
     {
         Unit(go, team, type, MobilityType.Air, new Vector3(9, 1.5f, 7), 100);
         var body = go.AddComponent<Rigidbody>();
         body.mass = 1000;
-        body.angularDrag = 1;
+        body.angularDrag = 0.5f;
         var plane = go.AddComponent<PlaneController>();
         plane.LayerMask = 1;
         plane.MaxAltitude = 1000;
         var engine = go.AddComponent<PlaneEngineController>();
         engine.MaxEngineThrust = 6000;
         engine.ThrustDirection = Vector3.forward;
-        go.AddComponent<PlaneAeroController>();
+        go.AddComponent<PlaneAeroController>().MaxDragTorque = 4000;
         go.AddComponent<UnitVehicleController>();
-        go.AddComponent<PlaneSteeringController>();
-        go.AddComponent<FreeSpinWheelTurnController>();
-        go.AddComponent<FreeSpinBrakeController>();
-        go.AddComponent<UnitFuelController>();
+        go.AddComponent<PlaneSteeringController>().MinTurnRadius = 130;
+        var left = Wheel(go, new Vector3(-1.5f, -0.5f, 1), false);
+        var right = Wheel(go, new Vector3(1.5f, -0.5f, 1), false);
+        var tail = Wheel(go, new Vector3(0, -0.5f, -2), true);
+        var turn = go.AddComponent<FreeSpinWheelTurnController>();
+        turn.LeftTurnWheels = new[] { left };
+        turn.RightTurnWheels = new[] { right };
+        turn.TurnCenter = new Vector3(0, 0, -2);
+        go.AddComponent<FreeSpinBrakeController>().Wheels = new[] { left, right, tail };
+        go.AddComponent<UnitFuelController>().BurnRate = 1;
         go.AddComponent<UnitIndicator>();
         go.AddComponent<RespawnBase>()._RespawnPosition = new Vector3(0, 0, 20);
         return go;
     }
 
-    public static string Log = "/tmp/planes-probe.txt";
-    public static void Print(string s) { File.AppendAllText(Log, s + "\n"); }
+    /// <summary>A bullet prefab: a small fast body that deals its damage to the first thing it hits.</summary>
+    public static GameObject Bullet(float damage)
+    {
+        var bullet = EngineHost.NewPrefab("Bullet");
+        bullet.AddComponent<CapsuleCollider>().radius = 0.05f;
+        bullet.AddComponent<Rigidbody>().useGravity = false;
+        bullet.AddComponent<BulletCollisionController>().MultiHit = false;
+        bullet.AddComponent<AddDamageOnBulletCollision>()._DamageAmount = damage;
+        bullet.AddComponent<DestroyOnBulletCollision>();
+        return bullet;
+    }
+
+    /// <summary>A fighter: a plane with a forward gun and the fighter brain.</summary>
+    public static GameObject Fighter(GameObject go, GameTeam team)
+    {
+        Plane(go, team, UnitType.FighterPlane);
+        var gun = new GameObject("Gun");
+        gun.transform.SetParent(go.transform, false);
+        gun.transform.localPosition = new Vector3(0, 0.75f, 0);
+        var fire = go.AddComponent<CannonFireController>();
+        fire.Cannon = gun;
+        fire.BulletPrefab = Bullet(10);
+        fire._BarrelPosition = new Vector3(0, 0, 5);
+        fire.ReloadTime = 0.2f;
+        fire.FireDelay = 0;
+        var turn = go.AddComponent<TransformCannonTurnController>();
+        turn.Cannon = gun;
+        turn._CannonMinAngle = -3;
+        turn._CannonMaxAngle = 3;
+        turn._TurnSpeed = 30;
+        go.AddComponent<CannonAntiAirAimController>()._StrikingDistance = 150;
+        go.AddComponent<CannonSteeringController>();
+        go.AddComponent<UnitAmmoController>()._AmmoCapacity = -1;
+        var brain = go.AddComponent<FighterPlaneIntelligence>();
+        brain.FollowTargetSelection.AllowFarTarget = true;
+        brain.FireTargetSelection.AllowImmediateTarget = true;
+        return go;
+    }
+
+    /// <summary>A red plane without a brain circling slowly at 100 m: a target for the fighter.</summary>
+    public static GameObject Drone(Vector3 position, GameObject home)
+    {
+        var go = Plane(Inactive("Drone", position), GameTeam.TeamRed, UnitType.FighterPlane);
+        go.GetComponent<RespawnBase>().SetBaseUnit(home);
+        go.transform.rotation = Quaternion.Euler(0, 180, 0);
+        go.SetActive(true);
+        go.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, -28);
+        go.GetComponent<PlaneEngineController>().SetEngineOn(true);
+        var steering = go.GetComponent<PlaneSteeringController>();
+        steering.SetTargetAltitude(100);
+        steering.SetTargetSpeed(100);
+        steering.SetConstantTurn(0.1f);
+        TargetManager.Instance.RegisterTarget(go);
+        return go;
+    }
+
+    /// <summary>The battle field: terrain, damage rules and the HUD the units report to.</summary>
+    public static void Field()
+    {
+        TestWorld.Clear();
+        BattleKit.Mechanics();
+        Ground();
+        CameraHudKit.Scene();
+    }
+
+    /// <summary>Steps the loop until the condition holds or the time runs out; true if it held.</summary>
+    public static bool RunUntil(Func<bool> condition, float seconds)
+    {
+        for (float t = 0; t < seconds; t += 0.1f)
+        {
+            if (condition()) return true;
+            EngineHost.Run(0.1f);
+        }
+        return condition();
+    }
 }
 
 public class PlanesBasesTests
@@ -213,31 +304,5 @@ public class PlanesBasesTests
         Assert.Equal(100, damage.HitPointsLeft);
         Assert.True(truck.GetComponent<IRepairable>().IsRepaired);
         Assert.Equal(3, ammo.AmmoLeft);
-    }
-
-    [Fact]
-    public void Probe()
-    {
-        TestWorld.Clear();
-        File.Delete(PlaneKit.Log);
-        PlaneKit.Ground();
-        var home = PlaneKit.Airport(new Vector3(0, 0, -20), GameTeam.TeamBlue);
-        var p = PlaneKit.Plane(PlaneKit.Inactive("Fighter", Vector3.zero), GameTeam.TeamBlue, UnitType.FighterPlane);
-        p.GetComponent<RespawnBase>().SetBaseUnit(home);
-        home.SetActive(true);
-        p.SetActive(true);
-        EngineHost.Step();
-        var steering = p.GetComponent<PlaneSteeringController>();
-        var pc = p.GetComponent<PlaneController>();
-        p.GetComponent<PlaneEngineController>().SetEngineOn(true);
-        steering.SetTargetAltitude(pc.CruiseAltitude);
-        steering.SetTargetSpeed(pc.CruiseSpeed);
-        steering.SetConstantTurn(0);
-        for (int i = 0; i < 60; i++)
-        {
-            EngineHost.Run(1f);
-            var aero = p.GetComponent<PlaneAeroController>();
-            PlaneKit.Print($"t={Time.time:F0} pos={p.transform.position} alt={pc.Altitude:F1} speed={pc.Speed:F1} aoa={aero.AngleOfAttack:F1} rot={p.transform.eulerAngles} pitch={aero.PitchAmount:F2} roll={aero.RollAmount:F2}");
-        }
     }
 }

@@ -28,7 +28,7 @@ namespace Meebey.SmartIrc4net
         public int SendDelay { get; set; } = 200;
         public bool ActiveChannelSyncing { get; set; }
         public bool IsConnected { get { return _Connected; } }
-        public string Nickname { get; private set; }
+        string Nickname { get; set; }
 
         public event AutoConnectErrorEventHandler OnAutoConnectError;
         public event AwayEventHandler OnAway;
@@ -155,7 +155,7 @@ namespace Meebey.SmartIrc4net
             OnDisconnected?.Invoke(this, EventArgs.Empty);
         }
 
-        public void WriteLine(string data)
+        void WriteLine(string data)
         {
             lock (_WriteLock)
             {

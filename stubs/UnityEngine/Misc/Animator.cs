@@ -9,9 +9,8 @@ namespace UnityEngine
 
         public bool GetBool(string name) { bool v; return m_Bools.TryGetValue(name, out v) && v; }
         public void SetBool(string name, bool value) { m_Bools[name] = value; }
-        // A trigger is a bool that stays set until reset (no state machine consumes it here).
+        // A trigger is a bool that stays set (no state machine consumes it here).
         public void SetTrigger(string name) { m_Bools[name] = true; }
-        public void ResetTrigger(string name) { m_Bools[name] = false; }
         // Rebinding returns the animated values to their defaults; parameters are kept, as in the engine.
         public void Rebind() { }
     }

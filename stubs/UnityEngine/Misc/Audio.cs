@@ -19,7 +19,7 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         [SerializeField] private AudioClip m_Clip;
-        [SerializeField] private float m_Volume = 1f, m_Pitch = 1f, m_SpatialBlend;
+        [SerializeField] private float m_Volume = 1f, m_Pitch = 1f;
         [SerializeField] private bool m_Loop, m_Mute;
         [NonSerialized] private float m_Time;          // play position when the current run started (or when not running)
         [NonSerialized] private float m_Started;       // unscaled time at which the current run started
@@ -28,7 +28,6 @@ namespace UnityEngine
         public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
         public float pitch { get { return m_Pitch; } set { Rebase(); m_Pitch = value; } }
-        public float spatialBlend { get { return m_SpatialBlend; } set { m_SpatialBlend = Mathf.Clamp01(value); } }
         public bool loop { get { return m_Loop; } set { Rebase(); m_Loop = value; } }
         public bool mute { get { return m_Mute; } set { m_Mute = value; } }
 

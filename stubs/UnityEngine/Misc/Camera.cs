@@ -5,15 +5,13 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get; set; } = true;
 
-        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
+        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
     }
 
     public sealed class Camera : Behaviour
     {
-        [SerializeField] private float m_FieldOfView = 60f, m_NearClipPlane = 0.3f, m_FarClipPlane = 1000f, m_OrthographicSize = 5f;
-        [SerializeField] private bool m_Orthographic;
+        [SerializeField] private float m_FieldOfView = 60f, m_NearClipPlane = 0.3f;
         [SerializeField] private Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
         [SerializeField] private float m_Aspect = -1f;   // below 0: follows the pixel rect
 
@@ -29,19 +27,14 @@ namespace UnityEngine
         }
 
         public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
-        public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-        public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
-        public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
-        public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
         public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
         public Rect pixelRect { get { return new Rect(m_Rect.x * Screen.width, m_Rect.y * Screen.height, m_Rect.width * Screen.width, m_Rect.height * Screen.height); } }
         public float aspect { get { return m_Aspect >= 0f ? m_Aspect : pixelRect.width / pixelRect.height; } set { m_Aspect = value; } }
-        public void ResetAspect() { m_Aspect = -1f; }
 
-        // Half the view's extent at distance 1 (perspective) or its half size (orthographic).
+        // Half the view's extent at distance 1 (a perspective camera).
         private Vector2 HalfExtent()
         {
-            float h = m_Orthographic ? m_OrthographicSize : Mathf.Tan(m_FieldOfView * 0.5f * Mathf.Deg2Rad);
+            float h = Mathf.Tan(m_FieldOfView * 0.5f * Mathf.Deg2Rad);
             return new Vector2(h * aspect, h);
         }
 
@@ -49,8 +42,7 @@ namespace UnityEngine
         {
             Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
             Vector2 half = HalfExtent();
-            float w = m_Orthographic ? 1f : local.z;
-            return new Vector3((local.x / (w * half.x) + 1f) * 0.5f, (local.y / (w * half.y) + 1f) * 0.5f, local.z);
+            return new Vector3((local.x / (local.z * half.x) + 1f) * 0.5f, (local.y / (local.z * half.y) + 1f) * 0.5f, local.z);
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position)
@@ -65,8 +57,6 @@ namespace UnityEngine
             Vector2 half = HalfExtent();
             float nx = (position.x * 2f - 1f) * half.x, ny = (position.y * 2f - 1f) * half.y;
             Quaternion r = transform.rotation;
-            if (m_Orthographic)
-                return new Ray(transform.position + r * new Vector3(nx, ny, m_NearClipPlane), r * Vector3.forward);
             Vector3 dir = new Vector3(nx, ny, 1f);
             return new Ray(transform.position + r * (dir * m_NearClipPlane), r * dir);
         }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (particles): ParticleSystem keeps its settings, play state and clock (scaled time) and the particles emitted or set on it; nothing simulates them.
+// Stand-in for UnityEngine (particles): ParticleSystem keeps its settings, play state and clock (scaled time) and the particles set on it; nothing emits or simulates them.
 using System;
 using System.Collections.Generic;
 
@@ -18,12 +18,10 @@ namespace UnityEngine
             internal MainModule(ParticleSystem system) { m_System = system; }
             public float duration { get { return m_System.m_Duration; } set { m_System.m_Duration = value; } }
             public bool loop { get { return m_System.m_Loop; } set { m_System.m_Loop = value; } }
-            public bool playOnAwake { get { return m_System.m_PlayOnAwake; } set { m_System.m_PlayOnAwake = value; } }
-            public int maxParticles { get { return m_System.m_MaxParticles; } set { m_System.m_MaxParticles = value; } }
         }
 
         [SerializeField] private float m_Duration = 5f;
-        [SerializeField] private bool m_Loop = true, m_PlayOnAwake = true;
+        [SerializeField] private bool m_Loop = true;
         [SerializeField] private int m_MaxParticles = 1000;
         [SerializeField] private uint m_RandomSeed;
         private readonly List<Particle> m_Particles = new List<Particle>();
@@ -34,20 +32,17 @@ namespace UnityEngine
         public MainModule main { get { return new MainModule(this); } }
         [Obsolete] public int maxParticles { get { return m_MaxParticles; } set { m_MaxParticles = value; } }
         public uint randomSeed { get { return m_RandomSeed; } set { m_RandomSeed = value; } }
-        public int particleCount { get { return Math.Min(m_Particles.Count, m_MaxParticles); } }
 
         // Play on awake: a system that nobody has started or stopped plays from its creation.
         private void Wake()
         {
             if (m_Woken) return;
             m_Woken = true;
-            if (m_PlayOnAwake) { m_Playing = true; m_Started = m_Created; }
+            m_Playing = true; m_Started = m_Created;
         }
 
         private float Elapsed { get { return m_Time + (Time.time - m_Started); } }
         public bool isPlaying { get { Wake(); return m_Playing && (m_Loop || Elapsed < m_Duration); } }
-        public bool isPaused { get { Wake(); return m_Paused; } }
-        public bool isStopped { get { return !isPlaying && !isPaused; } }
 
         // The system's clock: seconds since it started, wrapping at the duration when looping.
         public float time
@@ -71,17 +66,10 @@ namespace UnityEngine
 
         public void Pause() { Wake(); if (!m_Playing) return; m_Time = time; m_Playing = false; m_Paused = true; }
         public void Stop() { Wake(); m_Playing = false; m_Paused = false; m_Time = 0f; }
-        public void Clear() { m_Particles.Clear(); }
-
-        public void Emit(int count)
-        {
-            for (int i = 0; i < count && m_Particles.Count < m_MaxParticles; i++)
-                m_Particles.Add(new Particle { position = transform.position });
-        }
 
         public int GetParticles(Particle[] particles)
         {
-            int n = Math.Min(particleCount, particles.Length);
+            int n = Math.Min(Math.Min(m_Particles.Count, m_MaxParticles), particles.Length);
             m_Particles.CopyTo(0, particles, 0, n);
             return n;
         }

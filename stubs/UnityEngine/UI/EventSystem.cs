@@ -12,9 +12,6 @@ namespace UnityEngine.EventSystems
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; set; }
-        public GameObject currentSelectedGameObject { get; private set; }
-
-        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
         protected override void OnEnable() { current = this; }
         protected override void OnDisable() { if (current == this) current = null; }
     }
@@ -39,7 +36,6 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
         public InputButton button { get; set; }
         // Without raycast modules there is no camera behind a press: screen-space overlay.
         public Camera pressEventCamera { get { return null; } }

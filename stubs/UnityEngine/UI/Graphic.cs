@@ -8,7 +8,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] private Color m_Color = Color.white;
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
     public abstract class MaskableGraphic : Graphic { }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (ui layout): RectTransform, Canvas and RectTransformUtility with the engine's formulas; a root overlay canvas covers the screen.
+// Stand-in for UnityEngine (ui layout): RectTransform, Canvas and RectTransformUtility with the engine's formulas; a root overlay canvas covers the screen (scale 1).
 namespace UnityEngine
 {
     public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
-        public float scaleFactor { get; set; } = 1f;
     }
 
     public class RectTransform : Transform
@@ -73,17 +72,16 @@ namespace UnityEngine
                                pr.y + pr.height * (m_AnchorMin.y + (m_AnchorMax.y - m_AnchorMin.y) * m_Pivot.y));
         }
 
-        // The engine drives a root screen-space canvas: screen-sized, centred on the screen, scaled by scaleFactor.
+        // The engine drives a root screen-space canvas: screen-sized and centred on the screen.
         internal void DriveRootCanvas()
         {
             if (parent != null) return;
             var canvas = GetComponent<Canvas>();
             if (canvas == null || canvas.renderMode == RenderMode.WorldSpace || (canvas.renderMode == RenderMode.ScreenSpaceCamera && canvas.worldCamera != null)) return;
-            float s = canvas.scaleFactor;
             m_AnchorMin = m_AnchorMax = Vector2.zero;
             m_Pivot = new Vector2(0.5f, 0.5f);
-            m_SizeDelta = new Vector2(Screen.width / s, Screen.height / s);
-            localScale = new Vector3(s, s, s);
+            m_SizeDelta = new Vector2(Screen.width, Screen.height);
+            localScale = Vector3.one;
             rotation = Quaternion.identity;
             position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
         }

@@ -11,21 +11,12 @@ namespace UnityEngine.UI
     {
         public Color normalColor { get; set; }
         public Color highlightedColor { get; set; }
-        public Color pressedColor { get; set; }
-        public Color disabledColor { get; set; }
-        public float colorMultiplier { get; set; }
-        public float fadeDuration { get; set; }
 
         public static ColorBlock defaultColorBlock
         {
             get
             {
-                return new ColorBlock
-                {
-                    normalColor = Color.white, highlightedColor = new Color(245f / 255f, 245f / 255f, 245f / 255f, 1f),
-                    pressedColor = new Color(200f / 255f, 200f / 255f, 200f / 255f, 1f), disabledColor = new Color(200f / 255f, 200f / 255f, 200f / 255f, 128f / 255f),
-                    colorMultiplier = 1f, fadeDuration = 0.1f
-                };
+                return new ColorBlock { normalColor = Color.white, highlightedColor = new Color(245f / 255f, 245f / 255f, 245f / 255f, 1f) };
             }
         }
     }
@@ -84,11 +75,10 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
 
-        [SerializeField] private float m_Value, m_Size = 0.2f;
+        [SerializeField] private float m_Value;
         [SerializeField] private ScrollEvent m_OnValueChanged = new ScrollEvent();
 
         public float value { get { return m_Value; } set { Set(value); } }
-        public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
         public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         private void Set(float input)
@@ -106,13 +96,9 @@ namespace UnityEngine.UI
         public class OptionData
         {
             [SerializeField] private string m_Text;
-            [SerializeField] private Sprite m_Image;
             public OptionData() { }
             public OptionData(string text) { m_Text = text; }
-            public OptionData(Sprite image) { m_Image = image; }
-            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
             public string text { get { return m_Text; } set { m_Text = value; } }
-            public Sprite image { get { return m_Image; } set { m_Image = value; } }
         }
 
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
@@ -144,9 +130,6 @@ namespace UnityEngine.UI
             if (m_CaptionText != null) m_CaptionText.text = data != null && data.text != null ? data.text : "";
         }
 
-        public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
-        public void AddOptions(List<string> options) { foreach (var o in options) m_Options.Add(new OptionData(o)); RefreshShownValue(); }
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
     }
 
     public class InputField : Selectable
