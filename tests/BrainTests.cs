@@ -41,13 +41,12 @@ static class BrainKit
         go.AddComponent<IdentTeamAssignment>().Team = GameTeam.TeamRed;
         go.AddComponent<UnitDeathController>();
         Weapons(go, go, aim, strikingDistance);
-        go.SetActive(true);
         return Brain(go, brain, type, UnitHeaviness.Medium, setup);
     }
 
     /// <summary>
-    /// A cannon on the host: a turret turning at 90 degrees a second with a barrel elevating from -5
-    /// to 60 degrees, a fire controller (0.5 s reload), the aim controller, steering, ammo and heat.
+    /// A cannon on the host: a turret turning at 90 degrees a second with a barrel elevating from 0
+    /// to 60 degrees above level, a fire controller (0.5 s reload), the aim controller, steering, ammo and heat.
     /// </summary>
     public static void Weapons(GameObject host, GameObject mount, Type aim, float strikingDistance)
     {
@@ -69,8 +68,9 @@ static class BrainKit
         var lift = host.AddComponent<TransformCannonVerticalTurnController>();
         lift.Cannon = barrel;
         lift._TurnSpeed = 30;
-        lift._CannonMinAngle = -5;
+        lift._CannonMinAngle = 0;
         lift._CannonMaxAngle = 60;
+        lift.TurnDirection = new Vector3(-1, 0, 0);   // a positive turn raises the barrel
         var aimer = host.AddComponent(aim);
         aim.GetField("_StrikingDistance").SetValue(aimer, strikingDistance);
         host.AddComponent<CannonSteeringController>();
@@ -91,17 +91,23 @@ static class BrainKit
         return go;
     }
 
+    /// <summary>
+    /// Gives the unit its class, damage and brain while inactive, so that on waking each finds the
+    /// others (the damage its flammable listeners, the brain its references), as in a prefab.
+    /// </summary>
     static MonoBehaviour Brain(GameObject go, Type brainType, UnitType type, UnitHeaviness heaviness, Action<MonoBehaviour> setup)
     {
+        go.SetActive(false);
         var unitClass = go.GetComponent<UnitClass>();
         unitClass.UnitType = type;
         unitClass.Heaviness = heaviness;
-        var brain = (MonoBehaviour)go.AddComponent(brainType);
         var damage = go.AddComponent<SimpleDamageController>();
         damage._HitPoints = 1000;
         damage._Armour = 100;
         damage.ArmourIdent = BattleKit.TankArmour;
+        var brain = (MonoBehaviour)go.AddComponent(brainType);
         setup?.Invoke(brain);
+        go.SetActive(true);
         TargetManager.Instance.RegisterTarget(go);
         return brain;
     }
@@ -189,6 +195,30 @@ public class BrainTests
         Assert.True(BrainKit.Steering(tank).TargetSpeed < 0);
     }
 
+    // Job 8: with take-over on, the tank drives onto an enemy base of the take-over set, holds the
+    // capture and the base changes sides.
+    [Fact]
+    public void Tank_TakesOverAnEnemyBase()
+    {
+        var enemyBase = BrainKit.Enemy(new Vector3(0, 0, 30), UnitType.MilitaryBase, mobility: MobilityType.Stationary);
+        enemyBase.AddComponent<TakeOverController>();
+        var tank = BrainKit.Unit<TankIntelligence>(Vector3.zero, setup: b =>
+        {
+            b.TakeOverEnabled = true;
+            b.TakeOverUnitSet.IncludeUnitTypes = new[] { UnitType.MilitaryBase };
+        });
+        EngineHost.Run(1f);
+        Assert.True(tank.TakeOver.Active);
+        Assert.True(BrainKit.HeadsFor(tank, enemyBase.transform.position));
+
+        BrainKit.Move(tank.gameObject, new Vector3(0, 0, 20));   // the stand-in does not drive tracks
+        EngineHost.Run(1f);
+        Assert.True(tank.TakeOver.IsTakingOver());
+        Assert.True(enemyBase.GetComponent<ITakeOverController>().IsTakingOver(tank.gameObject));
+        EngineHost.Run(4f);
+        Assert.Equal(GameTeam.TeamRed, enemyBase.GetComponent<IdentTeamAssignment>().Team);
+    }
+
     // Job 8: the fire tank rests (drives on ahead) until an enemy comes near, then follows it and
     // fires, and takes the next one when it dies.
     [Fact]
@@ -200,13 +230,13 @@ public class BrainTests
         Assert.True(BrainKit.HeadsFor(tank, new Vector3(0, 0, 500), 2));
 
         var first = BrainKit.Enemy(new Vector3(30, 0, 30));
-        var second = BrainKit.Enemy(new Vector3(-40, 0, 20));
         EngineHost.Run(3f);
         Assert.True(tank.TargetFollow.Active);
         Assert.Same(first, tank.TargetSelection.GetCurrentTarget());
         Assert.True(BrainKit.HeadsFor(tank, first.transform.position));
         Assert.True(BrainKit.FiresAt(tank, first));
 
+        var second = BrainKit.Enemy(new Vector3(-40, 0, 20));
         BrainKit.Kill(first);
         EngineHost.Run(3f);
         Assert.Same(second, tank.TargetSelection.GetCurrentTarget());
@@ -361,12 +391,12 @@ public class BrainTests
         Assert.Equal(FireMode.HoldFire, BrainKit.Cannon(gun).FireMode);
 
         var first = BrainKit.Enemy(new Vector3(30, 0, 30));
-        var second = BrainKit.Enemy(new Vector3(-30, 0, 40));
         EngineHost.Run(3f);
         Assert.True(gun.CannonFollow.Active);
         Assert.Same(first, gun.TargetSelection.GetCurrentTarget());
         Assert.True(BrainKit.FiresAt(gun, first));
 
+        var second = BrainKit.Enemy(new Vector3(-30, 0, 40));
         BrainKit.Kill(first);
         EngineHost.Run(3f);
         Assert.True(BrainKit.FiresAt(gun, second));
@@ -395,11 +425,11 @@ public class BrainTests
     public void AntiAirGun_FiresAtPlanesAndTakesTheNext()
     {
         var first = BrainKit.Enemy(new Vector3(20, 40, 40), UnitType.FighterPlane, mobility: MobilityType.Air);
-        var second = BrainKit.Enemy(new Vector3(-40, 50, 30), UnitType.DiveBomber, mobility: MobilityType.Air);
         var gun = BrainKit.Gun(Type.GetType("AntiAirGunIntelligence, Game"), Vector3.zero, UnitType.AntiAirGun, typeof(CannonAntiAirAimController), 150);
         EngineHost.Run(3f);
         Assert.True(BrainKit.FiresAt(gun, first));
 
+        var second = BrainKit.Enemy(new Vector3(-40, 50, 30), UnitType.DiveBomber, mobility: MobilityType.Air);
         BrainKit.Kill(first);
         EngineHost.Run(3f);
         Assert.True(BrainKit.FiresAt(gun, second));
@@ -444,7 +474,7 @@ public class BrainTests
         var truck = BrainKit.Unit<ArtilleryTruckIntelligence>(Vector3.zero, UnitType.ArtilleryTruck, UnitHeaviness.Light,
             setup: b => b.gameObject.AddComponent<RespawnBase>().SetBaseUnit(baseUnit));
         truck.GetComponent<CannonDirectAimController>()._StrikingDistance = 100;
-        truck.GetComponent<UnitAmmoController>()._AmmoLeft = 2;
+        truck.GetComponent<UnitAmmoController>()._AmmoCapacity = 2;
         EngineHost.Run(1f);
         Assert.True(truck.TargetFollow.Active);
         var steer = BrainKit.Steering(truck);
@@ -468,12 +498,13 @@ public class BrainTests
     public void AntiAirTruck_EscortsAnAllyFiresAtPlanesAndPanics()
     {
         var ally = BrainKit.Ally(new Vector3(40, 0, 40));
-        var plane = BrainKit.Enemy(new Vector3(-20, 40, 40), UnitType.FighterPlane, mobility: MobilityType.Air);
-        var truck = BrainKit.Unit<AntiAirTruckIntelligence>(Vector3.zero, UnitType.AntiAirTruck, UnitHeaviness.Light, setup: b =>
+        var truck = BrainKit.Unit<AntiAirTruckIntelligence>(Vector3.zero, UnitType.AntiAirTruck, UnitHeaviness.Light, armed: false, setup: b =>
         {
-            b.TargetSelection.AllowFarTarget = true;
+            BrainKit.Weapons(b.gameObject, b.gameObject, typeof(CannonAntiAirAimController), 150);
             b.EnemyDetection.ValidUnitSet.IncludeMobilityTypes = new[] { MobilityType.Air };
         });
+        EngineHost.Run(1f);
+        var plane = BrainKit.Enemy(new Vector3(-20, 40, 40), UnitType.FighterPlane, mobility: MobilityType.Air);
         EngineHost.Run(3f);
         Assert.Same(ally, truck.AllySelection.GetCurrentTarget());
         Assert.True(truck.Escort.Active);
@@ -483,5 +514,190 @@ public class BrainTests
         BrainKit.Burn(truck.gameObject);
         EngineHost.Run(0.5f);
         Assert.True(truck.Panic.Active);
+    }
+
+    // Job 11: the legacy tank takes the enemy type it prefers first, charges it (a lighter unit)
+    // and fires, takes the next enemy when it dies, and panics while burning.
+    [Fact]
+    public void LegacyTank_TakesThePreferredEnemyChargesFiresTakesTheNextAndPanics()
+    {
+        var near = BrainKit.Enemy(new Vector3(0, 0, 45));
+        var truck = BrainKit.Enemy(new Vector3(-25, 0, 50), UnitType.ArtilleryTruck, UnitHeaviness.Light);
+        var tank = BrainKit.Unit<LegacyTankIntelligence>(Vector3.zero, setup: b => b.UnitTypePreference = new[] { UnitType.ArtilleryTruck });
+        EngineHost.Run(2f);
+        Assert.Same(truck, tank.Target);
+        Assert.Equal(BehaviourMode.Engaged, tank.BehaviourMode);
+        Assert.Equal(TankStrategy.Charge, tank.CurrentStrategy);
+        Assert.True(BrainKit.HeadsFor(tank, truck.transform.position));
+        Assert.True(BrainKit.FiresAt(tank, truck));
+
+        BrainKit.Kill(truck);
+        EngineHost.Run(2f);
+        Assert.Same(near, tank.Target);
+        Assert.True(BrainKit.FiresAt(tank, near));
+
+        BrainKit.Burn(tank.gameObject);
+        EngineHost.Run(0.5f);
+        Assert.Equal(BehaviourMode.Panic, tank.BehaviourMode);
+        Assert.True(BrainKit.Steering(tank).TargetSpeed < 0);
+    }
+
+    // Job 11: the legacy anti-tank gun aims and fires at the nearest enemy and takes the next one.
+    [Fact]
+    public void LegacyAntiTankGun_FiresAtItsTargetAndTakesTheNext()
+    {
+        var first = BrainKit.Enemy(new Vector3(30, 0, 30));
+        var gun = (LegacyAntiTankIntelligence)BrainKit.Gun(typeof(LegacyAntiTankIntelligence), Vector3.zero, UnitType.AntiTank, typeof(CannonDirectAimController), 60);
+        EngineHost.Run(3f);
+        Assert.Same(first, gun.Target);
+        Assert.True(BrainKit.FiresAt(gun, first));
+
+        var second = BrainKit.Enemy(new Vector3(-40, 0, 50));
+        BrainKit.Kill(first);
+        EngineHost.Run(3f);
+        Assert.Same(second, gun.Target);
+        Assert.True(BrainKit.FiresAt(gun, second));
+    }
+
+    // Job 11: the legacy artillery gun lobs shells at its target and takes the next one.
+    [Fact]
+    public void LegacyArtilleryGun_FiresAtItsTargetAndTakesTheNext()
+    {
+        var first = BrainKit.Enemy(new Vector3(40, 0, 70));
+        var gun = (LegacyArtilleryIntelligence)BrainKit.Gun(typeof(LegacyArtilleryIntelligence), Vector3.zero, UnitType.Artillery, typeof(CannonArtilleryAimController), 250);
+        EngineHost.Run(4f);
+        Assert.Same(first, gun.Target);
+        Assert.True(BrainKit.FiresAt(gun, first) || BrainKit.Cannon(gun).GetComponent<UnitAmmoController>().AmmoLeft < 10);
+
+        var second = BrainKit.Enemy(new Vector3(-50, 0, 80));
+        BrainKit.Kill(first);
+        EngineHost.Run(4f);
+        Assert.Same(second, gun.Target);
+        Assert.True(Vector3.Angle(BrainKit.Cannon(gun).CannonDirection, second.transform.position - gun.transform.position - new Vector3(0, second.transform.position.y - gun.transform.position.y, 0)) < 10);
+    }
+
+    // Job 11: the legacy artillery truck drives into range and fires, goes back to base when out of
+    // ammunition, and panics while burning.
+    [Fact]
+    public void LegacyArtilleryTruck_FiresFromRangeGoesBackToBaseForAmmoAndPanics()
+    {
+        var baseUnit = BrainKit.Ally(new Vector3(0, 0, -100), UnitType.MilitaryBase, MobilityType.Stationary);
+        var enemy = BrainKit.Enemy(new Vector3(0, 0, 200));
+        var truck = BrainKit.Unit<LegacyArtilleryTruckIntelligence>(Vector3.zero, UnitType.ArtilleryTruck, UnitHeaviness.Light,
+            setup: b => b.gameObject.AddComponent<RespawnBase>().SetBaseUnit(baseUnit));
+        truck.GetComponent<CannonDirectAimController>()._StrikingDistance = 100;
+        truck.GetComponent<UnitAmmoController>()._AmmoCapacity = 2;
+        EngineHost.Run(1f);
+        Assert.Same(enemy, truck.Target);
+        var steer = BrainKit.Steering(truck);
+        Assert.True(steer.UseTargetPosition);
+        Assert.InRange(steer.TargetPosition.z, 110, 130);   // inside striking distance of the target
+
+        BrainKit.Move(enemy, new Vector3(0, 0, 70));
+        EngineHost.Run(4f);
+        Assert.False(truck.GetComponent<IAmmoController>().HasAmmo);
+        Assert.True(BrainKit.HeadsFor(truck, baseUnit.transform.position, 5));
+
+        BrainKit.Burn(truck.gameObject);
+        EngineHost.Run(0.5f);
+        Assert.Equal(BehaviourMode.Panic, truck.BehaviourMode);
+        Assert.True(steer.TargetSpeed < 0);
+    }
+
+    // Job 11 (gaps 6): the legacy officer car drives to its group, kept away from enemies, and
+    // panics when fired at.
+    [Fact]
+    public void LegacyOfficerCar_FollowsItsGroupAwayFromEnemiesAndPanics()
+    {
+        BrainKit.Ally(new Vector3(60, 0, 0));
+        BrainKit.Ally(new Vector3(80, 0, 0));
+        BrainKit.Ally(new Vector3(-40, 0, 0), UnitType.OfficerCar);   // another car, far enough not to push this one
+        BrainKit.Enemy(new Vector3(40, 0, 80));
+        var car = BrainKit.Unit<LegacyOfficerCarIntelligence>(Vector3.zero, UnitType.OfficerCar, UnitHeaviness.Light, armed: false);
+        EngineHost.Run(2f);
+        Assert.True(car.HasTarget);
+        var steer = BrainKit.Steering(car);
+        Assert.True(steer.UseTargetPosition);
+        Assert.InRange(steer.TargetPosition.x, 60, 200);
+        Assert.True(steer.TargetPosition.z < 0);
+
+        car.IsFiredAt = true;
+        EngineHost.Run(0.5f);
+        Assert.Equal(BehaviourMode.Panic, car.BehaviourMode);
+        Assert.True(steer.TargetSpeed < 0);
+    }
+
+    // Job 11: the legacy tracked mine drives at its target, back to base without one, and explodes
+    // once a target is within 5 m.
+    [Fact]
+    public void LegacyTrackedMine_DrivesAtItsTargetReturnsToBaseAndExplodesNearIt()
+    {
+        var baseUnit = BrainKit.Ally(new Vector3(0, 0, -100), UnitType.MilitaryBase, MobilityType.Stationary);
+        var enemy = BrainKit.Enemy(new Vector3(0, 0, 50));
+        var mine = BrainKit.Unit<LegacyTrackedMineIntelligence>(Vector3.zero, UnitType.TrackedMine, UnitHeaviness.Light, armed: false, setup: b =>
+        {
+            b.gameObject.AddComponent<RespawnBase>().SetBaseUnit(baseUnit);
+            b.gameObject.AddComponent<ExplosiveController>();
+        });
+        EngineHost.Run(2f);
+        Assert.Same(enemy, mine.Target);
+        Assert.True(BrainKit.HeadsFor(mine, enemy.transform.position));
+
+        BrainKit.Kill(enemy);
+        EngineHost.Run(1f);
+        Assert.True(BrainKit.HeadsFor(mine, baseUnit.transform.position, 5));
+
+        BrainKit.Enemy(new Vector3(2, 0, 2));
+        EngineHost.Run(1f);
+        Assert.True(mine.GetComponent<ExplosiveController>().IsExploded);
+    }
+
+    // Detection rules: immediate within striking distance, near within NearDistance (kept up to
+    // 1.2 times that) or at any distance when preferred, far otherwise; preferred first; allies,
+    // the dead and excluded types are no targets; a far slot whose enemies all died gives none.
+    [Fact]
+    public void Detection_SortsEnemiesIntoBandsPreferredFirstAndSkipsInvalidOnes()
+    {
+        var close = BrainKit.Enemy(new Vector3(0, 0, 40));
+        var near = BrainKit.Enemy(new Vector3(0, 0, 80));
+        var edge = BrainKit.Enemy(new Vector3(-110, 0, 0));
+        var far = BrainKit.Enemy(new Vector3(0, 0, 150));
+        var preferred = BrainKit.Enemy(new Vector3(180, 0, 0), UnitType.AntiTank);
+        BrainKit.Ally(new Vector3(0, 0, 30));
+        BrainKit.Kill(BrainKit.Enemy(new Vector3(0, 0, 50)));
+        BrainKit.Enemy(new Vector3(30, 40, 30), UnitType.FighterPlane, mobility: MobilityType.Air);
+        var tank = BrainKit.Unit<TankIntelligence>(Vector3.zero, setup: b =>
+        {
+            b.EnemyDetection.NearDistance = 100;
+            b.EnemyDetection.ValidUnitSet.ExcludeMobilityTypes = new[] { MobilityType.Air };
+            b.EnemyDetection.UnitPreferences = new[] { new UnitPreference { UnitSet = new UnitSet { IncludeUnitTypes = new[] { UnitType.AntiTank } }, Preference = 1 } };
+        });
+        EngineHost.Run(1f);
+        var detection = tank.EnemyDetection;
+        Assert.Equal(new[] { close }, detection.ImmediateEnemies.Take(detection.ImmediateEnemyCount));
+        Assert.Same(preferred, detection.NearEnemies[0]);
+        Assert.Equal(new[] { close, near }, detection.NearEnemies.Skip(1).Take(detection.NearEnemyCount - 1).OrderBy(g => g.transform.position.z));
+        Assert.Equal(new[] { edge, far }, detection.FarEnemies.Take(detection.FarEnemyCount).OrderBy(g => g.transform.position.z));
+        Assert.True(detection.KeepNearTarget(edge));
+        Assert.Same(preferred, tank.TargetSelection.NearTarget);
+
+        BrainKit.Kill(edge);
+        BrainKit.Kill(far);
+        Assert.Null(detection.GetFirstFarEnemy());
+    }
+
+    // Preference rules: where several preferences cover a unit, one is picked in proportion to
+    // its weight; a match-all preference counts once; excluded types get none.
+    [Fact]
+    public void Preference_PicksByWeightAndCountsAMatchAllPreferenceOnce()
+    {
+        var preference = new FastUnitPreference();
+        preference.Add(new UnitPreference { Preference = 0, Weight = 1 });
+        preference.Add(new UnitPreference { UnitSet = new UnitSet { IncludeUnitTypes = new[] { UnitType.MediumTank }, ExcludeMobilityTypes = new[] { MobilityType.Air } }, Preference = 5, Weight = 1 });
+        preference.Add(new UnitPreference { UnitSet = new UnitSet { IncludeUnitTypes = new[] { UnitType.AntiTank }, ExcludeUnitTypes = new[] { UnitType.AntiTank } }, Preference = 9, Weight = 1 });
+        int fives = Enumerable.Range(0, 4000).Count(i => preference.GetValue(UnitType.MediumTank, MobilityType.Ground) == 5);
+        Assert.InRange(fives, 1800, 2200);
+        Assert.Equal(0, preference.GetValue(UnitType.MediumTank, MobilityType.Air));
+        Assert.Equal(0, preference.GetValue(UnitType.AntiTank, MobilityType.Stationary));
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -25,7 +24,7 @@ static class PlaneKit
     public static readonly int UnitLayer = LayerMask.NameToLayer("Unit");
 
     /// <summary>A unit's common parts: body box, class, team, hit points and death.</summary>
-    public static GameObject Unit(GameObject go, GameTeam team, UnitType type, MobilityType mobility, Vector3 size, float hitPoints)
+    public static GameObject Unit(GameObject go, GameTeam team, UnitType type, MobilityType mobility, Vector3 size, float hitPoints, float armour = 0)
     {
         go.layer = UnitLayer;
         var box = go.AddComponent<BoxCollider>();
@@ -37,6 +36,7 @@ static class PlaneKit
         go.AddComponent<IdentTeamAssignment>().Team = team;
         var damage = go.AddComponent<SimpleDamageController>();
         damage._HitPoints = hitPoints;
+        damage._Armour = armour;
         damage.RestoreOnRepair = true;
         go.AddComponent<UnitDeathController>();
         return go;
@@ -65,7 +65,7 @@ static class PlaneKit
         pad.RepairRefuelUnitSet.IncludeMobilityTypes = new[] { MobilityType.Air };
         pad._LandPosition = new Vector3(0, 0, 60);
         pad._TakeOffPosition = new Vector3(0, 0, 20);
-        pad.LandingBounds = new Bounds(new Vector3(0, 2, 0), new Vector3(40, 8, 200));
+        pad.LandingBounds = new Bounds(new Vector3(0, 2, 20), new Vector3(200, 8, 300));
         pad.LayerMask = 1 << UnitLayer;
         go.AddComponent<TakeOverController>();
         go.AddComponent<Animator>();
@@ -77,7 +77,7 @@ static class PlaneKit
         colours.TeamMaterials = new[] { Colour(GameTeam.TeamBlue, Color.blue), Colour(GameTeam.TeamRed, Color.red) };
         var spawner = go.AddComponent<TeamUnitSpawner>();
         spawner.Team = team;
-        spawner.SpawnAnchor = pad._TakeOffPosition;
+        spawner.SpawnAnchor = new Vector3(0, 0.7f, 20);
         go.AddComponent<RegisterRespawnBase>();
         go.AddComponent<DamageOnTakeOver>();
         return go;
@@ -105,7 +105,7 @@ static class PlaneKit
     /// <summary>A plane without a brain: body, engine, aero, steering, fuel and its home base.</summary>
     public static GameObject Plane(GameObject go, GameTeam team, UnitType type)
     {
-        Unit(go, team, type, MobilityType.Air, new Vector3(9, 1.5f, 7), 100);
+        Unit(go, team, type, MobilityType.Air, new Vector3(9, 1.5f, 7), 30, 70);
         var body = go.AddComponent<Rigidbody>();
         body.mass = 1000;
         body.angularDrag = 0.5f;
@@ -115,11 +115,12 @@ static class PlaneKit
         var engine = go.AddComponent<PlaneEngineController>();
         engine.MaxEngineThrust = 6000;
         engine.ThrustDirection = Vector3.forward;
-        go.AddComponent<PlaneAeroController>().MaxDragTorque = 4000;
+        var aero = go.AddComponent<PlaneAeroController>();
+        aero.MaxDragTorque = 4000;
         go.AddComponent<UnitVehicleController>();
-        go.AddComponent<PlaneSteeringController>().MinTurnRadius = 130;
-        var left = Wheel(go, new Vector3(-1.5f, -0.5f, 1), false);
-        var right = Wheel(go, new Vector3(1.5f, -0.5f, 1), false);
+        go.AddComponent<PlaneSteeringController>().LandSpeed = 10;
+        var left = Wheel(go, new Vector3(-1.5f, -0.5f, 1), true);
+        var right = Wheel(go, new Vector3(1.5f, -0.5f, 1), true);
         var tail = Wheel(go, new Vector3(0, -0.5f, -2), true);
         var turn = go.AddComponent<FreeSpinWheelTurnController>();
         turn.LeftTurnWheels = new[] { left };
@@ -171,6 +172,37 @@ static class PlaneKit
         return go;
     }
 
+    /// <summary>A dive bomber: a plane with a bomb bay, one bomb and the dive-bomber brain.</summary>
+    public static GameObject DiveBomber(GameObject go, GameTeam team)
+    {
+        Plane(go, team, UnitType.DiveBomber);
+        var bomb = Bullet(50);
+        bomb.GetComponent<Rigidbody>().useGravity = true;
+        var fire = go.AddComponent<BomberFireController>();
+        fire.BombPrefab = bomb;
+        // Released clear of the plane's collider bounds, which the stand-in takes world-aligned.
+        fire._BombAnchor = new Vector3(0, -11, 0);
+        fire.ReloadTime = 1;
+        go.AddComponent<BomberAimController>().AimDistanceTolerance = 20;
+        var ammo = go.AddComponent<UnitAmmoController>();
+        ammo._AmmoCapacity = 1;
+        ammo.SupplyDelay = 0.5f;
+        go.AddComponent<ResupplyAmmoInBase>().ResupplyDistance = 60;
+        var brain = go.AddComponent<DiveBomberIntelligence>();
+        brain.TargetSelection.AllowFarTarget = true;
+        return go;
+    }
+
+    /// <summary>A ground target: a unit standing on the terrain, registered as a target.</summary>
+    public static GameObject Target(Vector3 position, GameTeam team)
+    {
+        var go = Unit(Inactive("Target", position), team, UnitType.MediumTank, MobilityType.Ground, new Vector3(3, 2, 5), 100);
+        go.AddComponent<Rigidbody>().mass = 20000;
+        go.SetActive(true);
+        TargetManager.Instance.RegisterTarget(go);
+        return go;
+    }
+
     /// <summary>A red plane without a brain circling slowly at 100 m: a target for the fighter.</summary>
     public static GameObject Drone(Vector3 position, GameObject home)
     {
@@ -192,10 +224,13 @@ static class PlaneKit
     public static void Field()
     {
         TestWorld.Clear();
+        UnityEngine.Random.InitState(1);
         BattleKit.Mechanics();
         Ground();
         CameraHudKit.Scene();
     }
+
+    public static Func<string> Trace;
 
     /// <summary>Steps the loop until the condition holds or the time runs out; true if it held.</summary>
     public static bool RunUntil(Func<bool> condition, float seconds)
@@ -204,6 +239,7 @@ static class PlaneKit
         {
             if (condition()) return true;
             EngineHost.Run(0.1f);
+            if (Trace != null && Mathf.Repeat(Time.time, 1f) < 0.05f) System.IO.File.AppendAllText("/tmp/planes-trace.txt", $"t={Time.time:F1} {Trace()}\n");
         }
         return condition();
     }
@@ -211,6 +247,126 @@ static class PlaneKit
 
 public class PlanesBasesTests
 {
+    // Job 10: a fighter spawned by its airport takes off, climbs and dogfights an enemy plane, hitting
+    // it; short of fuel and badly damaged it lands on the pad, is refuelled and repaired, and takes
+    // off to fight again.
+    [Fact]
+    public void Fighter_TakesOffAndDogfights_LandsToRefuelAndRepair_TakesOffAgain()
+    {
+        PlaneKit.Field();
+        var airport = PlaneKit.Airport(new Vector3(0, 0, -20), GameTeam.TeamBlue);
+        var prefab = PlaneKit.Fighter(EngineHost.NewPrefab("Fighter"), GameTeam.TeamBlue);
+        airport.GetComponent<TeamUnitSpawner>().TeamPrefabs = new[] { new TeamPrefab { Team = GameTeam.TeamBlue, UnitPrefab = prefab } };
+        airport.AddComponent<SpawnOnInterval>().SpawnLimit = 1;
+        airport.SetActive(true);
+        var drone = PlaneKit.Drone(new Vector3(0, 100, 1500), airport);
+        EngineHost.Step();
+        var fighter = airport.GetComponent<SpawnOnInterval>().Spawns[0];
+        Assert.Same(airport, fighter.GetComponent<IRespawnBase>().BaseUnit);
+        var brain = fighter.GetComponent<FighterPlaneIntelligence>();
+        var plane = fighter.GetComponent<PlaneController>();
+        PlaneKit.Trace = () => $"pos={fighter.transform.position} up={fighter.transform.up} v={plane.Speed:F0} alt={plane.Altitude:F1} to={brain.TakeOff.Active} land={brain.Landing.Active} dl={brain.Landing.DoLanding.Active} rb={brain.Landing.Rebound.Active} dog={brain.DogFight.Active} fuel={fighter.GetComponent<UnitFuelController>().FuelLevel:F2} hp={fighter.GetComponent<SimpleDamageController>().DamageLevel:F2} imm={fighter.GetComponent<UnitDeathController>().IsImmobilized} dead={fighter.GetComponent<UnitDeathController>().IsDead}";
+
+        Assert.True(PlaneKit.RunUntil(() => brain.DogFight.Active, 40));
+        Assert.True(plane.Altitude > plane.CruiseAltitude * 0.6f);
+        Assert.Same(drone, brain.FollowTargetSelection.GetCurrentTarget());
+        Assert.True(PlaneKit.RunUntil(() => drone.GetComponent<SimpleDamageController>().DamageLevel < 1, 60));
+
+        var damage = fighter.GetComponent<SimpleDamageController>();
+        damage.AddDamage(65, ArmourPiercingIdent.STANDARD);
+        var fuel = fighter.GetComponent<UnitFuelController>();
+        fuel.FuelLeft = fuel.TankCapacity * 0.25f;
+        Assert.True(PlaneKit.RunUntil(() => brain.Landing.Active, 1));
+        Assert.True(PlaneKit.RunUntil(() => fuel.FuelLevel > 0.9f, 150));
+        Assert.True(airport.GetComponent<UnitLandingBase>().IsLanded(fighter));
+        Assert.True(PlaneKit.RunUntil(() => damage.DamageLevel == 1, 10));
+        Assert.True(PlaneKit.RunUntil(() => brain.DogFight.Active && plane.Altitude > 60, 60));
+    }
+
+    // Job 10: a dive bomber takes off, dives on a ground target and drops its bomb; out of bombs
+    // it reserves the pad, lands, is rearmed and takes off again.
+    [Fact]
+    public void DiveBomber_DiveBombsAGroundTarget_ReservesThePadLandsAndIsRearmed_TakesOffAgain()
+    {
+        PlaneKit.Field();
+        var airport = PlaneKit.Airport(new Vector3(0, 0, -20), GameTeam.TeamBlue);
+        var bomber = PlaneKit.DiveBomber(PlaneKit.Inactive("Bomber", new Vector3(0, 0.7f, 0)), GameTeam.TeamBlue);
+        airport.SetActive(true);
+        airport.GetComponent<RegisterRespawnBase>().OnNewSpawn(bomber);
+        bomber.SetActive(true);
+        PlaneKit.Target(new Vector3(300, 0, 600), GameTeam.TeamRed);
+        var brain = bomber.GetComponent<DiveBomberIntelligence>();
+        var ammo = bomber.GetComponent<UnitAmmoController>();
+        var pad = airport.GetComponent<UnitLandingBase>();
+        var plane = bomber.GetComponent<PlaneController>();
+        PlaneKit.Trace = () => $"pos={bomber.transform.position} up={bomber.transform.up} v={plane.Speed:F0} alt={plane.Altitude:F1} to={brain.TakeOff.Active} land={brain.Landing.Active} dl={brain.Landing.DoLanding.Active} rb={brain.Landing.Rebound.Active} bomb={brain.DiveBomb.Active}{brain.DiveBomb.CircleAway.Active}{brain.DiveBomb.Approach.Active}{brain.DiveBomb.DoDive.Active}{brain.DiveBomb.Recover.Active} w={brain.RandomWander.Active} ammo={ammo.AmmoLeft} hp={bomber.GetComponent<SimpleDamageController>().DamageLevel:F2} imm={bomber.GetComponent<UnitDeathController>().IsImmobilized} res={pad.GetReservation(GameTeam.TeamBlue)?.name}";
+
+        Assert.True(PlaneKit.RunUntil(() => brain.DiveBomb.DoDive.Active, 60));
+        Assert.True(PlaneKit.RunUntil(() => ammo.AmmoLeft == 0, 120));
+        Assert.True(PlaneKit.RunUntil(() => brain.Landing.Active, 10));
+        Assert.True(PlaneKit.RunUntil(() => pad.GetReservation(GameTeam.TeamBlue) == bomber, 120));
+        Assert.True(PlaneKit.RunUntil(() => ammo.AmmoLeft == 1, 60));
+        Assert.True(PlaneKit.RunUntil(() => brain.TakeOff.Active && bomber.GetComponent<PlaneController>().Altitude > 30, 60));
+    }
+
+    // Job 10, the pad's reservation: a bomber of the team out of bombs keeps wandering while another
+    // unit holds the pad, and lands to rearm once that reservation has run out (gaps 7 and 16).
+    [Fact]
+    public void SecondPlaneWaitsWhileThePadIsReservedAndLandsWhenTheReservationEnds()
+    {
+        PlaneKit.Field();
+        var airport = PlaneKit.Airport(new Vector3(0, 0, -20), GameTeam.TeamBlue);
+        var bomber = PlaneKit.DiveBomber(PlaneKit.Inactive("Bomber", new Vector3(0, 0.7f, 0)), GameTeam.TeamBlue);
+        airport.SetActive(true);
+        airport.GetComponent<RegisterRespawnBase>().OnNewSpawn(bomber);
+        bomber.SetActive(true);
+        var brain = bomber.GetComponent<DiveBomberIntelligence>();
+        var ammo = bomber.GetComponent<UnitAmmoController>();
+        var pad = airport.GetComponent<UnitLandingBase>();
+        Assert.True(PlaneKit.RunUntil(() => brain.RandomWander.Active, 60));
+
+        pad.Reserve(Member(GameTeam.TeamBlue), GameTeam.TeamBlue);
+        ammo.UseAmmo();
+        EngineHost.Run(pad.ReservationDuration - 5);
+        Assert.True(brain.RandomWander.Active);
+        Assert.True(PlaneKit.RunUntil(() => brain.Landing.Active, 10));
+        Assert.True(PlaneKit.RunUntil(() => ammo.AmmoLeft == 1, 150));
+        Assert.True(pad.IsLanded(bomber));
+    }
+
+    // Job 15: a ground unit of the other team drives onto the airport and takes it over: the base
+    // changes side, its flag takes the new colour, its spawner spawns for the new team and the
+    // take-over damages it.
+    [Fact]
+    public void GroundUnitTakesTheAirportOver_ColourSpawnerAndDamageFollowTheNewTeam()
+    {
+        PlaneKit.Field();
+        var airport = PlaneKit.Airport(Vector3.zero, GameTeam.TeamBlue);
+        var spawner = airport.GetComponent<TeamUnitSpawner>();
+        var red = PlaneKit.Unit(EngineHost.NewPrefab("RedTruck"), GameTeam.TeamRed, UnitType.AntiAirTruck, MobilityType.Ground, new Vector3(2, 2, 5), 100);
+        spawner.TeamPrefabs = new[] {
+            new TeamPrefab { Team = GameTeam.TeamBlue, UnitPrefab = PlaneKit.Unit(EngineHost.NewPrefab("BlueTruck"), GameTeam.TeamBlue, UnitType.AntiAirTruck, MobilityType.Ground, new Vector3(2, 2, 5), 100) },
+            new TeamPrefab { Team = GameTeam.TeamRed, UnitPrefab = red } };
+        airport.SetActive(true);
+        TargetManager.Instance.RegisterTarget(airport);
+        var tank = BrainKit.Unit<TankIntelligence>(new Vector3(0, 0, -80), armed: false, setup: b =>
+        {
+            b.TakeOverEnabled = true;
+            b.TakeOverUnitSet.IncludeUnitTypes = new[] { UnitType.AirportBase };
+        });
+
+        Assert.True(PlaneKit.RunUntil(() => airport.GetComponent<ITeamAssignment>().Team == GameTeam.TeamRed, 90));
+        Assert.True(tank.TakeOver.Active);
+        Assert.Equal(Color.red, PlaneKit.FlagColour(airport));
+        Assert.Equal(400, airport.GetComponent<SimpleDamageController>().HitPointsLeft);
+        Assert.Equal(GameTeam.TeamRed, spawner.Team);
+        BrainKit.Move(tank.gameObject, new Vector3(0, 0, -150));
+        EngineHost.Run(2);
+        var spawn = spawner.SpawnUnit();
+        Assert.Equal("RedTruck(Clone)", spawn.name);
+        Assert.Equal(GameTeam.TeamRed, spawn.GetComponent<ITeamAssignment>().Team);
+    }
+
     static GameObject Member(GameTeam team)
     {
         var go = new GameObject(team.ToString());

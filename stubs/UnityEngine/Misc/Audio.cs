@@ -24,6 +24,7 @@ namespace UnityEngine
         [NonSerialized] private float m_Time;          // play position when the current run started (or when not running)
         [NonSerialized] private float m_Started;       // unscaled time at which the current run started
         [NonSerialized] private bool m_Running, m_Paused;
+        [NonSerialized] private float m_OneShotEnd = -1f;   // unscaled time at which the last one-shot ends
 
         public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
@@ -33,7 +34,7 @@ namespace UnityEngine
 
         private float Position { get { return m_Time + (Time.unscaledTime - m_Started) * Mathf.Abs(m_Pitch); } }
 
-        public bool isPlaying { get { return m_Running && m_Clip != null && (m_Loop || Position < m_Clip.length); } }
+        public bool isPlaying { get { return m_Running && m_Clip != null && (m_Loop || Position < m_Clip.length) || Time.unscaledTime < m_OneShotEnd; } }
 
         public float time
         {
@@ -57,7 +58,10 @@ namespace UnityEngine
         public void Stop() { m_Running = false; m_Paused = false; m_Time = 0f; }
         public void Pause() { if (!m_Running) return; m_Time = time; m_Running = false; m_Paused = true; }
         public void UnPause() { if (!m_Paused) return; m_Paused = false; m_Running = true; m_Started = Time.unscaledTime; }
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+            if (clip != null && m_Pitch != 0f) m_OneShotEnd = Mathf.Max(m_OneShotEnd, Time.unscaledTime + clip.length / Mathf.Abs(m_Pitch));
+        }
     }
 }
