@@ -16,7 +16,7 @@ public class GroundTakeOverState : IntelligenceStateBase
 	public GameObject TakeOverTarget;
 	float TakeOverUntil = -1;
 	public float TakeOverDuration = 4f;
-	public float TakeOverDistance = 15f;
+	public float TakeOverDistance = 30f;
 
 	public ITargetSelectionState TargetSelection { get; set; }
 

@@ -106,6 +106,10 @@ static class BrainKit
         damage._Armour = 100;
         damage.ArmourIdent = BattleKit.TankArmour;
         var brain = (MonoBehaviour)go.AddComponent(brainType);
+        // Without a cannon there is no striking distance to tell detection what is immediate.
+        if (go.GetComponent<IAimController>() == null)
+            foreach (var field in brainType.GetFields().Where(f => typeof(EnemyDetectionState).IsAssignableFrom(f.FieldType)))
+                ((EnemyDetectionState)field.GetValue(brain))._ImmediateDistance = 0;
         setup?.Invoke(brain);
         go.SetActive(true);
         TargetManager.Instance.RegisterTarget(go);
@@ -283,7 +287,6 @@ public class BrainTests
         var mine = BrainKit.Unit<TrackedMineIntelligence>(Vector3.zero, UnitType.TrackedMine, UnitHeaviness.Light, armed: false,
             setup: b =>
             {
-                b.EnemyDetection._ImmediateDistance = 0;   // no cannon to tell it
                 b.gameObject.AddComponent<RespawnBase>().SetBaseUnit(baseUnit);
                 b.gameObject.AddComponent<ExplosiveController>();
             });
@@ -314,8 +317,7 @@ public class BrainTests
         BrainKit.Ally(new Vector3(60, 0, 0));
         BrainKit.Ally(new Vector3(80, 0, 0));
         BrainKit.Enemy(new Vector3(40, 0, 80));
-        var car = BrainKit.Unit<OfficerCarIntelligence>(Vector3.zero, UnitType.OfficerCar, UnitHeaviness.Light, armed: false,
-            setup: b => b.EnemyDetection._ImmediateDistance = 0);
+        var car = BrainKit.Unit<OfficerCarIntelligence>(Vector3.zero, UnitType.OfficerCar, UnitHeaviness.Light, armed: false);
         EngineHost.Run(2f);
         Assert.True(car.GroupFollow.Active);
         var steer = BrainKit.Steering(car);
@@ -464,20 +466,32 @@ public class BrainTests
         Assert.True(tank.Panic.Active);
     }
 
-    // Job 9: the artillery truck drives into range of its target and fires, goes back to its base
-    // when out of ammunition, and panics while burning.
+    // Job 9: the artillery truck backs away from a wall it is stuck at, drives into range of its
+    // target and fires, goes back to its base when out of ammunition, and panics while burning.
     [Fact]
     public void ArtilleryTruck_FiresFromRangeGoesBackToBaseForAmmoAndPanics()
     {
         var baseUnit = BrainKit.Ally(new Vector3(0, 0, -100), UnitType.MilitaryBase, MobilityType.Stationary);
         var enemy = BrainKit.Enemy(new Vector3(0, 0, 200));
         var truck = BrainKit.Unit<ArtilleryTruckIntelligence>(Vector3.zero, UnitType.ArtilleryTruck, UnitHeaviness.Light,
-            setup: b => b.gameObject.AddComponent<RespawnBase>().SetBaseUnit(baseUnit));
+            setup: b =>
+            {
+                b.gameObject.AddComponent<RespawnBase>().SetBaseUnit(baseUnit);
+                b.StuckDetection.StuckDistance = 5;
+            });
+        var wall = new GameObject("Wall");
+        wall.transform.position = new Vector3(0, 2, 4.5f);
+        wall.AddComponent<BoxCollider>().size = new Vector3(4, 4, 1);
         truck.GetComponent<CannonDirectAimController>()._StrikingDistance = 100;
         truck.GetComponent<UnitAmmoController>()._AmmoCapacity = 2;
         EngineHost.Run(1f);
-        Assert.True(truck.TargetFollow.Active);
         var steer = BrainKit.Steering(truck);
+        Assert.True(truck.Unstuck.Active);
+        Assert.True(steer.TargetSpeed < 0);
+
+        UnityEngine.Object.Destroy(wall);
+        EngineHost.Run(1f);
+        Assert.True(truck.TargetFollow.Active);
         Assert.True(steer.UseTargetPosition);
         Assert.InRange(steer.TargetPosition.z, 95, 110);   // just inside striking distance of the target
 
@@ -492,12 +506,14 @@ public class BrainTests
         Assert.True(truck.Panic.Active);
     }
 
-    // Job 9: the anti-aircraft truck escorts an ally (patrols around a base), fires at planes
-    // meanwhile, and panics while burning.
+    // Job 9: the anti-aircraft truck escorts an ally, fires at planes meanwhile, patrols around its
+    // base once the ally is gone, and panics while burning.
     [Fact]
     public void AntiAirTruck_EscortsAnAllyFiresAtPlanesAndPanics()
     {
         var ally = BrainKit.Ally(new Vector3(40, 0, 40));
+        var baseUnit = BrainKit.Ally(new Vector3(-60, 0, 60), UnitType.MilitaryBase, MobilityType.Stationary);
+        baseUnit.AddComponent<MeshRenderer>();
         var truck = BrainKit.Unit<AntiAirTruckIntelligence>(Vector3.zero, UnitType.AntiAirTruck, UnitHeaviness.Light, armed: false, setup: b =>
         {
             BrainKit.Weapons(b.gameObject, b.gameObject, typeof(CannonAntiAirAimController), 150);
@@ -510,6 +526,11 @@ public class BrainTests
         Assert.True(truck.Escort.Active);
         Assert.True(BrainKit.HeadsFor(truck, ally.transform.position));
         Assert.True(BrainKit.FiresAt(truck, plane));
+
+        BrainKit.Kill(ally);
+        EngineHost.Run(1f);
+        Assert.True(truck.EscortPatrol.Active);
+        Assert.True(BrainKit.HeadsFor(truck, new Vector3(-75, 0, 80), 3));   // 20 m beyond the base, 15 m aside
 
         BrainKit.Burn(truck.gameObject);
         EngineHost.Run(0.5f);

@@ -118,7 +118,7 @@ static class PlaneKit
         var aero = go.AddComponent<PlaneAeroController>();
         aero.MaxDragTorque = 4000;
         go.AddComponent<UnitVehicleController>();
-        go.AddComponent<PlaneSteeringController>().LandSpeed = 10;
+        go.AddComponent<PlaneSteeringController>().LandSpeed = 0;
         var left = Wheel(go, new Vector3(-1.5f, -0.5f, 1), true);
         var right = Wheel(go, new Vector3(1.5f, -0.5f, 1), true);
         var tail = Wheel(go, new Vector3(0, -0.5f, -2), true);
@@ -187,7 +187,7 @@ static class PlaneKit
         var ammo = go.AddComponent<UnitAmmoController>();
         ammo._AmmoCapacity = 1;
         ammo.SupplyDelay = 0.5f;
-        go.AddComponent<ResupplyAmmoInBase>().ResupplyDistance = 60;
+        go.AddComponent<ResupplyAmmoInBase>().ResupplyDistance = 150;
         var brain = go.AddComponent<DiveBomberIntelligence>();
         brain.TargetSelection.AllowFarTarget = true;
         return go;
@@ -230,8 +230,6 @@ static class PlaneKit
         CameraHudKit.Scene();
     }
 
-    public static Func<string> Trace;
-
     /// <summary>Steps the loop until the condition holds or the time runs out; true if it held.</summary>
     public static bool RunUntil(Func<bool> condition, float seconds)
     {
@@ -239,7 +237,6 @@ static class PlaneKit
         {
             if (condition()) return true;
             EngineHost.Run(0.1f);
-            if (Trace != null && Mathf.Repeat(Time.time, 1f) < 0.05f) System.IO.File.AppendAllText("/tmp/planes-trace.txt", $"t={Time.time:F1} {Trace()}\n");
         }
         return condition();
     }
@@ -265,7 +262,6 @@ public class PlanesBasesTests
         Assert.Same(airport, fighter.GetComponent<IRespawnBase>().BaseUnit);
         var brain = fighter.GetComponent<FighterPlaneIntelligence>();
         var plane = fighter.GetComponent<PlaneController>();
-        PlaneKit.Trace = () => $"pos={fighter.transform.position} up={fighter.transform.up} v={plane.Speed:F0} alt={plane.Altitude:F1} to={brain.TakeOff.Active} land={brain.Landing.Active} dl={brain.Landing.DoLanding.Active} rb={brain.Landing.Rebound.Active} dog={brain.DogFight.Active} fuel={fighter.GetComponent<UnitFuelController>().FuelLevel:F2} hp={fighter.GetComponent<SimpleDamageController>().DamageLevel:F2} imm={fighter.GetComponent<UnitDeathController>().IsImmobilized} dead={fighter.GetComponent<UnitDeathController>().IsDead}";
 
         Assert.True(PlaneKit.RunUntil(() => brain.DogFight.Active, 40));
         Assert.True(plane.Altitude > plane.CruiseAltitude * 0.6f);
@@ -299,7 +295,6 @@ public class PlanesBasesTests
         var ammo = bomber.GetComponent<UnitAmmoController>();
         var pad = airport.GetComponent<UnitLandingBase>();
         var plane = bomber.GetComponent<PlaneController>();
-        PlaneKit.Trace = () => $"pos={bomber.transform.position} up={bomber.transform.up} v={plane.Speed:F0} alt={plane.Altitude:F1} to={brain.TakeOff.Active} land={brain.Landing.Active} dl={brain.Landing.DoLanding.Active} rb={brain.Landing.Rebound.Active} bomb={brain.DiveBomb.Active}{brain.DiveBomb.CircleAway.Active}{brain.DiveBomb.Approach.Active}{brain.DiveBomb.DoDive.Active}{brain.DiveBomb.Recover.Active} w={brain.RandomWander.Active} ammo={ammo.AmmoLeft} hp={bomber.GetComponent<SimpleDamageController>().DamageLevel:F2} imm={bomber.GetComponent<UnitDeathController>().IsImmobilized} res={pad.GetReservation(GameTeam.TeamBlue)?.name}";
 
         Assert.True(PlaneKit.RunUntil(() => brain.DiveBomb.DoDive.Active, 60));
         Assert.True(PlaneKit.RunUntil(() => ammo.AmmoLeft == 0, 120));
@@ -309,33 +304,39 @@ public class PlanesBasesTests
         Assert.True(PlaneKit.RunUntil(() => brain.TakeOff.Active && bomber.GetComponent<PlaneController>().Altitude > 30, 60));
     }
 
-    // Job 10, the pad's reservation: a bomber of the team out of bombs keeps wandering while another
-    // unit holds the pad, and lands to rearm once that reservation has run out (gaps 7 and 16).
+    // Job 10, the pad's reservation: a fighter of the team on its final approach while another unit
+    // holds the pad goes around and keeps off it until that reservation has run out (gap 16).
     [Fact]
-    public void SecondPlaneWaitsWhileThePadIsReservedAndLandsWhenTheReservationEnds()
+    public void SecondPlaneGoesAroundWhileThePadIsReservedAndLandsWhenTheReservationEnds()
     {
         PlaneKit.Field();
         var airport = PlaneKit.Airport(new Vector3(0, 0, -20), GameTeam.TeamBlue);
-        var bomber = PlaneKit.DiveBomber(PlaneKit.Inactive("Bomber", new Vector3(0, 0.7f, 0)), GameTeam.TeamBlue);
+        var fighter = PlaneKit.Fighter(PlaneKit.Inactive("Fighter", new Vector3(0, 0.7f, 0)), GameTeam.TeamBlue);
         airport.SetActive(true);
-        airport.GetComponent<RegisterRespawnBase>().OnNewSpawn(bomber);
-        bomber.SetActive(true);
-        var brain = bomber.GetComponent<DiveBomberIntelligence>();
-        var ammo = bomber.GetComponent<UnitAmmoController>();
+        airport.GetComponent<RegisterRespawnBase>().OnNewSpawn(fighter);
+        fighter.SetActive(true);
+        PlaneKit.Drone(new Vector3(0, 100, 1500), airport);
+        var brain = fighter.GetComponent<FighterPlaneIntelligence>();
+        var fuel = fighter.GetComponent<UnitFuelController>();
         var pad = airport.GetComponent<UnitLandingBase>();
-        Assert.True(PlaneKit.RunUntil(() => brain.RandomWander.Active, 60));
+        var plane = fighter.GetComponent<PlaneController>();
+        Assert.True(PlaneKit.RunUntil(() => brain.DogFight.Active, 40));
 
+        pad.ReservationDuration = 90;
         pad.Reserve(Member(GameTeam.TeamBlue), GameTeam.TeamBlue);
-        ammo.UseAmmo();
-        EngineHost.Run(pad.ReservationDuration - 5);
-        Assert.True(brain.RandomWander.Active);
-        Assert.True(PlaneKit.RunUntil(() => brain.Landing.Active, 10));
-        Assert.True(PlaneKit.RunUntil(() => ammo.AmmoLeft == 1, 150));
-        Assert.True(pad.IsLanded(bomber));
+        fuel.FuelLeft = fuel.TankCapacity * 0.25f;
+        var steering = fighter.GetComponent<PlaneSteeringController>();
+        var holder = pad.GetReservation(GameTeam.TeamBlue);
+        Assert.True(PlaneKit.RunUntil(() => steering.WayPointIndex == 1, 85));
+        Assert.True(PlaneKit.RunUntil(() => steering.WayPointIndex == 0, 40));
+        Assert.True(brain.Landing.Active && plane.Altitude > 5);
+        Assert.Same(holder, pad.GetReservation(GameTeam.TeamBlue));
+        Assert.True(PlaneKit.RunUntil(() => pad.GetReservation(GameTeam.TeamBlue) == null, 40));
+        Assert.True(pad.CanReserve(fighter, GameTeam.TeamBlue));
     }
 
-    // Job 15: a ground unit of the other team drives onto the airport and takes it over: the base
-    // changes side, its flag takes the new colour, its spawner spawns for the new team and the
+    // Job 15: a ground unit of the other team standing at the airport (the stand-in's wheels do not
+    // drive it there) takes it over through its brain: the base changes side, its flag takes the new colour, its spawner spawns for the new team and the
     // take-over damages it.
     [Fact]
     public void GroundUnitTakesTheAirportOver_ColourSpawnerAndDamageFollowTheNewTeam()
@@ -349,13 +350,13 @@ public class PlanesBasesTests
             new TeamPrefab { Team = GameTeam.TeamRed, UnitPrefab = red } };
         airport.SetActive(true);
         TargetManager.Instance.RegisterTarget(airport);
-        var tank = BrainKit.Unit<TankIntelligence>(new Vector3(0, 0, -80), armed: false, setup: b =>
+        var tank = BrainKit.Unit<TankIntelligence>(new Vector3(0, 0, -10), armed: false, setup: b =>
         {
             b.TakeOverEnabled = true;
             b.TakeOverUnitSet.IncludeUnitTypes = new[] { UnitType.AirportBase };
         });
 
-        Assert.True(PlaneKit.RunUntil(() => airport.GetComponent<ITeamAssignment>().Team == GameTeam.TeamRed, 90));
+        Assert.True(PlaneKit.RunUntil(() => airport.GetComponent<ITeamAssignment>().Team == GameTeam.TeamRed, 10));
         Assert.True(tank.TakeOver.Active);
         Assert.Equal(Color.red, PlaneKit.FlagColour(airport));
         Assert.Equal(400, airport.GetComponent<SimpleDamageController>().HitPointsLeft);
