@@ -54,8 +54,8 @@ static class PlaneKit
         new TeamMaterial { Team = team, Material = new Material((Shader)null) { color = colour } };
 
     /// <summary>
-    /// An airport base: a pad landing from +z toward -z (touch-down 60 m ahead, take-off spot 20 m
-    /// ahead), capturable, with a team-coloured flag, a team spawner with its respawn-base extension,
+    /// An airport base: an airfield landing from +z toward -z (touch-down 60 m ahead, take-off spot
+    /// 20 m ahead), capturable, with a team-coloured flag, a team spawner with its respawn-base extension,
     /// and damage on take-over. Left inactive: the caller wakes it.
     /// </summary>
     public static GameObject Airport(Vector3 position, GameTeam team)
@@ -90,19 +90,21 @@ static class PlaneKit
         return block.GetColor("_Color");
     }
 
-    static FreeSpinWheelCollider Wheel(GameObject plane, Vector3 position, bool free)
+    static FreeSpinWheelCollider Wheel(GameObject plane, Vector3 position)
     {
         var go = new GameObject("Wheel");
         go.transform.SetParent(plane.transform, false);
         go.transform.localPosition = position;
         var wheel = go.AddComponent<FreeSpinWheelCollider>();
         wheel.LayerMask = 1;
-        wheel.FreeDirection = free;
         wheel.SuspensionDistance = 0.5f;
         return wheel;
     }
 
-    /// <summary>A plane without a brain: body, engine, aero, steering, fuel and its home base.</summary>
+    /// <summary>
+    /// A plane without a brain: body on sprung wheels, engine, aero, steering (brakes to a stop on
+    /// touch-down), fuel and its home base.
+    /// </summary>
     public static GameObject Plane(GameObject go, GameTeam team, UnitType type)
     {
         Unit(go, team, type, MobilityType.Air, new Vector3(9, 1.5f, 7), 30, 70);
@@ -119,9 +121,9 @@ static class PlaneKit
         aero.MaxDragTorque = 4000;
         go.AddComponent<UnitVehicleController>();
         go.AddComponent<PlaneSteeringController>().LandSpeed = 0;
-        var left = Wheel(go, new Vector3(-1.5f, -0.5f, 1), true);
-        var right = Wheel(go, new Vector3(1.5f, -0.5f, 1), true);
-        var tail = Wheel(go, new Vector3(0, -0.5f, -2), true);
+        var left = Wheel(go, new Vector3(-1.5f, -0.5f, 1));
+        var right = Wheel(go, new Vector3(1.5f, -0.5f, 1));
+        var tail = Wheel(go, new Vector3(0, -0.5f, -2));
         var turn = go.AddComponent<FreeSpinWheelTurnController>();
         turn.LeftTurnWheels = new[] { left };
         turn.RightTurnWheels = new[] { right };
@@ -224,7 +226,7 @@ static class PlaneKit
     public static void Field()
     {
         TestWorld.Clear();
-        UnityEngine.Random.InitState(1);
+        UnityEngine.Random.InitState(1);   // the flights repeat run to run
         BattleKit.Mechanics();
         Ground();
         CameraHudKit.Scene();
@@ -304,6 +306,23 @@ public class PlanesBasesTests
         Assert.True(PlaneKit.RunUntil(() => brain.TakeOff.Active && bomber.GetComponent<PlaneController>().Altitude > 30, 60));
     }
 
+    // Job 10 (gap 7): a dive bomber with no target wanders, and out of bombs it leaves wandering to land.
+    [Fact]
+    public void WanderingDiveBomberLandsWhenOutOfBombs()
+    {
+        PlaneKit.Field();
+        var airport = PlaneKit.Airport(new Vector3(0, 0, -20), GameTeam.TeamBlue);
+        var bomber = PlaneKit.DiveBomber(PlaneKit.Inactive("Bomber", new Vector3(0, 0.7f, 0)), GameTeam.TeamBlue);
+        airport.SetActive(true);
+        airport.GetComponent<RegisterRespawnBase>().OnNewSpawn(bomber);
+        bomber.SetActive(true);
+        var brain = bomber.GetComponent<DiveBomberIntelligence>();
+        Assert.True(PlaneKit.RunUntil(() => brain.RandomWander.Active, 60));
+
+        bomber.GetComponent<UnitAmmoController>().UseAmmo();
+        Assert.True(PlaneKit.RunUntil(() => brain.Landing.Active, 1));
+    }
+
     // Job 10, the pad's reservation: a fighter of the team on its final approach while another unit
     // holds the pad goes around and keeps off it until that reservation has run out (gap 16).
     [Fact]
@@ -366,6 +385,24 @@ public class PlanesBasesTests
         var spawn = spawner.SpawnUnit();
         Assert.Equal("RedTruck(Clone)", spawn.name);
         Assert.Equal(GameTeam.TeamRed, spawn.GetComponent<ITeamAssignment>().Team);
+    }
+
+    // Job 10 (gap 15): the yaw controller keeps the yaw it is given and turns a flying plane about its
+    // up axis.
+    [Fact]
+    public void YawControllerTurnsAFlyingPlaneAboutItsUpAxis()
+    {
+        PlaneKit.Field();
+        var plane = PlaneKit.Plane(PlaneKit.Inactive("Plane", new Vector3(0, 100, 0)), GameTeam.TeamBlue, UnitType.FighterPlane);
+        var yaw = plane.AddComponent<PlaneYawController>();
+        plane.SetActive(true);
+        plane.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 30);
+        EngineHost.Step();
+
+        yaw.SetYaw(1);
+        EngineHost.Run(0.2f);
+        Assert.Equal(1, yaw.YawAmount);
+        Assert.True(Vector3.Dot(plane.GetComponent<Rigidbody>().angularVelocity, plane.transform.up) > 0.05f);
     }
 
     static GameObject Member(GameTeam team)

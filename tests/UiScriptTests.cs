@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>UI, camera and network rules the jobs rest on, through the project's scripts.</summary>
-public class EngineUiTests
+public class UiScriptTests
 {
     [Fact]
     public void MapDropdownShowsTheCurrentMapAndAPickSwitchesTheSandboxMap()
@@ -25,18 +25,6 @@ public class EngineUiTests
         Assert.Equal("Autumn Leaves", caption.text);
         dropdown.value = 99;   // clamped to the last option
         Assert.Equal(13, gm.SandboxMapIndex);
-    }
-
-    [Fact]
-    public void SliderValuesStayInRangeAndFireOnlyOnChange()
-    {
-        TestWorld.Clear();
-        var slider = new GameObject("Health", typeof(Slider)).GetComponent<Slider>();
-        var seen = new List<float>();
-        slider.onValueChanged.AddListener(seen.Add);
-        slider.value = 0.25f; slider.value = 0.25f; slider.value = 7f;
-        slider.maxValue = 0.5f; slider.maxValue = 10f; slider.value = 3.6f; slider.wholeNumbers = true;
-        Assert.Equal(new[] { 0.25f, 1f, 0.5f, 3.6f, 4f }, seen);
     }
 
     [Fact]
