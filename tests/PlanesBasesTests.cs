@@ -102,8 +102,9 @@ static class PlaneKit
     }
 
     /// <summary>
-    /// A plane without a brain: body on sprung wheels, engine, aero, steering (brakes to a stop on
-    /// touch-down), fuel and its home base.
+    /// A plane without a brain: body on sprung wheels, engine, aero, steering (banks up to 55 degrees,
+    /// an 85 m turn at turn speed, near enough the approach planner's 60 m; holds 60 km/h on the glide
+    /// path so as not to stall short of the pad, and brakes to a stop at touch-down), fuel and its home base.
     /// </summary>
     public static GameObject Plane(GameObject go, GameTeam team, UnitType type)
     {
@@ -120,7 +121,9 @@ static class PlaneKit
         var aero = go.AddComponent<PlaneAeroController>();
         aero.MaxDragTorque = 4000;
         go.AddComponent<UnitVehicleController>();
-        go.AddComponent<PlaneSteeringController>().LandSpeed = 0;
+        var steering = go.AddComponent<PlaneSteeringController>();
+        steering.MaxTurnRoll = 55;
+        steering.LandSpeed = 60;
         var left = Wheel(go, new Vector3(-1.5f, -0.5f, 1));
         var right = Wheel(go, new Vector3(1.5f, -0.5f, 1));
         var tail = Wheel(go, new Vector3(0, -0.5f, -2));
@@ -324,7 +327,8 @@ public class PlanesBasesTests
     }
 
     // Job 10, the pad's reservation: a fighter of the team on its final approach while another unit
-    // holds the pad goes around and keeps off it until that reservation has run out (gap 16).
+    // holds the pad goes around and keeps off it until that reservation has run out (gap 16), then
+    // lands on it and is refuelled.
     [Fact]
     public void SecondPlaneGoesAroundWhileThePadIsReservedAndLandsWhenTheReservationEnds()
     {
@@ -352,6 +356,8 @@ public class PlanesBasesTests
         Assert.Same(holder, pad.GetReservation(GameTeam.TeamBlue));
         Assert.True(PlaneKit.RunUntil(() => pad.GetReservation(GameTeam.TeamBlue) == null, 40));
         Assert.True(pad.CanReserve(fighter, GameTeam.TeamBlue));
+        Assert.True(PlaneKit.RunUntil(() => pad.IsLanded(fighter), 120));
+        Assert.True(PlaneKit.RunUntil(() => fuel.FuelLevel > 0.9f, 20));
     }
 
     // Job 15: a ground unit of the other team standing at the airport (the stand-in's wheels do not
