@@ -42,6 +42,14 @@ static class PlaneKit
         return go;
     }
 
+    /// <summary>Wakes the airport and the plane, with the airport as the plane's home base.</summary>
+    public static void HomeAt(GameObject airport, GameObject plane)
+    {
+        airport.SetActive(true);
+        airport.GetComponent<RegisterRespawnBase>().OnNewSpawn(plane);
+        plane.SetActive(true);
+    }
+
     public static GameObject Inactive(string name, Vector3 position)
     {
         var go = new GameObject(name);
@@ -292,9 +300,7 @@ public class PlanesBasesTests
         PlaneKit.Field();
         var airport = PlaneKit.Airport(new Vector3(0, 0, -20), GameTeam.TeamBlue);
         var bomber = PlaneKit.DiveBomber(PlaneKit.Inactive("Bomber", new Vector3(0, 0.7f, 0)), GameTeam.TeamBlue);
-        airport.SetActive(true);
-        airport.GetComponent<RegisterRespawnBase>().OnNewSpawn(bomber);
-        bomber.SetActive(true);
+        PlaneKit.HomeAt(airport, bomber);
         PlaneKit.Target(new Vector3(300, 0, 600), GameTeam.TeamRed);
         var brain = bomber.GetComponent<DiveBomberIntelligence>();
         var ammo = bomber.GetComponent<UnitAmmoController>();
@@ -316,9 +322,7 @@ public class PlanesBasesTests
         PlaneKit.Field();
         var airport = PlaneKit.Airport(new Vector3(0, 0, -20), GameTeam.TeamBlue);
         var bomber = PlaneKit.DiveBomber(PlaneKit.Inactive("Bomber", new Vector3(0, 0.7f, 0)), GameTeam.TeamBlue);
-        airport.SetActive(true);
-        airport.GetComponent<RegisterRespawnBase>().OnNewSpawn(bomber);
-        bomber.SetActive(true);
+        PlaneKit.HomeAt(airport, bomber);
         var brain = bomber.GetComponent<DiveBomberIntelligence>();
         Assert.True(PlaneKit.RunUntil(() => brain.RandomWander.Active, 60));
 
@@ -335,9 +339,7 @@ public class PlanesBasesTests
         PlaneKit.Field();
         var airport = PlaneKit.Airport(new Vector3(0, 0, -20), GameTeam.TeamBlue);
         var fighter = PlaneKit.Fighter(PlaneKit.Inactive("Fighter", new Vector3(0, 0.7f, 0)), GameTeam.TeamBlue);
-        airport.SetActive(true);
-        airport.GetComponent<RegisterRespawnBase>().OnNewSpawn(fighter);
-        fighter.SetActive(true);
+        PlaneKit.HomeAt(airport, fighter);
         PlaneKit.Drone(new Vector3(0, 100, 1500), airport);
         var brain = fighter.GetComponent<FighterPlaneIntelligence>();
         var fuel = fighter.GetComponent<UnitFuelController>();
