@@ -88,7 +88,7 @@ public class SaveManager : MonoBehaviour {
         entry.X = legacySaveUnit.X + legacySaveUnit.Width / 2.0f;
         entry.Z = legacySaveUnit.Y + legacySaveUnit.Height / 2.0f;
 
-        entry.UnitIdent = new SpawnableUnitIdent();
+        entry.UnitIdent = new SpawnableUnitIdent(GameTeam.TeamBlue, UnitType.LandMine);
 
 
         // Team

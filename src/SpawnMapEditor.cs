@@ -138,11 +138,11 @@ public class SpawnMapEditor : MonoBehaviour {
     }
 
     /// <summary>
-    /// Uses &gt;= 0 rather than &gt; 0, so a limit of 0 counts as exceeded once anything is placed.
+    /// As for Draw, a limit of 0 or less is no limit.
     /// </summary>
     public bool IsOverLimit {
         get {
-            return (MoneyLimit >= 0 && MoneySpent > MoneyLimit) || (UnitLimit >= 0 && UnitCount > UnitLimit);
+            return (MoneyLimit > 0 && MoneySpent > MoneyLimit) || (UnitLimit > 0 && UnitCount > UnitLimit);
         }
     }
 

@@ -427,7 +427,7 @@ public class BrainTests
     public void AntiAirGun_FiresAtPlanesAndTakesTheNext()
     {
         var first = BrainKit.Enemy(new Vector3(20, 40, 40), UnitType.FighterPlane, mobility: MobilityType.Air);
-        var gun = BrainKit.Gun(Type.GetType("AntiAirGunIntelligence, Game"), Vector3.zero, UnitType.AntiAirGun, typeof(CannonAntiAirAimController), 150);
+        var gun = BrainKit.Gun(Type.GetType("AntiAirGunIntelligence, Assembly-CSharp"), Vector3.zero, UnitType.AntiAirGun, typeof(CannonAntiAirAimController), 150);
         EngineHost.Run(3f);
         Assert.True(BrainKit.FiresAt(gun, first));
 

@@ -174,6 +174,11 @@ public class SandboxEditorTests : IDisposable
         Assert.False(gm.IsReadyToPlay);
         red.UnitLimit = -1;
         Assert.True(gm.IsReadyToPlay);
+
+        // The no-limit calls set 0, which is no limit to readiness as to Draw.
+        red.NoUnitLimit();
+        red.NoMoneyLimit();
+        Assert.True(gm.IsReadyToPlay);
     }
 
     [Fact]
@@ -206,13 +211,13 @@ public class SandboxEditorTests : IDisposable
         save.BlueMap.Clear(80, 80);
         save.BlueMap.AddUnit(5, 6, 2, 2, new SpawnableUnitIdent(GameTeam.TeamBlue, UnitType.Artillery));
         using (var file = File.Create("old.save"))
-            new BinaryFormatter().Serialize(file, save);
+            new BinaryFormatter { Binder = new EngineBuildNames() }.Serialize(file, save);
 
         gm.LoadSandboxWithName("old");
         Assert.Equal("TeamBlue Artillery 5,6", Layout(gm.BlueSandboxMapEditor));
 
         var legacy = new SaveGame { Teams = new[] {
-            new SaveGameTeam { TeamName = "Blue", Units = new[] { new SaveGameUnit { X = 1, Y = 1, Width = 1, Height = 1, PrefabAssetName = "Prefabs/Blue/Mines/Mine" } } },
+            new SaveGameTeam { TeamName = "Blue", Units = new[] { new SaveGameUnit { X = 1, Y = 1, Width = 2, Height = 2, PrefabAssetName = "Prefabs/Blue/Mines/Mine" } } },
             new SaveGameTeam { TeamName = "Red", Units = new[] { new SaveGameUnit { X = 4, Y = 10, Width = 3, Height = 2, PrefabAssetName = "Prefabs/Red/HeavyTank/IS2" } } },
         } };
         var converted = SaveManager.Instance.ConvertLegacySave(legacy);
@@ -220,6 +225,24 @@ public class SandboxEditorTests : IDisposable
         Assert.Equal((UnitType.HeavyTank, GameTeam.TeamRed, 5.5f, 11f), (unit.UnitIdent.UnitType, unit.UnitIdent.TeamIdent, unit.X, unit.Z));
         Assert.Equal(UnitType.LandMine, converted.BlueMap.Units.Single().UnitIdent.UnitType);
         Assert.Equal(50, converted.BlueMap.Width);
+
+        // The converted layout loads into the editors, each unit at its converted cell.
+        SaveManager.Instance.SaveSandbox("converted", converted);
+        gm.LoadSandboxWithName("converted");
+        Assert.Equal((4, 9, UnitType.HeavyTank), (gm.RedSandboxMapEditor.Units.Single().X, gm.RedSandboxMapEditor.Units.Single().Z, gm.RedSandboxMapEditor.Units.Single().Brush.UnitIdent.UnitType));
+        Assert.Equal((1, 1, UnitType.LandMine), (gm.BlueSandboxMapEditor.Units.Single().X, gm.BlueSandboxMapEditor.Units.Single().Z, gm.BlueSandboxMapEditor.Units.Single().Brush.UnitIdent.UnitType));
+    }
+
+    /// <summary>Writes the game's types under the name the engine's build gives its script assembly, as its binary saves carry them.</summary>
+    sealed class EngineBuildNames : System.Runtime.Serialization.SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName) { throw new NotSupportedException(); }
+
+        public override void BindToName(Type type, out string assemblyName, out string typeName)
+        {
+            assemblyName = type.Assembly == typeof(SandboxSave).Assembly ? "Assembly-CSharp, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null" : null;
+            typeName = null;
+        }
     }
 
     [Fact]
