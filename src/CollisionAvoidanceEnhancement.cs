@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Ground obstacle avoider: casts a ray ahead of the vehicle each physics step, keeps the last
 /// result, and while something is within Distance bends the steering away from it (to the side the
-/// hit surface faces) and slows down, both the more the closer the obstacle is. Disabled, it corrects
+/// hit surface faces) and slows down, both the more the closer the obstacle is. It slows by asking for
+/// a stop with that weight, so a reverse (as when stuck) stays a reverse. Disabled, it corrects
 /// nothing.
 /// </summary>
 public class CollisionAvoidanceEnhancement : MonoBehaviour, ISteeringEnhancement
@@ -35,7 +36,7 @@ public class CollisionAvoidanceEnhancement : MonoBehaviour, ISteeringEnhancement
 
     public float GetSpeedCorrection()
     {
-        return VehicleController.MaxSpeed * LastHit.distance / Distance;
+        return 0.0f;
     }
 
     public float GetSpeedCorrectionWeight()

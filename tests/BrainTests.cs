@@ -484,10 +484,12 @@ public class BrainTests
         wall.AddComponent<BoxCollider>().size = new Vector3(4, 4, 1);
         truck.GetComponent<CannonDirectAimController>()._StrikingDistance = 100;
         truck.GetComponent<UnitAmmoController>()._AmmoCapacity = 2;
-        EngineHost.Run(1f);
+        EngineHost.Run(2f);   // the clutch and engine engage a gear within about 1.4 s
         var steer = BrainKit.Steering(truck);
         Assert.True(truck.Unstuck.Active);
         Assert.True(steer.TargetSpeed < 0);
+        // It backs away in reverse gear while the obstacle avoider, which Unstuck reads, stays on.
+        Assert.True(truck.GetComponent<TankGearboxController>().CurrentGear < 0 && truck.GetComponentInChildren<WheelCollider>().motorTorque < 0);
 
         UnityEngine.Object.Destroy(wall);
         EngineHost.Run(1f);

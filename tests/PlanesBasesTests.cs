@@ -68,7 +68,7 @@ static class PlaneKit
     /// </summary>
     public static GameObject Airport(Vector3 position, GameTeam team)
     {
-        var go = Unit(Inactive("Airport", position), team, UnitType.AirportBase, MobilityType.Static, new Vector3(6, 4, 6), 500);
+        var go = Unit(Inactive("Airport", position), team, UnitType.AirportBase, MobilityType.Stationary, new Vector3(6, 4, 6), 500);
         var pad = go.AddComponent<UnitLandingBase>();
         pad.RepairRefuelUnitSet.IncludeMobilityTypes = new[] { MobilityType.Air };
         pad._LandPosition = new Vector3(0, 0, 60);
