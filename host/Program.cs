@@ -74,7 +74,7 @@ public static class GameHost
         foreach (var script in scripts)
         {
             if (!Try(File.ReadAllText(script))) return 1;
-            if (EngineHost.QuitRequested) return 0;
+            if (EngineHost.QuitRequested) break;
         }
         string line;
         while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
@@ -82,6 +82,7 @@ public static class GameHost
             if (line.Trim().Length == 0) continue;
             if (Try(line) && State.ReturnValue != null) Console.WriteLine(State.ReturnValue);
         }
+        EngineHost.Shutdown();   // on quit and at the end of input, as the engine quits
         return 0;
     }
 

@@ -378,6 +378,21 @@ public class BattleTests
         Assert.True(Explosive(wheelMine).IsExploded);
     }
 
+    // Job 14: a fast shell fired low passes through a tank and reaches the ground in one physics
+    // step; it meets the tank first, so with MultiHit off the tank still takes the damage.
+    [Fact]
+    public void AFastLowShellHitsTheTankBeforeTheGroundBehindIt()
+    {
+        TestWorld.Clear();
+        BattleKit.Mechanics();
+        PlaneKit.Ground();
+        var tank = BattleKit.Tank("tank", Vector3.zero);
+        EngineHost.Step();
+        BattleKit.Shell(new Vector3(0, 1, -8), tank, 60).GetComponent<Rigidbody>().velocity = new Vector3(0, -1, 11).normalized * 700;
+        EngineHost.Run(0.1f);
+        Assert.Equal((0f, 90f), (Damage(tank).ArmourLeft, Damage(tank).HitPointsLeft));
+    }
+
     // Job 14, bonuses: an officer's fire bonus holds for allies near it while it lives; its death
     // swaps it for a penalty that lasts the delay.
     [Fact]

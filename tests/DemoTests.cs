@@ -66,4 +66,35 @@ public class DemoScriptTests
         Assert.True(cubeA.position.magnitude < 0.15f, cubeA.position.ToString());
         Assert.True((cubeB.position - new Vector3(5f, 0f, 0f)).magnitude < 0.15f, cubeB.position.ToString());
     }
+
+    // OnGUI: PlaneDebugger's labels of a flying plane reach the host.
+    [Fact]
+    public void PlaneDebuggerLabelsAFlyingPlanesSpeedAndAltitude()
+    {
+        PlaneKit.Field();
+        var plane = PlaneKit.Drone(new Vector3(0, 100, 0), null);
+        plane.AddComponent<PlaneDebugger>().Debug = true;
+        EngineHost.Run(1f);
+        Assert.Equal(new[] { "Speed: " + plane.GetComponent<IVehicleController>().Speed, "Altitude: " + plane.GetComponent<PlaneController>().Altitude },
+            EngineHost.Labels);
+    }
+
+    // OnGUI: the host presses ExplosionDemo's button of a prefab; the next click spawns that one.
+    [Fact]
+    public void ExplosionDemoButtonChoosesThePrefabForTheNextClick()
+    {
+        TestWorld.Clear();
+        PlaneKit.Ground();
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.AddComponent<Camera>();
+        camera.transform.position = new Vector3(0, 10, 0);
+        camera.transform.rotation = Quaternion.Euler(90, 0, 0);    // looking down
+        StartWorld.Make<ExplosionDemo>("ExplosionDemo", d => d.Explosions = new[] { EngineHost.NewPrefab("Small"), EngineHost.NewPrefab("Big") });
+        EngineHost.PressedButton = "Big";
+        EngineHost.Step();
+        Input.mousePosition = new Vector3(960, 540, 0);
+        Input.SetMouseButton(0, true);
+        EngineHost.Step();
+        Assert.Equal(new[] { "Big(Clone)" }, UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name.EndsWith("(Clone)")).Select(t => t.name));
+    }
 }

@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Threading;
 using Meebey.SmartIrc4net;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -62,7 +63,8 @@ public class IrcTests
         p.Tabs.IRCChannelListController = p.List;
         p.Tabs.TabPrefab = EngineHost.NewPrefab("Tab");
         p.Tabs.TabPrefab.AddComponent<RectTransform>();
-        p.Tabs.TabPrefab.AddComponent<IRCChannelTab>();
+        var tab = p.Tabs.TabPrefab.AddComponent<IRCChannelTab>();
+        p.Tabs.TabPrefab.AddComponent<Button>().onClick.AddPersistentListener(tab, "Switch");    // the prefab's own wiring
 
         GameObject Widget(string name) { var w = new GameObject(name); w.transform.SetParent(root.transform); return w; }
         var text = Widget("Text");
@@ -173,6 +175,54 @@ public class IrcTests
         {
             other.RfcQuit();
             third.RfcQuit();
+            TestWorld.Clear();
+        }
+    }
+
+    // Job 24: a tab the game creates switches the chat to its channel when its button is clicked.
+    [Fact]
+    public void ClickingAChannelTabSwitchesTheChatToItsChannel()
+    {
+        TestWorld.Clear();
+        string alice = "at" + Run, a = "#ta" + Run, b = "#tb" + Run;
+        try
+        {
+            var p = MakePanel(alice, Port, a, b);
+            Until(() => p.Tabs.ChannelTabs.Count == 2, "both tabs");
+            foreach (var channel in new[] { b, a })
+            {
+                p.Tabs.ChannelTabs[channel].GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+                EngineHost.Step();
+                Assert.StartsWith(channel + " ", p.Title.text);
+            }
+        }
+        finally { TestWorld.Clear(); }
+    }
+
+    // Job 24: the host quits as the engine does, so the chat says QUIT and the host's process can end.
+    [Fact]
+    public void HostQuitSendsQuitToTheServer()
+    {
+        TestWorld.Clear();
+        string alice = "aq" + Run, bob = "bq" + Run, a = "#q" + Run;
+        var quits = new ConcurrentQueue<string>();
+        var other = Other(bob, quits, a);
+        other.OnQuit += (s, e) => quits.Enqueue(e.Data.Nick + " quit");
+        Panel p = null;
+        TestWorld.OnScene("Sandbox", () => p = MakePanel(alice, Port, a));
+        var stdin = Console.In;
+        Console.SetIn(new StringReader("for (int i = 0; i < 500 && !GameObject.FindObjectOfType<IRCChannelListController>().Channels.ContainsKey(\"" + a +
+            "\"); i++) { Run(0.02f); System.Threading.Thread.Sleep(20); }\nApplication.Quit();\n"));
+        try
+        {
+            Assert.Equal(0, GameHost.Main(new[] { "--data", TestWorld.TempData() }));
+            Assert.True(p.Manager.ListenThread.Join(5000));
+            Until(() => quits.Contains(alice + " quit"), "alice's QUIT at the other client");
+        }
+        finally
+        {
+            Console.SetIn(stdin);
+            other.RfcQuit();
             TestWorld.Clear();
         }
     }

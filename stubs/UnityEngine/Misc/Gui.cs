@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (immediate-mode GUI and gizmos): draws nothing, buttons are never pressed.
+// Stand-in for UnityEngine (immediate-mode GUI and gizmos): draws nothing; labels go to EngineHost.Labels, a button is pressed by EngineHost.PressedButton.
 namespace UnityEngine
 {
     public static class Gizmos
@@ -20,11 +20,11 @@ namespace UnityEngine
 
     public class GUI
     {
-        public static void Label(Rect position, string text, GUIStyle style) { }
+        public static void Label(Rect position, string text, GUIStyle style) { EngineHost.Labels.Add(text); }
     }
 
     public class GUILayout
     {
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+        public static bool Button(string text, params GUILayoutOption[] options) { return text == EngineHost.PressedButton; }
     }
 }

@@ -3,6 +3,7 @@
 // the terrain, and colliders that start or stop touching get OnCollision*/OnTrigger* messages.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -238,19 +239,21 @@ namespace UnityEngine
                 s_Touching.Remove(pair);
                 events.Add((a.isTrigger || b.isTrigger ? "OnTriggerExit" : "OnCollisionExit", a, b, default));
             }
-            // Pairs that started touching: each moved collider swept from where it was.
+            // Pairs that started touching: each moved collider swept from where it was, its contacts in the order met (nearest first).
             foreach (var (body, e, from) in moves)
             {
                 var swept = e.b;
                 swept.Encapsulate(new Bounds(from, e.b.size));
+                var met = new List<(string, Collider, Collider, ContactPoint contact)>();
                 foreach (var o in Near(swept))
                 {
                     if (o.wheel || o == e || o.body == body) continue;
                     var key = Key(e.c, o.c);
                     if (s_Touching.ContainsKey(key) || !Sweep(e, from, o, out ContactPoint contact)) continue;
                     s_Touching[key] = (e.c, o.c);
-                    events.Add((e.c.isTrigger || o.c.isTrigger ? "OnTriggerEnter" : "OnCollisionEnter", e.c, o.c, contact));
+                    met.Add((e.c.isTrigger || o.c.isTrigger ? "OnTriggerEnter" : "OnCollisionEnter", e.c, o.c, contact));
                 }
+                events.AddRange(met.OrderBy(m => (m.contact.m_Point - from).sqrMagnitude));
             }
             foreach (var (message, a, b, contact) in events)
             {

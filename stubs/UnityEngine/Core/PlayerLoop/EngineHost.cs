@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine (engine core): EngineHost — the stand-in's own driver (not a Unity API): the player loop, prefabs, reset.
+// Stand-in for UnityEngine (engine core): EngineHost — the stand-in's own driver (not a Unity API): the player loop, prefabs, OnGUI's labels and buttons, quitting, reset.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -8,6 +9,8 @@ namespace UnityEngine
         public static float FrameStep = 0.02f;                // unscaled seconds per frame
         public static Action<string> SceneLoader;             // the "engine's scene loader": builds a loaded scene's content
         public static bool QuitRequested { get; internal set; }
+        public static readonly List<string> Labels = new List<string>();  // the texts GUI.Label got in this frame's OnGUI
+        public static string PressedButton;                   // the GUILayout.Button text pressed in the next OnGUI
 
         // A prefab: a GameObject outside every scene. It and what is parented under it get no messages, are not
         // found by Find/FindObjectsOfType and survive scene loads; Instantiate makes live scene copies of it.
@@ -19,7 +22,7 @@ namespace UnityEngine
         }
 
         // One frame: Start, FixedUpdate steps (each followed by physics and WaitForFixedUpdate), Update,
-        // coroutines, LateUpdate, WaitForEndOfFrame, destroys, then a pending scene load.
+        // coroutines, LateUpdate, OnGUI, WaitForEndOfFrame, destroys, then a pending scene load.
         public static void Step()
         {
             Time.BeginFrame(FrameStep);
@@ -38,6 +41,9 @@ namespace UnityEngine
             Each(m => m.Update);
             Coroutines.Resume(Coroutines.Wait.Frame);
             Each(m => m.LateUpdate);
+            Labels.Clear();
+            Each(m => m.OnGUI);
+            PressedButton = null;
             Coroutines.Resume(Coroutines.Wait.EndOfFrame);
             Engine.ProcessDestroys();
             SceneManagement.SceneManager.ApplyPendingLoads();
@@ -51,6 +57,13 @@ namespace UnityEngine
             for (double t = 0; t < seconds - 1e-6; t += FrameStep) Step();
         }
 
+        // What the engine does on quitting: OnApplicationQuit, then every live object destroyed (OnDisable, OnDestroy).
+        public static void Shutdown()
+        {
+            foreach (var mb in Engine.s_Behaviours.ToArray()) if (!mb.m_Destroyed) Messages.Send(mb, "OnApplicationQuit", null);
+            foreach (var go in Engine.LiveObjects()) if (go.transform.m_Parent == null) Engine.DestroyNow(go);
+        }
+
         // Tests: every object gone (DontDestroyOnLoad and prefabs too), time 0, no scene, Input cleared.
         public static void Reset()
         {
@@ -62,6 +75,8 @@ namespace UnityEngine
             FrameStep = 0.02f;
             SceneLoader = null;
             QuitRequested = false;
+            Labels.Clear();
+            PressedButton = null;
         }
 
         static void RunStarts()

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     internal sealed class Messages
     {
-        public MethodInfo Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy;
+        public MethodInfo Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnGUI, OnDisable, OnDestroy;
         readonly Type m_Type;
         readonly ConcurrentDictionary<string, MethodInfo> m_Other = new ConcurrentDictionary<string, MethodInfo>();
         static readonly ConcurrentDictionary<Type, Messages> s_Cache = new ConcurrentDictionary<Type, Messages>();
@@ -16,7 +16,7 @@ namespace UnityEngine
         {
             m_Type = type;
             Awake = Find(type, "Awake", 0); OnEnable = Find(type, "OnEnable", 0); Start = Find(type, "Start", 0);
-            FixedUpdate = Find(type, "FixedUpdate", 0); Update = Find(type, "Update", 0); LateUpdate = Find(type, "LateUpdate", 0);
+            FixedUpdate = Find(type, "FixedUpdate", 0); Update = Find(type, "Update", 0); LateUpdate = Find(type, "LateUpdate", 0); OnGUI = Find(type, "OnGUI", 0);
             OnDisable = Find(type, "OnDisable", 0); OnDestroy = Find(type, "OnDestroy", 0);
         }
 
