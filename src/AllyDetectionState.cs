@@ -86,6 +86,7 @@ public abstract class AllyDetectionStateBase : IntelligenceStateBase, IAllyDetec
             return null;
         if (!IsValidAlly(Allies[0]))
         {
+            bool found = false;
             for (int i = 1; i < AllyCount; i++)
             {
                 GameObject g = Allies[i];
@@ -93,10 +94,11 @@ public abstract class AllyDetectionStateBase : IntelligenceStateBase, IAllyDetec
                 {
                     Allies[0] = g;
                     Allies[i] = Allies[AllyCount - 1];
+                    found = true;
                     break;
                 }
             }
-            AllyCount--;
+            AllyCount = found ? AllyCount - 1 : 0;
         }
         return AllyCount > 0 ? Allies[0] : null;
     }
