@@ -134,7 +134,7 @@ public class ArtilleryTruckIntelligence : StateMachineIntelligenceBase, IUnitInt
 				Vector3 vector = position2 + normalized * aimController.StrikingDistance * this.FollowInverseFalloff;
 				if (Vector3.Distance(respawnPosition, vector) < 12f)
 				{
-					vector = respawnPosition + (respawnPosition - vector).normalized * 12f;
+					vector = respawnPosition + (vector - respawnPosition).normalized * 12f;
 				}
 				steeringController.SetTargetPosition(vector);
 			}
