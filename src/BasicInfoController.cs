@@ -20,8 +20,8 @@ public class BasicInfoController : MonoBehaviour {
         float newFPS = 1 / Time.unscaledDeltaTime;
 
         // Blend weight grows with frame time, about a 0.33 s time constant: at 60 FPS each frame
-        // moves the average by about 5%; a frame longer than 0.33 s makes the weight exceed 1.
-        float FPSmod = Time.unscaledDeltaTime / 0.33f;
+        // moves the average by about 5%; a frame longer than 0.33 s sets the weight to 1.
+        float FPSmod = Mathf.Min(Time.unscaledDeltaTime / 0.33f, 1f);
         FPS = (FPS * (1 - FPSmod)) + (newFPS * FPSmod);
     }
 
