@@ -23,7 +23,7 @@ public class CameraRectFitter : MonoBehaviour
             screenPos[0] = RectTransformUtility.WorldToScreenPoint(null, corners[1]);
             screenPos[1] = RectTransformUtility.WorldToScreenPoint(null, corners[3]);
         }
-        // Flips to top-left origin, so the rect has a negative height in screen space.
+        // Flips to top-left origin, so the rect's y is its top edge counted down from the screen top.
         screenPos[0].y = Screen.height - screenPos[0].y;
         screenPos[1].y = Screen.height - screenPos[1].y;
         return new Rect(screenPos[0], screenPos[1] - screenPos[0]);
@@ -32,7 +32,7 @@ public class CameraRectFitter : MonoBehaviour
 	void Update()
     {
         Camera camera = gameObject.GetComponent<Camera>();
-        if (camera == null || Canvas == null)
+        if (camera == null || Canvas == null || Panel == null)
         {
             return;
         }
@@ -41,7 +41,7 @@ public class CameraRectFitter : MonoBehaviour
         // Normalised to 0..1 viewport units as camera.rect expects.
         screenRect = new Rect(
             screenRect.x / Screen.width,
-            screenRect.y / Screen.height,
+            (Screen.height - screenRect.yMax) / Screen.height,
             screenRect.width / Screen.width,
             screenRect.height / Screen.height
         );

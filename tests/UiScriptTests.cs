@@ -40,6 +40,9 @@ public class UiScriptTests
         var fitter = StartWorld.Make<CameraRectFitter>("View", f => { f.gameObject.AddComponent<Camera>(); f.Canvas = canvas; f.Panel = panel; });
         EngineHost.Step();
         Assert.Equal(new Rect(0.5f, 0f, 0.5f, 1f), fitter.GetComponent<Camera>().rect);
+        rt.anchorMin = new Vector2(0.5f, 0.5f);                      // the top right quarter; the viewport counts from the bottom
+        EngineHost.Step();
+        Assert.Equal(new Rect(0.5f, 0.5f, 0.5f, 0.5f), fitter.GetComponent<Camera>().rect);
     }
 
     [Fact]
