@@ -212,7 +212,7 @@ public class CannonFireController : MonoBehaviour, ICannonFireController, IWeapo
 		float radius = bullet.GetComponent<CapsuleCollider>().radius;
 		
 		// Needs a CapsuleCollider on the bullet prefab for the radius.
-		return rps * Mathf.PI * body.mass * radius * radius * (Time.fixedDeltaTime * 0.5f);
+		return rps * Mathf.PI * body.mass * radius * radius;
 	}
 	
 	public float? StrikingRange {
@@ -322,7 +322,7 @@ public class CannonFireController : MonoBehaviour, ICannonFireController, IWeapo
 		// Each axis deviates uniformly within half of Inaccuracy either way, e.g. 3 gives up to
 		// 1.5 degrees of pitch and yaw.
 		Quaternion deviation = Quaternion.Euler(Random.Range(-Inaccuracy/2f, Inaccuracy/2f), Random.Range(-Inaccuracy/2f, Inaccuracy/2f), 0f);
-		direction = (deviation * direction).normalized;
+		direction = (BarrelRotation * deviation * Vector3.forward).normalized;
 		float force = GetBulletForce(bullet);
 		float torque = GetBulletTorque(bullet);
 		
