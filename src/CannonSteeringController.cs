@@ -96,7 +96,6 @@ public class CannonSteeringController : MonoBehaviour, ICannonSteeringController
 		UseTargetDistance = false;
 		UseTargetVerticalAngle = false;
 		ConstantVerticalTurn = turn;
-		IsLocalTargetDirection = false;
 	}
 	
 	public void SetTargetDirection(Vector3 direction) {
