@@ -58,7 +58,10 @@ public class ChangeColorOnDamage : MonoBehaviour, IDamageListener, IDeathListene
                 }
                 else
                 {
-                    renderer.sharedMaterial = material;
+                    Material[] mats = new Material[origMat.Length];
+                    for (int j = 0; j < mats.Length; ++j)
+                        mats[j] = material;
+                    renderer.sharedMaterials = mats;
                 }
             }
 		}
