@@ -43,7 +43,7 @@ public class DieOnCollision : MonoBehaviour
         }
         GameObject terrainObject = gameObject.transform.root.gameObject;
 
-        // Swaps terrain trees for real ones near the terrain origin on the first terrain contact
+        // Swaps terrain trees for real ones near the impact point on the first terrain contact
         // only.
         if (!ReplacedTrees && terrainObject.tag == "Terrain")
         {
@@ -51,7 +51,7 @@ public class DieOnCollision : MonoBehaviour
             TerrainTreeController treeController = Terrain.activeTerrain.GetComponent<TerrainTreeController>();
             if (treeController != null)
             {
-                treeController.ReplaceWithRealTrees(terrainObject.transform.position, 8f);
+                treeController.ReplaceWithRealTrees(collision.contacts[0].point, 8f);
             }
         }
 
