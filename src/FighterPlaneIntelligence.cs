@@ -164,6 +164,7 @@ public class FighterPlaneIntelligence
 		machine.RegisterTransition (TakeOff, Dive, ShouldDive);
 		machine.RegisterTransition (TakeOff, TakeOver, ShouldTakeOver);
 		machine.RegisterTransition (DogFight, TakeOver, ShouldTakeOver);
+		machine.RegisterTransition (DogFight, Dive, ShouldDive);
 		machine.RegisterTransition (DogFight, Landing, ShouldLand);
 		machine.RegisterTransition (Dive, TakeOver, ShouldTakeOver);
 		machine.RegisterTransition (Dive, DogFight, ShouldDogFight);
