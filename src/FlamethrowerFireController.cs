@@ -219,6 +219,7 @@ public class FlamethrowerFireController : MonoBehaviour, IFlamethrowerFireContro
 			if(controller == null || controller.UseAmmo()) {
 				IsFiring = true;
 				PendingCease = false;
+				Reload = 0f;
 				for(int i=0; i<FireListeners.Length; ++i) {
 					IFireListener listener = FireListeners[i];
 					listener.OnFire(null);
@@ -249,7 +250,7 @@ public class FlamethrowerFireController : MonoBehaviour, IFlamethrowerFireContro
 				IFlammable[] cols = col.gameObject.GetComponents<IFlammable>();
 				// A root is only marked as handled here, so another of its colliders may still add
 				// components later.
-				if(cols != null) {
+				if(cols.Length > 0) {
 					processed.Add(root);
 					flammables.AddRange(cols);
 				}

@@ -288,6 +288,7 @@ public class DrivingWeaponsTests
         EngineHost.Step();
 
         for (int i = 0; i < 60 && !flame.IsFiring; i++) { flame.Fire(); EngineHost.Step(); }
+        Assert.False(flame.IsReady);                                 // a shot starts the reload
         EngineHost.Run(0.5f);
         Assert.True(ahead.GetComponent<SimpleDamageController>().IsBurning);
         Assert.False(beside.GetComponent<SimpleDamageController>().IsBurning);
