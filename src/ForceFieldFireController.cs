@@ -141,6 +141,8 @@ public class ForceFieldFireController : MonoBehaviour, IFireController, IAimCont
             while (enviroIndex < newEnviroIndex) {
                 Collider collider = environmentColliders[enviroIndex];
 
+                if (collider == null) { enviroIndex++; continue; }
+
                 GameObject gameObject = collider.gameObject;
                 IDamageable damageable = gameObject.GetComponent<IDamageable>();
 
