@@ -67,7 +67,7 @@ public class ForceMovementController : MonoBehaviour, IVehicleController, IThrot
         force *= IsReverse ? -1 : 1;
         // Thrust fades as Speed nears MaxSpeed and turns into a reverse push above it; e.g. at 25
         // of 30 km/h with falloff 10, force is halved.
-        force *= (MaxSpeed - Speed)/SpeedFalloff;
+        force *= Mathf.Min(1f, (MaxSpeed - Speed)/SpeedFalloff);
 
         Rigidbody rigidbody = Rigidbody;
 
