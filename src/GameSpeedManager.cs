@@ -89,7 +89,7 @@ public class GameSpeedManager : MonoBehaviour
 			// One pending request has finished; super speed comes back only when none are left and
 			// slow motion is off.
 			PathCallbackCount--;
-			if(PathCallbackCount == 0 && SuperSpeed && !SlowMotion)
+			if(PathCallbackCount == 0 && SuperSpeed && !SlowMotion && !IsPaused)
 			    SetSuperSpeed();
 			callback(p);
 		};
@@ -102,7 +102,7 @@ public class GameSpeedManager : MonoBehaviour
 			// sees it above zero.
 			++PathCallbackCount;
 			seeker.StartPath (path, WrapPathCallback(callback));
-			if (PathCallbackCount > 0) {
+			if (PathCallbackCount > 0 && !IsPaused) {
 				// While paths are being computed the game runs at normal speed.
 				SetOriginalSpeed();
 			}

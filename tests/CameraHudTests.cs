@@ -290,6 +290,10 @@ public class CameraHudTests
         Assert.Equal(10f, Time.time - time, 3);
         pause.Action();
         Assert.Equal(0f, Time.timeScale);
+        var pathDone = GameSpeedManager.Instance.WrapPathCallback(p => { });
+        GameSpeedManager.Instance.PathCallbackCount++;
+        pathDone(null);                                              // a path that comes back while paused
+        Assert.Equal(0f, Time.timeScale);
         pause.Action();
         Assert.Equal(10f, Time.timeScale);
         super.Action();
