@@ -84,9 +84,9 @@ public class GroupFollowState : IntelligenceStateBase
                 otherDistanceCenter += ally.transform.position * weightFactor;
             }
         }
-        // A near-zero weight sum means no ally of that group was seen, so the unit's own position
-        // stands in rather than dividing by almost nothing.
-        if (keepDistanceDivider > 0.01f)
+        // A zero weight sum means no ally of that group was seen, so the unit's own position
+        // stands in rather than dividing by zero.
+        if (keepDistanceDivider > 0)
         {
             keepDistanceCenter /= keepDistanceDivider;
         }
@@ -94,7 +94,7 @@ public class GroupFollowState : IntelligenceStateBase
         {
             keepDistanceCenter = GameObject.transform.position;
         }
-        if (otherDistanceDivider > 0.01f)
+        if (otherDistanceDivider > 0)
         {
             otherDistanceCenter /= otherDistanceDivider;
         }
@@ -103,7 +103,7 @@ public class GroupFollowState : IntelligenceStateBase
             otherDistanceCenter = GameObject.transform.position;
         }
         Vector3 targetPosition = otherDistanceCenter;
-        if (keepDistanceDivider > 0.01f)
+        if (keepDistanceDivider > 0)
         {
             // Only the shortfall inside KeepDistance counts, and it scales an unnormalized offset.
             // Example: KeepDistance 30, keep-distance centre 20 away gives a delta of 10, so the
@@ -130,7 +130,7 @@ public class GroupFollowState : IntelligenceStateBase
             }
             // Every enemy weight is at most 10 and positive, so with at least one enemy this sum
             // is always above the threshold.
-            if (enemyDivider > 0.01f)
+            if (enemyDivider > 0)
             {
                 enemyCenter /= enemyDivider;
             }
