@@ -110,6 +110,10 @@ public class HUDActivityIndicator : MonoBehaviour
     // Use this for initialization
     void Start()
     {
+        if (ParentTransform == null)
+        {
+            ParentTransform = (RectTransform)icon.transform.parent;
+        }
         IconSizeSetter(0);
     }
 
