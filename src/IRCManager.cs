@@ -163,8 +163,8 @@ public class IRCManager : MonoBehaviour {
 		if (ListenThread != null) { return;}
 
 		ListenThread = new Thread(new ThreadStart( () => {
-			Client.Connect(ServerList, Port);
 			try {
+				Client.Connect(ServerList, Port);
 				// Blocks, reading server lines and raising client events, until the connection
 				// drops or Disconnect sends QUIT.
 				Client.Listen();
@@ -195,7 +195,7 @@ public class IRCManager : MonoBehaviour {
 	/// </summary>
 	public void Login () {
 		LocalUser = new IrcUser(Nick, Client);
-		LocalUser.Ident = Nick + "!" + Nick + "localhost";
+		LocalUser.Ident = Nick;
 		LocalUser.Host = "localhost";
 		LocalUser.Realname = Realname;
 		LocalUser.Server = ServerList[0];
