@@ -181,9 +181,8 @@ public class LegacyArtilleryTruckIntelligence : MonoBehaviour, IUnitIntelligence
             Vector3 dir = (pos - targetPos).normalized;
             Vector3 asd = targetPos + dir * cac.StrikingDistance * FollowInverseFalloff;
             if (Vector3.Distance(respawnPos, asd) < 12) {
-                // This pushes the point through the base to the opposite side, not outward along
-                // the same line as the else branch does.
-                asd = respawnPos + (respawnPos - asd).normalized * 12;
+                // This pushes the point outward along the same line, as the else branch does.
+                asd = respawnPos + (asd - respawnPos).normalized * 12;
             }
             sc.SetTargetPosition(asd);
         } else
