@@ -235,7 +235,7 @@ public class LegacyTrackedMineIntelligence : MonoBehaviour, IUnitIntelligence
                     Target = newTarget;
                 }
             }
-            else
+            else if (Enemies[0] != null)
             {
                 var distance = Vector3.Distance(gameObject.transform.position, Target.transform.position);
                 var distanceNew = Vector3.Distance(gameObject.transform.position, Enemies[0].transform.position);
