@@ -18,6 +18,8 @@ public class LimitVelocity : MonoBehaviour {
 	private void UpdateLimitVelocity() {
 		for(int i = 0; i < Rigidbodies.Length; i++) {
 			Rigidbody rigidbody = Rigidbodies[i];
+			if(rigidbody == null)
+				continue;
 
 			// Only the first value is stored, so later frames don't overwrite the original with 1.
 			if(!OriginalAngularDrag.ContainsKey(rigidbody))
