@@ -147,8 +147,12 @@ public class ParticleManager : MonoBehaviour
 
     public ParticleHandle InstantiateParticle(ParticleTag tag, int size, Vector3 position, Quaternion rotation, float scale)
     {
-        // Unlike the parented overload, a missing prefab is not checked here before Instantiate.
+        // Like the parented overload, a missing prefab is checked here before Instantiate.
         GameObject prefab = FindParticle(tag, size);
+        if (prefab == null)
+        {
+            return new ParticleHandle(null);
+        }
         // The prefab's own rotation is kept and applied after the requested rotation.
         GameObject go = Instantiate(prefab, position, rotation * prefab.transform.rotation);
         go.transform.localScale *= scale;
@@ -273,7 +277,7 @@ public class ParticleManager : MonoBehaviour
                 PendingDelete[index] = PendingDelete[PendingDelete.Count - 1];
                 PendingDelete.RemoveAt(PendingDelete.Count - 1);
             }
-            else if (particle.time > MinParticleDuration)
+            else if (particle.time > MinParticleDuration || !particle.IsAlive())
             {
                 particle.Stop();
                 // The destroy delay of twice the main duration lets emitted particles finish after

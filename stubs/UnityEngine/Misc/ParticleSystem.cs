@@ -43,6 +43,8 @@ namespace UnityEngine
 
         private float Elapsed { get { return m_Time + (Time.time - m_Started); } }
         public bool isPlaying { get { Wake(); return m_Playing && (m_Loop || Elapsed < m_Duration); } }
+        // Nothing is emitted, so no particle outlives the run: a system is alive while it plays.
+        public bool IsAlive() { return isPlaying; }
 
         // The system's clock: seconds since it started, wrapping at the duration when looping.
         public float time
