@@ -32,7 +32,7 @@ public class ParticleOnCollision : MonoBehaviour
 			Rigidbody rigidbody = gameObject.GetComponent<Rigidbody>();
 			if (rigidbody != null)
 			{
-				Vector3 position = rigidbody.ClosestPointOnBounds(gameObject.transform.position);
+				Vector3 position = rigidbody.ClosestPointOnBounds(other.transform.position);
 				if (!ParticleTagInit)
 				{
 					ParticleTagInit = true;
