@@ -30,8 +30,9 @@ public class ParticleOnDamageLevel : MonoBehaviour, IDamageListener, IDeathListe
 
         // Fires only when both ratios are at or below their levels, allowing a 0.01 margin. With
         // ArmourLevel 0 and HitPointsLevel 1, for example, the effect shows once armour is gone. A
-        // zero Armour or HitPoints max gives NaN or infinity in the ratio.
-        if (this.DamageController.ArmourLeft / this.DamageController.Armour < this.ArmourLevel + 0.01f && this.DamageController.HitPointsLeft / this.DamageController.HitPoints < this.HitPointsLevel + .01f)
+        // zero Armour max counts as no armour left; a zero HitPoints max gives NaN or infinity in
+        // the ratio.
+        if ((this.DamageController.Armour > 0 ? this.DamageController.ArmourLeft / this.DamageController.Armour : 0f) < this.ArmourLevel + 0.01f && this.DamageController.HitPointsLeft / this.DamageController.HitPoints < this.HitPointsLevel + .01f)
         {
             Vector3 location = this.transform.TransformPoint(this.Anchor);
             Quaternion rotation = Quaternion.Euler(0, UnityEngine.Random.Range(-180f, 180f), 0);
