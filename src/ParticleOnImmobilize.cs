@@ -26,8 +26,8 @@ public class ParticleOnImmobilize : MonoBehaviour, IImmobilizeListener, IDeathLi
                 Vector3 location = this.transform.TransformPoint(this.Anchor);
                 Quaternion rotation = Quaternion.Euler(0, UnityEngine.Random.Range(-180f, 180f), 0);
 
-                // A second immobilization overwrites the handle, and the earlier particle is no
-                // longer tracked.
+                // A second immobilization replaces the earlier particle with a new one.
+                ParticleManager.Instance.DeleteParticle(this.ParticleHandle);
                 this.ParticleHandle = ParticleManager.Instance.InstantiateParticle(_ParticleTag.Value, this.Size, this.transform, location, rotation);
             }
         }
