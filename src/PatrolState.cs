@@ -65,7 +65,10 @@ public class PatrolState : IntelligenceStateBase
     protected override void OnRegister()
     {
         ComponentReference.Init(this);
-        // Starts empty so OnEnter and the update can index the array without a null check.
-        PatrolPoints = new Vector3[0];
+        // Falls back to empty when unset so OnEnter and the update can index the array without a null check.
+        if (PatrolPoints == null)
+        {
+            PatrolPoints = new Vector3[0];
+        }
     }
 }
