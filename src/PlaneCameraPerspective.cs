@@ -66,7 +66,8 @@ public class PlaneCameraPerspective : MonoBehaviour, ICameraAnchor, ICameraPersp
 	}
 	public void Reset()
 	{
-		Compound.Reset();
+		if (Compound != null)
+			Compound.Reset();
 	}
 
 	void Start()
