@@ -819,11 +819,11 @@ void UpdateTargetPosition()
 		}
 		else if(ea<MinElevationAngle && TargetPosition.y>10)
 		{
-			// The sign is negated here because MinElevationAngle is negative, so this offset is
-			// upward. The Max below then keeps the aim point at or above the target's height.
+			// MinElevationAngle is negative, so this offset is downward. The Max below then keeps
+			// the aim point at or above the target's height.
 			intermediate = transform.position + Quaternion.Euler(0,120,0)*targetDirectionXZ*distance + new Vector3(
 				0,
-				-Mathf.Sin(MinElevationAngle/180*Mathf.PI*0.8f)*Mathf.Max(distance,MinTurnRadius*2),
+				Mathf.Sin(MinElevationAngle/180*Mathf.PI*0.8f)*Mathf.Max(distance,MinTurnRadius*2),
 				0);
 			intermediate.y = Mathf.Max(intermediate.y,TargetPosition.y);
 		}
@@ -965,6 +965,10 @@ void DoUpdate()
 	else if(UseTargetElevation)
 	{
 		UpdateTargetElevation();
+	}
+	else if(UseTargetElevationAngle)
+	{
+		UpdateTargetElevationAngle();
 	}
 	else if(UseTargetAltitude)
 	{
