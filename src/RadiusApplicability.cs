@@ -1,9 +1,9 @@
 /*
  * Scores how strongly a bonus applies to an object from its distance to a center. The score is 1
- * inside Radius and falls linearly to 0 across Falloff beyond it. Non-allies score 0 when a team
- * assignment component is present. With SnapshotAfterDeath set, OnDeath records the scores of all
- * valid targets once, and from then on CheckBonus answers from that record instead of from live
- * positions.
+ * inside Radius and falls linearly to 0 across Falloff beyond it. With UseTeam set, non-allies
+ * score 0 when a team assignment component is present. With SnapshotAfterDeath set, OnDeath
+ * records the scores of all valid targets once, and from then on CheckBonus answers from that
+ * record instead of from live positions.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -33,7 +33,7 @@ public class RadiusApplicability : BonusApplicabilityBase, IBonusApplicability, 
     public float DoCheckBonus(GameObject g)
     {
         // Sanity check to make sure we are working on the same team, if we should be
-        if (TeamAssignment != null && !TeamAssignment.IsAlly(g))
+        if (UseTeam && TeamAssignment != null && !TeamAssignment.IsAlly(g))
             return 0.0f;
 
         // A local center is an offset added to the object's position; the object's rotation does
