@@ -12,6 +12,7 @@ public class SelectableControl : MonoBehaviour {
     public GameObject SelectGroupObject;
     public UnityEngine.Object SelectedValue;
     public bool Selected = false;
+    private bool clearingGroup = false;
 
     private SelectGroup SelectGroup {
         get {
@@ -33,7 +34,7 @@ public class SelectableControl : MonoBehaviour {
     /// Any selection in the group other than this one, including a clear, deselects this item.
     /// </summary>
     private void OnSelectGroupSelectionChanged(SelectableControl value) {
-        if (value != this) {
+        if (value != this && !clearingGroup) {
             Unselect();
         }
     }
@@ -50,7 +51,9 @@ public class SelectableControl : MonoBehaviour {
             if (value) {
                 SelectGroup.ChangeSelection(this);
             } else if (SelectGroup.CurrentSelection == this) {
+                clearingGroup = true;
                 SelectGroup.ChangeSelection(null);
+                clearingGroup = false;
             }
         }
 
