@@ -214,7 +214,7 @@ public class SimpleDamageController : MonoBehaviour, IDamageController, IFlammab
         ignition.StartTime = Time.time;
 
         // start burning?
-        if (Ignitions.Count == 1) {
+        if (firstHit && Ignitions.Count == 1) {
            
            MechanicsManager.Instance.HasDamage(amount, ArmourIdent, piercing);
 		   
