@@ -37,7 +37,7 @@ public abstract class SmoothCameraPerspectiveBase: ICameraPerspective
 			// Keeps the view upright on the world up axis.
 			if(HorizontalRotationOnly)
 			{
-				Vector3 g = LastRotation * _Direction;
+				Vector3 g = Vector3.ProjectOnPlane(LastRotation * _Direction, Vector3.up);
 				return Quaternion.LookRotation(g, Vector3.up);
 			}
 			
