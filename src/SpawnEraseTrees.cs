@@ -39,7 +39,7 @@ public class SpawnEraseTrees : MonoBehaviour, IMapSpawnExtension
 
         Collider[] allColliders = Physics.OverlapBox(
             spawn.transform.position,
-            new Vector3(width * WidthSeparation, 20, depth * DepthSeparation),
+            new Vector3(width * WidthSeparation / 2, 20, depth * DepthSeparation / 2),
             spawn.transform.rotation,
             1 << LayerMask.NameToLayer("Environment"),
             QueryTriggerInteraction.Collide
