@@ -96,6 +96,7 @@ public class SpawnOnInterval : MonoBehaviour, IDeathListener, ITakeOverListener
         {
             foreach (var spawn in Spawns)
             {
+                if (spawn == null) continue;
                 var death = spawn.GetComponent<IDeathController>();
 
                 if (death != null && !death.IsDead)
