@@ -30,8 +30,11 @@ public class SpawnVelocityTorque : MonoBehaviour, ISpawnExtension
         }
     }
 
+    private class CoroutineRunner : MonoBehaviour { }
+
     public void OnNewSpawn(GameObject spawn)
     {
-        StartCoroutine(AddVelocityTorqueAfterDelay(spawn));
+        var runner = spawn.AddComponent<CoroutineRunner>();
+        runner.StartCoroutine(AddVelocityTorqueAfterDelay(spawn));
     }
 }

@@ -267,6 +267,8 @@ public class BattleTests
         {
             (g.Prefab, g.Team, g.HorizontalCount, g.VerticalCount, g.Width) = (prefab, GameTeam.TeamRed, 2, 1, 20);
             g.gameObject.AddComponent<SpawnRegisterTarget>();
+            var push = g.gameObject.AddComponent<SpawnVelocityTorque>();   // goes on pushing after the point is gone
+            (push.Velocity, push.Delay, push.Duration) = (new Vector3(0, 0, 36), 0.02f, 0.05f);
         });
         StartWorld.Make<PreinstSpawningPoint>("Preinst", p =>
         {
@@ -276,6 +278,7 @@ public class BattleTests
         EngineHost.Run(0.1f);
 
         Assert.Equal(2, BattleKit.Units(GameTeam.TeamRed).Length);
+        Assert.All(BattleKit.Units(GameTeam.TeamRed), u => Assert.True(u.GetComponent<Rigidbody>().velocity.z > 0));
         Assert.Equal(new[] { placed }, BattleKit.Units(GameTeam.TeamBlue));
         Assert.Equal(3, TargetManager.Instance.ValidTargets.Count);
     }
