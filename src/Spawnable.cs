@@ -93,8 +93,8 @@ public struct UnitIdent {
         hash *= 13;
         hash += Base.GetHashCode();
         hash *= 17;
-        // Throws when BaseIdent is null, which is the default value.
-        hash += BaseIdent.GetHashCode();
+        // BaseIdent is null by default, so a null value adds nothing to the hash.
+        hash += BaseIdent == null ? 0 : BaseIdent.GetHashCode();
 
         return hash;
     }
