@@ -48,7 +48,7 @@ public class TakeOverState : IntelligenceStateBase
 		base.OnExit();
 
 		UnitIndicator.SetIndicator(ActivityIndicator.TakeOver, false);
-		if (TakeOverController != null
+		if (TakeOverTarget != null && TakeOverController != null
 			&& TakeOverController.IsTakingOver(GameObject))
 		{
 			TakeOverController.CancelTakeOver(GameObject);
