@@ -202,7 +202,7 @@ public class TankWheelController : MonoBehaviour
             LastWheelCollision = Time.time;
 
             // We do the wheel collision with a box
-            var objectsInBox = Physics.OverlapBox(transform.position + WheelBounds.center,
+            var objectsInBox = Physics.OverlapBox(transform.position + transform.rotation * WheelBounds.center,
                                                   WheelBounds.extents,
                                                   transform.rotation,
                                                   CollisionLayerMask);
