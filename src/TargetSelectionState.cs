@@ -79,7 +79,7 @@ public class TargetSelectionState : TargetSelectionStateBase {
             // With a rigidbody the aim point is its centre of mass rather than the transform
             // origin.
             position = rootRigidbody.worldCenterOfMass;
-            if (state.VelocityProjectTrajectory) {
+            if (state.VelocityProjectTrajectory && CannonFireController != null) {
                 float dist = Vector3.Distance(position, GameObject.transform.position);
                 // Flight time is approximated as straight-line distance divided by muzzle speed.
                 // Example: 200 units at speed 100 gives 2 s, and ProjectTrajectory 0.5 stretches
