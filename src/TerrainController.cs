@@ -56,8 +56,8 @@ public class TerrainController : MonoBehaviour
 
 		int minX = Math.Max(0, Mathf.FloorToInt(topLeft.x));
 		int minY = Math.Max(0, Mathf.FloorToInt(topLeft.z));
-		int maxX = Math.Min(terrainData.alphamapWidth, Mathf.CeilToInt(bottomRight.x));
-		int maxY = Math.Min(terrainData.alphamapHeight, Mathf.CeilToInt(bottomRight.z));
+		int maxX = Math.Min(terrainData.alphamapWidth - 1, Mathf.CeilToInt(bottomRight.x));
+		int maxY = Math.Min(terrainData.alphamapHeight - 1, Mathf.CeilToInt(bottomRight.z));
 		float[,,] alphaMap = terrainData.GetAlphamaps(minX, minY, maxX - minX + 1, maxY - minY + 1);
 
 		for (int x = minX; x <= maxX; ++x)
@@ -71,7 +71,7 @@ public class TerrainController : MonoBehaviour
 				{
 					float oldAlpha = alphaMap[y - minY, x - minX, layerIndex];
 					float alpha = alphaFunc(dist, oldAlpha);
-					float changeFactor = (1 - alpha) / (1 - oldAlpha);
+					float changeFactor = oldAlpha < 1 ? (1 - alpha) / (1 - oldAlpha) : 0;
 					for (int layer = 0; layer < terrainData.alphamapLayers; ++layer)
                     {
 						if (layer == layerIndex)
@@ -99,8 +99,8 @@ public class TerrainController : MonoBehaviour
 
 		int minX = Math.Max(0, Mathf.FloorToInt(topLeft.x));
 		int minY = Math.Max(0, Mathf.FloorToInt(topLeft.z));
-		int maxX = Math.Min(terrainData.heightmapWidth, Mathf.CeilToInt(bottomRight.x));
-		int maxY = Math.Min(terrainData.heightmapHeight, Mathf.CeilToInt(bottomRight.z));
+		int maxX = Math.Min(terrainData.heightmapWidth - 1, Mathf.CeilToInt(bottomRight.x));
+		int maxY = Math.Min(terrainData.heightmapHeight - 1, Mathf.CeilToInt(bottomRight.z));
 		float[,] heightMap = terrainData.GetHeights(minX, minY, maxX - minX + 1, maxY - minY + 1);
 
 		for (int x = minX; x <= maxX; ++x)
