@@ -20,7 +20,7 @@ public class TruckTurnController : MonoBehaviour, ITurnController, IDeathListene
     {
         // Input is ignored while dead or immobilized; the listeners below also zero the value
         // then.
-        if(DeathController.IsDead || Immobilizable.IsImmobilized)
+        if(DeathController.IsDead || (Immobilizable != null && Immobilizable.IsImmobilized))
         {
             return;
         }
