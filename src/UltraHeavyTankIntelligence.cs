@@ -94,10 +94,10 @@ public class UltraHeavyTankIntelligence : StateMachineIntelligenceBase, IUnitInt
 		machine.RegisterTransition(TargetFollow, Panic, ShouldPanic);
 		machine.RegisterTransition(ChargeAtTarget, Panic, ShouldPanic);
 		
-		// When panic ends, the tank goes to following if a ram target exists and to charging if
+		// When panic ends, the tank goes to charging if a ram target exists and to following if
 		// none does.
-		machine.RegisterTransition(Panic, TargetFollow, () => ShouldRam() && Panic.PanicFinished());
-		machine.RegisterTransition(Panic, ChargeAtTarget, () => ShouldFollow() && Panic.PanicFinished());
+		machine.RegisterTransition(Panic, TargetFollow, () => ShouldFollow() && Panic.PanicFinished());
+		machine.RegisterTransition(Panic, ChargeAtTarget, () => ShouldRam() && Panic.PanicFinished());
 		
 		CannonFollow.GameObject = gameObject;
 		// The cannon aims and fires at the follow target, not the ram target.
