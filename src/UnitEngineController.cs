@@ -148,8 +148,8 @@ public class UnitEngineController : MonoBehaviour, IEngineController, IDeathList
 
         var trackRPM = AvgTrackRPM;
 
-        var engineTarget = EngineRPM / gbox.GetTransmissionForIndex(gbox.CurrentGearIndex) * 1.1f;
-        var engineRange = MaxEngineRPM / gbox.GetTransmissionForIndex(gbox.CurrentGearIndex);
+        var engineTarget = EngineRPM / gbox.GetTransmissionForIndex(gearIndex) * 1.1f;
+        var engineRange = MaxEngineRPM / gbox.GetTransmissionForIndex(gearIndex);
 
         // Braking starts once tracks run 10% above the geared engine speed and reaches full after
         // one tenth of the range.
