@@ -60,7 +60,7 @@ public class UnitFireBurstController : MonoBehaviour, IFireBurstController, IFir
 	{
 		Temperature += FireTemperatureJump;
 		
-		if(Temperature > MaxTemperature)
+		if(Temperature >= MaxTemperature)
 		{
 			CoolOffTimeoutUntil = Time.time + CoolOffTimeout;
 		}
