@@ -347,7 +347,7 @@ public class UnitSteeringController : MonoBehaviour, ISteeringController, IDeath
 			sumWeight = 1.0f;
 		}
 
-        return ConstantTurn * (1.0f - sumWeight) + sumTurn * sumWeight;
+        return ConstantTurn * (1.0f - sumWeight) + sumTurn;
 	}
 
     private float GetEnhancedSpeed()
@@ -374,7 +374,7 @@ public class UnitSteeringController : MonoBehaviour, ISteeringController, IDeath
             sumWeight = 1.0f;
         }
 
-        return TargetSpeed * (1.0f - sumWeight) + sumSpeed * sumWeight;
+        return TargetSpeed * (1.0f - sumWeight) + sumSpeed;
     }
 
 	public void OnImmobilized(bool value)
