@@ -201,8 +201,8 @@ public class SerialCannonFireController : MonoBehaviour, ICannonFireController, 
         var xx = MuzzleSpeed * MuzzleSlowDown / (RiflingTwist * BarrelCaliber);
         var barrelRadius = bullet.GetComponent<CapsuleCollider>().radius;
         // Spin impulse grows with muzzle speed and shrinks with longer rifling twist or wider
-        // caliber. The fixed timestep factor ties it to the physics step length.
-        return (xx * Mathf.PI) * rigidbody.mass * barrelRadius * barrelRadius * (Time.fixedDeltaTime * 0.5f);
+        // caliber.
+        return (xx * Mathf.PI) * rigidbody.mass * barrelRadius * barrelRadius;
     }
 
 
@@ -244,7 +244,7 @@ public class SerialCannonFireController : MonoBehaviour, ICannonFireController, 
             UnityEngine.Random.Range(-Inaccuracy / 2, Inaccuracy / 2),
             UnityEngine.Random.Range(-Inaccuracy / 2, Inaccuracy / 2),
             0);
-        fireDirection = (inaccuracyRotation * fireDirection).normalized;
+        fireDirection = (BarrelRotation * inaccuracyRotation * Vector3.forward).normalized;
 
         var bulletForce = GetBulletForce(bulletGo);
         var bulletTorque = GetBulletTorque(bulletGo);
