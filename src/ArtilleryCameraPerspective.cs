@@ -204,7 +204,8 @@ public class ArtilleryCameraPerspective : MonoBehaviour, ICameraAnchor, ICameraP
 
     public void Reset()
     {
-        this.Compound.Reset();
+        if (this.Compound != null)
+            this.Compound.Reset();
     }
 
     void Start()

@@ -62,7 +62,8 @@ public class DieGlockeCameraPerspective : MonoBehaviour, ICameraAnchor, ICameraP
 
     public void Reset()
     {
-        Compound.Reset();
+        if (Compound != null)
+            Compound.Reset();
     }
 
     void Start ()

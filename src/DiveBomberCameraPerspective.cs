@@ -180,7 +180,8 @@ public class DiveBomberCameraPerspective : MonoBehaviour, ICameraAnchor, ICamera
 
     public void Reset()
     {
-        Compound.Reset();
+        if (Compound != null)
+            Compound.Reset();
     }
 
     // Use this for initialization
