@@ -45,8 +45,8 @@ public struct SpawnableUnitIdent
         hash *= 13;
         hash += UnitType.GetHashCode();
         hash *= 17;
-        // A default struct has a null UnitIdent, and this line then throws NullReferenceException.
-        hash += UnitIdent.GetHashCode();
+        // A default struct has a null UnitIdent, so a null value adds nothing to the hash.
+        hash += UnitIdent == null ? 0 : UnitIdent.GetHashCode();
 
         return hash;
     }
