@@ -226,7 +226,7 @@ public class BattleTests
     static IExplosive Explosive(GameObject unit) => unit.GetComponent<IExplosive>();
     static string Banner => GameObject.Find("Banner").GetComponent<Text>().text;
 
-    // Job 7: the battle scene holds each painted unit at its map position on the terrain, with its
+    // The battle scene holds each painted unit at its map position on the terrain, with its
     // team, registered as a target and with the TrumpManager.
     [Fact]
     public void GoToGamePlaySpawnsEachMapsUnitsOnTheTerrainWithTheirTeams()
@@ -255,7 +255,7 @@ public class BattleTests
         Assert.Null(TrumpManager.Instance.Stats);                   // both teams can fight
     }
 
-    // Gap 2: grid and pre-placed spawning points run their spawn extensions too.
+    // Grid and pre-placed spawning points run their spawn extensions too.
     [Fact]
     public void GridAndPreplacedSpawningPointsRunTheirExtensions()
     {
@@ -283,7 +283,7 @@ public class BattleTests
         Assert.Equal(3, TargetManager.Instance.ValidTargets.Count);
     }
 
-    // Job 16 and 17: once blue has only a mine left, red wins: the banner names it, GamePlayEnded
+    // Once blue has only a mine left, red wins: the banner names it, GamePlayEnded
     // records the stats and the stats screen lists each team's units okay, immobilised or killed.
     [Fact]
     public void WhenOneTeamHasNothingLeftToFightWithTheOtherWinsAndTheStatsScreenListsTheUnits()
@@ -342,7 +342,7 @@ public class BattleTests
         Assert.Equal("GamePlayStats", StartWorld.Scene);
     }
 
-    // Job 14: a shell damages by the table, the last hit points kill, the wreck's explosion reaches
+    // A shell damages by the table, the last hit points kill, the wreck's explosion reaches
     // its listeners (splash damage, sound, particle, layer change) and a mine explodes when a unit
     // runs onto it or its wheels roll over it.
     [Fact]
@@ -381,7 +381,7 @@ public class BattleTests
         Assert.True(Explosive(wheelMine).IsExploded);
     }
 
-    // Job 14: a fast shell fired low passes through a tank and reaches the ground in one physics
+    // A fast shell fired low passes through a tank and reaches the ground in one physics
     // step; it meets the tank first, so with MultiHit off the tank still takes the damage.
     [Fact]
     public void AFastLowShellHitsTheTankBeforeTheGroundBehindIt()
@@ -396,7 +396,7 @@ public class BattleTests
         Assert.Equal((0f, 90f), (Damage(tank).ArmourLeft, Damage(tank).HitPointsLeft));
     }
 
-    // Job 14, bonuses: an officer's fire bonus holds for allies near it while it lives; its death
+    // Bonuses: an officer's fire bonus holds for allies near it while it lives; its death
     // swaps it for a penalty that lasts the delay.
     [Fact]
     public void AnOfficersBonusLastsItsLifeAndItsDeathLeavesAPenaltyForTheDelay()

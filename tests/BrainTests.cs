@@ -171,7 +171,7 @@ public class BrainTests
 {
     public BrainTests() { BrainKit.Scene(); }
 
-    // Job 8: the tank detects, prefers and selects, charges a lighter target, aims and fires,
+    // The tank detects, prefers and selects, charges a lighter target, aims and fires,
     // follows the next (same weight) target when the first dies, and panics while burning.
     [Fact]
     public void Tank_SelectsThePreferredEnemyChargesFiresTakesTheNextAndPanicsWhenBurning()
@@ -199,7 +199,7 @@ public class BrainTests
         Assert.True(BrainKit.Steering(tank).TargetSpeed < 0);
     }
 
-    // Job 8: with take-over on, the tank drives onto an enemy base of the take-over set, holds the
+    // With take-over on, the tank drives onto an enemy base of the take-over set, holds the
     // capture and the base changes sides.
     [Fact]
     public void Tank_TakesOverAnEnemyBase()
@@ -223,7 +223,7 @@ public class BrainTests
         Assert.Equal(GameTeam.TeamRed, enemyBase.GetComponent<IdentTeamAssignment>().Team);
     }
 
-    // Job 8: the fire tank rests (drives on ahead) until an enemy comes near, then follows it and
+    // The fire tank rests (drives on ahead) until an enemy comes near, then follows it and
     // fires, and takes the next one when it dies.
     [Fact]
     public void FireTank_RestsUntilAnEnemyComesThenFollowsAndFiresAndTakesTheNext()
@@ -248,7 +248,7 @@ public class BrainTests
         Assert.True(BrainKit.FiresAt(tank, second));
     }
 
-    // Job 8: the ultra heavy tank rams anti-tank guns (charging within 30 m) while its cannon fires
+    // The ultra heavy tank rams anti-tank guns (charging within 30 m) while its cannon fires
     // at its follow target, follows the next enemy once nothing is left to ram, and panics when burning.
     [Fact]
     public void UltraHeavyTank_RamsAntiTankGunsFollowsTheRestAndPanicsWhenBurning()
@@ -277,7 +277,7 @@ public class BrainTests
         Assert.True(BrainKit.Steering(ultra).TargetSpeed < 0);
     }
 
-    // Job 8: the tracked mine follows, then charges its target, drives back to base when it has
+    // The tracked mine follows, then charges its target, drives back to base when it has
     // none, and explodes once a target is within 5 m.
     [Fact]
     public void TrackedMine_ChargesItsTargetReturnsToBaseWithoutOneAndExplodesNearIt()
@@ -309,7 +309,7 @@ public class BrainTests
         Assert.True(mine.GetComponent<ExplosiveController>().IsExploded);
     }
 
-    // Job 8: the officer car drives to its group of allies, kept away from the enemies, and panics
+    // The officer car drives to its group of allies, kept away from the enemies, and panics
     // while burning.
     [Fact]
     public void OfficerCar_FollowsItsGroupAwayFromEnemiesAndPanicsWhenBurning()
@@ -331,7 +331,7 @@ public class BrainTests
         Assert.True(steer.TargetSpeed < 0);
     }
 
-    // Job 8: Die Glocke drives at the near enemy and fires its force field, and panics while burning.
+    // Die Glocke drives at the near enemy and fires its force field, and panics while burning.
     [Fact]
     public void DieGlocke_FollowsTheEnemyFiresItsForceFieldAndPanicsWhenBurning()
     {
@@ -354,7 +354,7 @@ public class BrainTests
         Assert.True(bell.Panic.Active);
     }
 
-    // Job 8: the multi-turret tank follows the main turret's target; the main turret fires at it,
+    // The multi-turret tank follows the main turret's target; the main turret fires at it,
     // the side turrets take the other enemies; it panics while burning.
     [Fact]
     public void MultiTurretTank_FollowsTheMainTargetWhileSideTurretsTakeOthersAndPanicsWhenBurning()
@@ -382,7 +382,7 @@ public class BrainTests
         Assert.True(tank.Panic.Active);
     }
 
-    // Job 9: the anti-tank gun rests with its cannon ahead until enemies come, then aims and fires
+    // The anti-tank gun rests with its cannon ahead until enemies come, then aims and fires
     // at one and takes the next when it dies.
     [Fact]
     public void AntiTankGun_RestsThenAimsAndFiresAndTakesTheNextTarget()
@@ -404,7 +404,7 @@ public class BrainTests
         Assert.True(BrainKit.FiresAt(gun, second));
     }
 
-    // Job 9: the artillery gun prefers other units to enemy artillery, lobs shells at its target
+    // The artillery gun prefers other units to enemy artillery, lobs shells at its target
     // and takes the next when it dies.
     [Fact]
     public void ArtilleryGun_PrefersNonArtilleryTargetsFiresAndTakesTheNext()
@@ -422,7 +422,7 @@ public class BrainTests
         Assert.True(BrainKit.FiresAt(gun, artillery));
     }
 
-    // Job 9: the anti-aircraft gun aims and fires at a plane and takes the next one when it dies.
+    // The anti-aircraft gun aims and fires at a plane and takes the next one when it dies.
     [Fact]
     public void AntiAirGun_FiresAtPlanesAndTakesTheNext()
     {
@@ -437,7 +437,7 @@ public class BrainTests
         Assert.True(BrainKit.FiresAt(gun, second));
     }
 
-    // Job 9: the artillery tank follows its target, turns in place to fire within FollowDistance,
+    // The artillery tank follows its target, turns in place to fire within FollowDistance,
     // backs off while reloading, and panics while burning.
     [Fact]
     public void ArtilleryTank_FollowsTurnsInPlaceToFireBacksOffToReloadAndPanics()
@@ -466,7 +466,7 @@ public class BrainTests
         Assert.True(tank.Panic.Active);
     }
 
-    // Job 9: the artillery truck backs away from a wall it is stuck at, drives into range of its
+    // The artillery truck backs away from a wall it is stuck at, drives into range of its
     // target and fires, goes back to its base when out of ammunition, and panics while burning.
     [Fact]
     public void ArtilleryTruck_FiresFromRangeGoesBackToBaseForAmmoAndPanics()
@@ -508,7 +508,7 @@ public class BrainTests
         Assert.True(truck.Panic.Active);
     }
 
-    // Job 9: the anti-aircraft truck escorts an ally, fires at planes meanwhile, patrols around its
+    // The anti-aircraft truck escorts an ally, fires at planes meanwhile, patrols around its
     // base once the ally is gone, and panics while burning.
     [Fact]
     public void AntiAirTruck_EscortsAnAllyFiresAtPlanesAndPanics()
@@ -539,7 +539,7 @@ public class BrainTests
         Assert.True(truck.Panic.Active);
     }
 
-    // Job 11: the legacy tank takes the enemy type it prefers first, charges it (a lighter unit)
+    // The legacy tank takes the enemy type it prefers first, charges it (a lighter unit)
     // and fires, takes the next enemy when it dies, and panics while burning.
     [Fact]
     public void LegacyTank_TakesThePreferredEnemyChargesFiresTakesTheNextAndPanics()
@@ -565,7 +565,7 @@ public class BrainTests
         Assert.True(BrainKit.Steering(tank).TargetSpeed < 0);
     }
 
-    // Job 11: the legacy anti-tank gun aims and fires at the nearest enemy and takes the next one.
+    // The legacy anti-tank gun aims and fires at the nearest enemy and takes the next one.
     [Fact]
     public void LegacyAntiTankGun_FiresAtItsTargetAndTakesTheNext()
     {
@@ -582,7 +582,7 @@ public class BrainTests
         Assert.True(BrainKit.FiresAt(gun, second));
     }
 
-    // Job 11: the legacy artillery gun lobs shells at its target and takes the next one.
+    // The legacy artillery gun lobs shells at its target and takes the next one.
     [Fact]
     public void LegacyArtilleryGun_FiresAtItsTargetAndTakesTheNext()
     {
@@ -599,7 +599,7 @@ public class BrainTests
         Assert.True(Vector3.Angle(BrainKit.Cannon(gun).CannonDirection, second.transform.position - gun.transform.position - new Vector3(0, second.transform.position.y - gun.transform.position.y, 0)) < 10);
     }
 
-    // Job 11: the legacy artillery truck drives into range and fires, goes back to base when out of
+    // The legacy artillery truck drives into range and fires, goes back to base when out of
     // ammunition, and panics while burning.
     [Fact]
     public void LegacyArtilleryTruck_FiresFromRangeGoesBackToBaseForAmmoAndPanics()
@@ -627,7 +627,7 @@ public class BrainTests
         Assert.True(steer.TargetSpeed < 0);
     }
 
-    // Job 11 (gaps 6): the legacy officer car drives to its group, kept away from enemies, and
+    // The legacy officer car drives to its group, kept away from enemies, and
     // panics when fired at.
     [Fact]
     public void LegacyOfficerCar_FollowsItsGroupAwayFromEnemiesAndPanics()
@@ -650,7 +650,7 @@ public class BrainTests
         Assert.True(steer.TargetSpeed < 0);
     }
 
-    // Job 11: the legacy tracked mine drives at its target, back to base without one, and explodes
+    // The legacy tracked mine drives at its target, back to base without one, and explodes
     // once a target is within 5 m.
     [Fact]
     public void LegacyTrackedMine_DrivesAtItsTargetReturnsToBaseAndExplodesNearIt()

@@ -15,7 +15,7 @@ static class CameraHudKit
         var view = prefab.AddComponent<UnitCameraPerspective>();
         view.AlivePerspective = new SmoothTransformCameraPerspective { RelativeTo = prefab.transform, _Anchor = new Vector3(0, 2, 0) };
         view.DeadPerspective = new ZoomOutPerspective();
-        if (prefab.GetComponent<UnitClass>().UnitType == UnitType.HeavyTank)     // only this one: the default (gap 5)
+        if (prefab.GetComponent<UnitClass>().UnitType == UnitType.HeavyTank)     // only this one: the default
             view.PerspectiveIdent = CameraManager.PerspectiveIdent.FirstPerson;
         prefab.AddComponent<UnitIndicator>();
     }
@@ -76,8 +76,8 @@ public class CameraHudTests
     static Transform Camera => CameraManager.Instance.CameraObject.transform;
     static UnitType TypeOf(GameObject unit) => unit.GetComponent<UnitClass>().UnitType;
 
-    // Job 18: the free camera moves, turns and zooms; next and previous cycle the units by team and
-    // type (gap 14: previous steps the type too), a group key jumps to a group, a movement key
+    // The free camera moves, turns and zooms; next and previous cycle the units by team and
+    // type (previous steps the type too), a group key jumps to a group, a movement key
     // returns to the free camera, and a unit's camera zooms out when the unit dies.
     [Fact]
     public void Camera_FreeCameraMovesTurnsZooms_UnitCamerasCycleByTeamTypeAndGroup()
@@ -139,7 +139,7 @@ public class CameraHudTests
     static UnitHUD Hud(GameObject unit) =>
         Object.FindObjectsOfType<UIBillboard>().Single(b => b.target == unit).GetComponent<UnitHUD>();
 
-    // Job 19: each unit gets its overlay on the HUD panel; its bars show what is left of the armour
+    // Each unit gets its overlay on the HUD panel; its bars show what is left of the armour
     // and hit points and toggle with the HUD action; a bonus icon shows while a bonus applies.
     [Fact]
     public void Hud_EachUnitGetsItsOverlay_BarsFollowDamageAndToggle_BonusIconWhileItApplies()
@@ -183,7 +183,7 @@ public class CameraHudTests
         Assert.False(icon.gameObject.activeSelf);
     }
 
-    // Job 19: the repair and resupply icons show while the unit is served at its base, then go.
+    // The repair and resupply icons show while the unit is served at its base, then go.
     [Fact]
     public void Hud_RepairAndResupplyIconsShowWhileServedAtTheBase()
     {
@@ -214,7 +214,7 @@ public class CameraHudTests
         Assert.Empty(Hud(truck).indicatorParent.GetComponentsInChildren<HUDActivityIndicator>());
     }
 
-    // Job 18: the artillery camera rides its shell in slow motion and comes back after the impact.
+    // The artillery camera rides its shell in slow motion and comes back after the impact.
     [Fact]
     public void Camera_ArtilleryCameraRidesItsShellInSlowMotionAndComesBackAfterTheImpact()
     {
@@ -258,7 +258,7 @@ public class CameraHudTests
         Assert.True(Vector3.Distance(Camera.position, artillery.transform.position) < 15);
     }
 
-    // Job 20: pause, slow motion and super speed change the time scale and the physics step and
+    // Pause, slow motion and super speed change the time scale and the physics step and
     // come back; while paused the battle stands still and the camera still moves.
     [Fact]
     public void GameSpeed_PauseSlowMotionAndSuperSpeedChangeTheTimeAndComeBack()

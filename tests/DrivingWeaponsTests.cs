@@ -138,7 +138,7 @@ public class DrivingWeaponsTests
 
     static WheelCollider[] Wheels(GameObject tank) { return tank.GetComponentsInChildren<WheelCollider>(); }
 
-    // Job 12: a target becomes throttle, turn, brake and reverse, then gears, track torques and
+    // A target becomes throttle, turn, brake and reverse, then gears, track torques and
     // steer angles.
     [Fact]
     public void Driving_TargetBecomesThrottleTurnBrakeReverse_ThenTorquesAndSteerAngles()
@@ -173,7 +173,7 @@ public class DrivingWeaponsTests
         Assert.Equal(brake.MaxBrakeTorque / 6, left[1].brakeTorque, 1);   // shared by the six wheels
     }
 
-    // Job 12: a path asked through the Seeker comes back and is followed way point by way point.
+    // A path asked through the Seeker comes back and is followed way point by way point.
     [Fact]
     public void Driving_PathFromSeekerComesBackAndIsFollowedWayPointByWayPoint()
     {
@@ -215,7 +215,7 @@ public class DrivingWeaponsTests
         }
     }
 
-    // Job 13: a turret turns toward its target, fires when aimed, each shot a shell with its damage,
+    // A turret turns toward its target, fires when aimed, each shot a shell with its damage,
     // spending ammo until none is left; a resupply lets it fire again.
     [Fact]
     public void Weapons_TurretTurnsFiresWhenAimed_ShellsDamage_AmmoRunsOutUntilResupply()
@@ -338,7 +338,7 @@ public class DrivingWeaponsTests
         public void OnCeaseFire() { }
     }
 
-    // The bomber drops a bomb only once reloaded (gap 4), at the carrier's speed, where its aim foresaw.
+    // The bomber drops a bomb only once reloaded, at the carrier's speed, where its aim foresaw.
     [Fact]
     public void Weapons_BomberDropsABombAfterItsReloadWhereItsAimForesaw()
     {
@@ -422,7 +422,7 @@ public class DrivingWeaponsTests
         Assert.True(stuck.IsStuck);
     }
 
-    // Aim (gap 13): a hit on the target's own unit counts as seeing it; another unit in the way
+    // Aim: a hit on the target's own unit counts as seeing it; another unit in the way
     // blocks the shot unless it is the target's ally.
     [Fact]
     public void Aim_SeesTheTargetUnit_BlockedByOthersButNotByTheTargetsAllies()

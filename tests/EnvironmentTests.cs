@@ -116,8 +116,8 @@ public class EnvironmentTests
     static GameObject RealTreeAt(float x) =>
         Object.FindObjectsOfType<StampController>().Select(s => s.gameObject).SingleOrDefault(t => Mathf.Abs(t.transform.position.x - x) < 0.1f);
 
-    // Job 21: painted trees in the start circle become real trees and leave the painted array
-    // (gap 20: the index follows the compaction, so a tree moved by it can still be replaced, as
+    // Painted trees in the start circle become real trees and leave the painted array
+    // (the index follows the compaction, so a tree moved by it can still be replaced, as
     // a crash nearby does); a shell fells a real tree and burns it, and its stump is left.
     [Fact]
     public void Trees_PaintedTreesBecomeReal_AShellFellsAndBurnsATree_TheStumpIsLeft()
@@ -155,7 +155,7 @@ public class EnvironmentTests
         Assert.Equal(new Vector3(-140, 0, 0), tree.transform.position);
     }
 
-    // Job 21: a house hit by a shell explodes, burns and breaks apart; a fence crashes when a unit
+    // A house hit by a shell explodes, burns and breaks apart; a fence crashes when a unit
     // drives through it.
     [Fact]
     public void Buildings_AShellExplodesAndBreaksAHouse_AUnitCrashesThroughAFence()
@@ -196,7 +196,7 @@ public class EnvironmentTests
         return prefab;
     }
 
-    // Job 22: a fence's explosion particle is chosen by tag and size, spawned where the fence is
+    // A fence's explosion particle is chosen by tag and size, spawned where the fence is
     // and removed after its crash; the engine sound's pitch follows RPM and speed; an effect clip
     // plays through AudioManager at the effects volume.
     [Fact]

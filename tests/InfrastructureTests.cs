@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Component references, the AI state machine, unit classes and teams (issue 3).
+/// Component references, the AI state machine, unit classes and teams.
 /// </summary>
 public class InfrastructureTests
 {

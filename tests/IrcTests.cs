@@ -179,7 +179,7 @@ public class IrcTests
         }
     }
 
-    // Job 24: a tab the game creates switches the chat to its channel when its button is clicked.
+    // A tab the game creates switches the chat to its channel when its button is clicked.
     [Fact]
     public void ClickingAChannelTabSwitchesTheChatToItsChannel()
     {
@@ -199,7 +199,7 @@ public class IrcTests
         finally { TestWorld.Clear(); }
     }
 
-    // Job 24: the host quits as the engine does, so the chat says QUIT and the host's process can end.
+    // The host quits as the engine does, so the chat says QUIT and the host's process can end.
     [Fact]
     public void HostQuitSendsQuitToTheServer()
     {

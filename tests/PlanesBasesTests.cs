@@ -257,7 +257,7 @@ static class PlaneKit
 
 public class PlanesBasesTests
 {
-    // Job 10: a fighter spawned by its airport takes off, climbs and dogfights an enemy plane, hitting
+    // A fighter spawned by its airport takes off, climbs and dogfights an enemy plane, hitting
     // it; short of fuel and badly damaged it lands on the pad, is refuelled and repaired, and takes
     // off to fight again.
     [Fact]
@@ -292,7 +292,7 @@ public class PlanesBasesTests
         Assert.True(PlaneKit.RunUntil(() => brain.DogFight.Active && plane.Altitude > 60, 60));
     }
 
-    // Job 10: a dive bomber takes off, dives on a ground target and drops its bomb; out of bombs
+    // A dive bomber takes off, dives on a ground target and drops its bomb; out of bombs
     // it reserves the pad, lands, is rearmed and takes off again.
     [Fact]
     public void DiveBomber_DiveBombsAGroundTarget_ReservesThePadLandsAndIsRearmed_TakesOffAgain()
@@ -315,7 +315,7 @@ public class PlanesBasesTests
         Assert.True(PlaneKit.RunUntil(() => brain.TakeOff.Active && bomber.GetComponent<PlaneController>().Altitude > 30, 60));
     }
 
-    // Job 10 (gap 7): a dive bomber with no target wanders, and out of bombs it leaves wandering to land.
+    // A dive bomber with no target wanders, and out of bombs it leaves wandering to land.
     [Fact]
     public void WanderingDiveBomberLandsWhenOutOfBombs()
     {
@@ -330,8 +330,8 @@ public class PlanesBasesTests
         Assert.True(PlaneKit.RunUntil(() => brain.Landing.Active, 1));
     }
 
-    // Job 10, the pad's reservation: a fighter of the team on its final approach while another unit
-    // holds the pad goes around and keeps off it until that reservation has run out (gap 16), then
+    // The pad's reservation: a fighter of the team on its final approach while another unit
+    // holds the pad goes around and keeps off it until that reservation has run out, then
     // lands on it and is refuelled.
     [Fact]
     public void SecondPlaneGoesAroundWhileThePadIsReservedAndLandsWhenTheReservationEnds()
@@ -362,7 +362,7 @@ public class PlanesBasesTests
         Assert.True(PlaneKit.RunUntil(() => fuel.FuelLevel > 0.9f, 20));
     }
 
-    // Job 15: a ground unit of the other team standing at the airport (the stand-in's wheels do not
+    // A ground unit of the other team standing at the airport (the stand-in's wheels do not
     // drive it there) takes it over through its brain: the base changes side, its flag takes the new colour, its spawner spawns for the new team and the
     // take-over damages it.
     [Fact]
@@ -395,7 +395,7 @@ public class PlanesBasesTests
         Assert.Equal(GameTeam.TeamRed, spawn.GetComponent<ITeamAssignment>().Team);
     }
 
-    // Job 10 (gap 15): the yaw controller keeps the yaw it is given and turns a flying plane about its
+    // The yaw controller keeps the yaw it is given and turns a flying plane about its
     // up axis.
     [Fact]
     public void YawControllerTurnsAFlyingPlaneAboutItsUpAxis()
