@@ -16,31 +16,31 @@ public class ArtilleryEnemyDetectionState : EnemyDetectionState
 	private bool IsNonArtillery(GameObject g)
 	{
 		// A target with no unit class counts as non-artillery; it must still be an enemy to pass.
-		IUnitClass component = g.GetComponent<IUnitClass>();
-		return (component == null || (component.UnitType != UnitType.Artillery && component.UnitType != UnitType.HeavyArtillery && FastValidUnitSet.Contains(component.UnitType, component.MobilityType, true))) && this.TeamAssignment.IsEnemy(g);
+		IUnitClass unitClass = g.GetComponent<IUnitClass>();
+		return (unitClass == null || (unitClass.UnitType != UnitType.Artillery && unitClass.UnitType != UnitType.HeavyArtillery && FastValidUnitSet.Contains(unitClass.UnitType, unitClass.MobilityType, true))) && this.TeamAssignment.IsEnemy(g);
 	}
 
 	public override bool IsValidTarget(GameObject target)
 	{
-		bool flag = base.IsValidTarget(target);
+		bool isValid = base.IsValidTarget(target);
 		// The filter applies only while HasNonArtillery is set, so artillery stays targetable when
 		// nothing else is listed.
 		if (this.HasNonArtillery)
 		{
-			flag = (flag && this.IsNonArtillery(target));
+			isValid = (isValid && this.IsNonArtillery(target));
 		}
-		return flag;
+		return isValid;
 	}
 
 	protected override void DetectEnemies()
 	{
-		TargetManager instance = TargetManager.Instance;
+		TargetManager targetManager = TargetManager.Instance;
 		// The flag is recomputed before the base scan so its IsValidTarget calls see this pass's
 		// value.
 		this.HasNonArtillery = false;
-		for (int i = 0; i < instance.ValidTargets.Count; i++)
+		for (int i = 0; i < targetManager.ValidTargets.Count; i++)
 		{
-			GameObject g = instance.ValidTargets[i];
+			GameObject g = targetManager.ValidTargets[i];
 			if (this.IsNonArtillery(g))
 			{
 				this.HasNonArtillery = true;

@@ -116,35 +116,35 @@ public class ArtilleryTruckIntelligence : StateMachineIntelligenceBase, IUnitInt
 			ISteeringController steeringController = this.SteeringController;
 			// Preferred range sits just inside striking range; with StrikingDistance 100 and
 			// falloff 1.03 it is about 97.1.
-			float num = aimController.StrikingDistance / this.StrikingDistanceInverseFalloff;
-			Vector3 position = base.GameObject.transform.position;
-			Vector3 position2 = currentTarget.transform.position;
-			IVehicleController component = currentTarget.GetComponent<IVehicleController>();
-			if (component != null)
+			float preferredDistance = aimController.StrikingDistance / this.StrikingDistanceInverseFalloff;
+			Vector3 ownPosition = base.GameObject.transform.position;
+			Vector3 targetPosition = currentTarget.transform.position;
+			IVehicleController targetVehicle = currentTarget.GetComponent<IVehicleController>();
+			if (targetVehicle != null)
 			{
-				position2 += component.Velocity * this.VelocityPredicion;
+				targetPosition += targetVehicle.Velocity * this.VelocityPredicion;
 			}
 			Vector3 respawnPosition = this.RespawnBase.RespawnPosition;
-			float num2 = Vector3.Distance(position2, position);
+			float targetDistance = Vector3.Distance(targetPosition, ownPosition);
 			// Target is too close for the blind spot: back off to StrikingDistance *
 			// FollowInverseFalloff, kept at least 12 units from the base.
-			if (num2 < aimController.BlindSpotDistance * this.StrikingDistanceInverseFalloff)
+			if (targetDistance < aimController.BlindSpotDistance * this.StrikingDistanceInverseFalloff)
 			{
-				Vector3 normalized = (position - position2).normalized;
-				Vector3 vector = position2 + normalized * aimController.StrikingDistance * this.FollowInverseFalloff;
-				if (Vector3.Distance(respawnPosition, vector) < 12f)
+				Vector3 backOffDirection = (ownPosition - targetPosition).normalized;
+				Vector3 backOffPoint = targetPosition + backOffDirection * aimController.StrikingDistance * this.FollowInverseFalloff;
+				if (Vector3.Distance(respawnPosition, backOffPoint) < 12f)
 				{
-					vector = respawnPosition + (vector - respawnPosition).normalized * 12f;
+					backOffPoint = respawnPosition + (backOffPoint - respawnPosition).normalized * 12f;
 				}
-				steeringController.SetTargetPosition(vector);
+				steeringController.SetTargetPosition(backOffPoint);
 			}
-			else if ((num2 < num * this.FollowInverseFalloff && !steeringController.UseTargetPosition) || num2 < num)
+			else if ((targetDistance < preferredDistance * this.FollowInverseFalloff && !steeringController.UseTargetPosition) || targetDistance < preferredDistance)
 			{
 				// Stopping too near the base would fire over it, so the truck moves out to
 				// SafeFireDistance first.
-				if (Vector3.Distance(respawnPosition, position) < this.SafeFireDistance)
+				if (Vector3.Distance(respawnPosition, ownPosition) < this.SafeFireDistance)
 				{
-					steeringController.SetTargetPosition(respawnPosition + (position - respawnPosition).normalized * this.SafeFireDistance);
+					steeringController.SetTargetPosition(respawnPosition + (ownPosition - respawnPosition).normalized * this.SafeFireDistance);
 				}
 				else
 				{
@@ -155,15 +155,15 @@ public class ArtilleryTruckIntelligence : StateMachineIntelligenceBase, IUnitInt
 			}
 			else
 			{
-				Vector3 normalized2 = (position - position2).normalized;
+				Vector3 approachDirection = (ownPosition - targetPosition).normalized;
 				// Out of range: approach to 95% of preferred range on the line from target to
 				// truck, kept at least 12 units from the base.
-				Vector3 vector2 = position2 + normalized2 * num * 0.95f;
-				if (Vector3.Distance(respawnPosition, vector2) < 12f)
+				Vector3 approachPoint = targetPosition + approachDirection * preferredDistance * 0.95f;
+				if (Vector3.Distance(respawnPosition, approachPoint) < 12f)
 				{
-					vector2 = respawnPosition + (vector2 - respawnPosition).normalized * 12f;
+					approachPoint = respawnPosition + (approachPoint - respawnPosition).normalized * 12f;
 				}
-				steeringController.SetTargetPosition(vector2);
+				steeringController.SetTargetPosition(approachPoint);
 			}
 		}
 

@@ -48,40 +48,40 @@ public class LegacyArtilleryIntelligence : MonoBehaviour, IUnitIntelligence
 
 	private bool IsNonArtillery(GameObject g)
 	{
-		IUnitClass component = g.GetComponent<IUnitClass>();
-		return component == null || (component.UnitType != UnitType.Artillery && component.UnitType != UnitType.HeavyArtillery);
+		IUnitClass unitClass = g.GetComponent<IUnitClass>();
+		return unitClass == null || (unitClass.UnitType != UnitType.Artillery && unitClass.UnitType != UnitType.HeavyArtillery);
 	}
 
 	private void DetectEnemies()
 	{
-		TargetManager instance = TargetManager.Instance;
+		TargetManager targetManager = TargetManager.Instance;
 		float blindSpotDistance = this.CannonAimController.BlindSpotDistance;
 		// Near enemies lie between the blind-spot distance and AwarenessDistance, both inclusive.
-		IEnumerable<GameObject> source = from g in instance.ValidTargets
+		IEnumerable<GameObject> nearCandidates = from g in targetManager.ValidTargets
 		where this.IsValidTarget(g) && Vector3.Distance(g.transform.position, base.gameObject.transform.position) <= this.AwarenessDistance && Vector3.Distance(g.transform.position, base.gameObject.transform.position) >= blindSpotDistance
 		select g;
 		// The non-artillery preference is decided once and applied to both the near list and the
 		// far candidate.
-		bool hasNonArtillery = source.Any(new Func<GameObject, bool>(this.IsNonArtillery));
+		bool hasNonArtillery = nearCandidates.Any(new Func<GameObject, bool>(this.IsNonArtillery));
 		if (hasNonArtillery)
 		{
-			source = source.Where(new Func<GameObject, bool>(this.IsNonArtillery));
+			nearCandidates = nearCandidates.Where(new Func<GameObject, bool>(this.IsNonArtillery));
 		}
 		// Distance is scaled by a random 0.8 to 1.2 so equally placed units do not always pick the
 		// same target; a unit at 50 may sort as 40 to 60.
-		this.NearEnemies = (from g in source
+		this.NearEnemies = (from g in nearCandidates
 		orderby Vector3.Distance(g.transform.position, base.gameObject.transform.position) * UnityEngine.Random.Range(0.8f, 1.2f)
 		select g).ToArray<GameObject>();
 		// Far enemies are those beyond AwarenessDistance, with no blind-spot check; only the
 		// closest is kept, as a soft target.
-		IEnumerable<GameObject> source2 = from g in instance.ValidTargets
+		IEnumerable<GameObject> farCandidates = from g in targetManager.ValidTargets
 		where this.IsValidTarget(g) && Vector3.Distance(g.transform.position, base.gameObject.transform.position) > this.AwarenessDistance
 		select g;
 		if (hasNonArtillery)
 		{
-			source2 = source2.Where(new Func<GameObject, bool>(this.IsNonArtillery));
+			farCandidates = farCandidates.Where(new Func<GameObject, bool>(this.IsNonArtillery));
 		}
-		this.ClosestFarEnemy = (from g in source2
+		this.ClosestFarEnemy = (from g in farCandidates
 		orderby Vector3.Distance(g.transform.position, base.gameObject.transform.position) * UnityEngine.Random.Range(0.8f, 1.2f)
 		select g).FirstOrDefault<GameObject>();
 		// Detection is throttled: it reruns only after DetectionFrequency seconds have passed.
@@ -102,29 +102,29 @@ public class LegacyArtilleryIntelligence : MonoBehaviour, IUnitIntelligence
 		{
 			return false;
 		}
-		ITeamAssignment component = target.GetComponent<ITeamAssignment>();
-		IDeathController component2 = target.GetComponent<IDeathController>();
-		IUnitClass component3 = target.GetComponent<IUnitClass>();
+		ITeamAssignment teamAssignment = target.GetComponent<ITeamAssignment>();
+		IDeathController deathController = target.GetComponent<IDeathController>();
+		IUnitClass unitClass = target.GetComponent<IUnitClass>();
 		// Units without a class, of type None, mines, or air units are never targets; missing team
 		// or death components do not exclude.
-		return (component == null || component.IsEnemy(base.gameObject)) && (component2 == null || !component2.IsDead) && component3 != null && component3.UnitType != UnitType.None && component3.UnitType != UnitType.HeavyLandMine && component3.UnitType != UnitType.TrackedMine && component3 != null && component3.MobilityType != MobilityType.Air;
+		return (teamAssignment == null || teamAssignment.IsEnemy(base.gameObject)) && (deathController == null || !deathController.IsDead) && unitClass != null && unitClass.UnitType != UnitType.None && unitClass.UnitType != UnitType.HeavyLandMine && unitClass.UnitType != UnitType.TrackedMine && unitClass != null && unitClass.MobilityType != MobilityType.Air;
 	}
 
 	private void UpdateFireAtTarget(GameObject target)
 	{
 		ICannonSteeringController cannonSteeringController = this.CannonSteeringController;
 		Vector3 position = target.transform.position;
-		Rigidbody component = target.GetComponent<Rigidbody>();
-		if (component != null)
+		Rigidbody targetRigidbody = target.GetComponent<Rigidbody>();
+		if (targetRigidbody != null)
 		{
 			// Aim at the rigidbody's centre of mass rather than the pivot when one exists.
-			position = component.worldCenterOfMass;
+			position = targetRigidbody.worldCenterOfMass;
 		}
-		IVehicleController component2 = target.GetComponent<IVehicleController>();
-		if (component2 != null)
+		IVehicleController targetVehicle = target.GetComponent<IVehicleController>();
+		if (targetVehicle != null)
 		{
 			// Lead a moving target by its velocity times VelocityPredicion seconds.
-			position += component2.Velocity * this.VelocityPredicion;
+			position += targetVehicle.Velocity * this.VelocityPredicion;
 		}
 		cannonSteeringController.SetTargetPosition(position);
 		// Fire only while the steering controller reports the predicted point visible; otherwise
@@ -146,10 +146,10 @@ public class LegacyArtilleryIntelligence : MonoBehaviour, IUnitIntelligence
 	{
 		ICannonSteeringController cannonSteeringController = this.CannonSteeringController;
 		Vector3 position = target.transform.position;
-		IVehicleController component = target.GetComponent<IVehicleController>();
-		if (component != null)
+		IVehicleController targetVehicle = target.GetComponent<IVehicleController>();
+		if (targetVehicle != null)
 		{
-			position += component.Velocity * this.VelocityPredicion;
+			position += targetVehicle.Velocity * this.VelocityPredicion;
 		}
 		cannonSteeringController.SetTargetPosition(position);
 		cannonSteeringController.SetFireMode(FireMode.HoldFire);

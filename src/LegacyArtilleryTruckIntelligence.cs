@@ -179,12 +179,12 @@ public class LegacyArtilleryTruckIntelligence : MonoBehaviour, IUnitIntelligence
         // and keep at least 12 units from the base.
         if (targetDistance < cac.BlindSpotDistance * StrikingDistanceInverseFalloff) {
             Vector3 dir = (pos - targetPos).normalized;
-            Vector3 asd = targetPos + dir * cac.StrikingDistance * FollowInverseFalloff;
-            if (Vector3.Distance(respawnPos, asd) < 12) {
+            Vector3 backOffPoint = targetPos + dir * cac.StrikingDistance * FollowInverseFalloff;
+            if (Vector3.Distance(respawnPos, backOffPoint) < 12) {
                 // This pushes the point outward along the same line, as the else branch does.
-                asd = respawnPos + (asd - respawnPos).normalized * 12;
+                backOffPoint = respawnPos + (backOffPoint - respawnPos).normalized * 12;
             }
-            sc.SetTargetPosition(asd);
+            sc.SetTargetPosition(backOffPoint);
         } else
             if (targetDistance < GetOuterFollowDistance(followDistance) && !sc.UseTargetPosition || targetDistance < followDistance) {
                 // Too close to base to fire, so first move out to SafeFireDistance along the
@@ -199,11 +199,11 @@ public class LegacyArtilleryTruckIntelligence : MonoBehaviour, IUnitIntelligence
             } else {
                 Vector3 dir = (pos - targetPos).normalized;
                 // Closes to 95% of followDistance so the truck ends up inside the stop radius.
-                Vector3 asd = targetPos + dir * followDistance * 0.95f;
-                if (Vector3.Distance(respawnPos, asd) < 12) {
-                    asd = respawnPos + (asd - respawnPos).normalized * 12;
+                Vector3 approachPoint = targetPos + dir * followDistance * 0.95f;
+                if (Vector3.Distance(respawnPos, approachPoint) < 12) {
+                    approachPoint = respawnPos + (approachPoint - respawnPos).normalized * 12;
                 }
-                sc.SetTargetPosition(asd);
+                sc.SetTargetPosition(approachPoint);
             }
     }
 

@@ -198,11 +198,11 @@ public class SerialCannonFireController : MonoBehaviour, ICannonFireController, 
     float GetBulletTorque(GameObject bullet)
     {
         var rigidbody = bullet.GetComponent<Rigidbody>();
-        var xx = MuzzleSpeed * MuzzleSlowDown / (RiflingTwist * BarrelCaliber);
+        var rps = MuzzleSpeed * MuzzleSlowDown / (RiflingTwist * BarrelCaliber);
         var barrelRadius = bullet.GetComponent<CapsuleCollider>().radius;
         // Spin impulse grows with muzzle speed and shrinks with longer rifling twist or wider
         // caliber.
-        return (xx * Mathf.PI) * rigidbody.mass * barrelRadius * barrelRadius;
+        return (rps * Mathf.PI) * rigidbody.mass * barrelRadius * barrelRadius;
     }
 
 
