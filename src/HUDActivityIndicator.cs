@@ -110,10 +110,7 @@ public class HUDActivityIndicator : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        if (ParentTransform == null)
-        {
-            ParentTransform = (RectTransform)icon.transform.parent;
-        }
+        ParentTransform = (RectTransform)icon.transform.parent;
         IconSizeSetter(0);
     }
 

@@ -65,7 +65,8 @@ public class PatrolState : IntelligenceStateBase
     protected override void OnRegister()
     {
         ComponentReference.Init(this);
-        // Falls back to empty when unset so OnEnter and the update can index the array without a null check.
+        // Falls back to empty when unset so OnEnter and the update can index the array without a
+        // null check.
         if (PatrolPoints == null)
         {
             PatrolPoints = new Vector3[0];

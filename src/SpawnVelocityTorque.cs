@@ -34,7 +34,6 @@ public class SpawnVelocityTorque : MonoBehaviour, ISpawnExtension
 
     public void OnNewSpawn(GameObject spawn)
     {
-        var runner = spawn.AddComponent<CoroutineRunner>();
-        runner.StartCoroutine(AddVelocityTorqueAfterDelay(spawn));
+        spawn.AddComponent<CoroutineRunner>().StartCoroutine(AddVelocityTorqueAfterDelay(spawn));
     }
 }
