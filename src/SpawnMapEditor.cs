@@ -227,7 +227,7 @@ public class SpawnMapEditor : MonoBehaviour {
 
     /// <summary>
     /// Rebuilds the editor from a SpawnMap, matching each unit to a brush by team and type,
-    /// preferring a case-insensitive ident match.
+    /// preferring a case-insensitive ident match. A unit that no brush matches is left out.
     /// </summary>
     public void FromSpawnMap(SpawnMap map, SpawnMapBrush[] brushes) {
         int w = Mathf.RoundToInt(map.Width);
@@ -256,7 +256,7 @@ public class SpawnMapEditor : MonoBehaviour {
                     }
                 }
             }
-
+            if (!found) continue;
 
             // Turns the centre back into a corner; 5.5 − 1.5 gives 4.
             int finalX = Mathf.RoundToInt(entry.X - brush.Width / 2f);

@@ -255,10 +255,12 @@ public class SandboxEditorTests : IDisposable
         map.Clear(80, 80);
         map.AddUnit(10, 10, 3, 3, new SpawnableUnitIdent(GameTeam.TeamBlue, UnitType.SpecialWeapon, "die glocke"));
         map.AddUnit(20, 20, 2, 2, new SpawnableUnitIdent(GameTeam.TeamBlue, UnitType.MediumTank, "Panther"));
+        map.AddUnit(30, 30, 2, 2, new SpawnableUnitIdent(GameTeam.TeamBlue, UnitType.FighterPlane, "Yak"));   // no brush: left out
 
         var editor = gm.BlueSandboxMapEditor;
         editor.FromSpawnMap(map, new[] { anyTank, glocke });
         Assert.Same(glocke, editor.Units[0].Brush);
         Assert.Same(anyTank, editor.Units[1].Brush);
+        Assert.Equal(2, editor.Units.Count);
     }
 }
