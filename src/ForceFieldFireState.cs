@@ -15,10 +15,10 @@ public class ForceFieldFireState : IntelligenceStateBase
 
     protected override void OnUpdateState()
     {
-        if(EnemyDetectionState.NearEnemyCount > 0)
+        if(EnemyDetectionState.NearEnemyCount > 0 && FireController.IsReady)
         {
             FireController.Fire();
-            // Grows without bound; ForceFieldFireController receives the running count.
+            // One level a shot; ForceFieldFireController receives the running count.
             ReloadLevel++;
             ForceFieldFireController.SetReloadLevel(ReloadLevel);
         }

@@ -346,7 +346,7 @@ public class BrainTests
         EngineHost.Run(2f);
         Assert.True(bell.TargetFollow.Active);
         Assert.True(BrainKit.HeadsFor(bell, enemy.transform.position));
-        Assert.True(bell.ForceFieldFire.ReloadLevel > 0);
+        Assert.InRange(bell.ForceFieldFire.ReloadLevel, 1, 2);   // one level a shot
         Assert.True(enemy.GetComponent<SimpleDamageController>().IsDamaged);
 
         BrainKit.Burn(bell.gameObject);
