@@ -210,7 +210,7 @@ public class ParticleManager : MonoBehaviour
 
     /// <summary>
     /// Non-looping systems younger than MinParticleDuration are queued and stopped later, so short
-    /// effects still show; looping ones and immediate requests stop at once.
+    /// effects still show; looping ones and immediate requests stop at once and are destroyed later.
     /// </summary>
     public void DeleteParticle(ParticleHandle handle, bool immediate = false)
     {
@@ -230,6 +230,7 @@ public class ParticleManager : MonoBehaviour
             else
             {
                 particleSystem.Stop();
+                GameObject.Destroy(go, particleSystem.main.duration * 2);
             }
             return;
         }

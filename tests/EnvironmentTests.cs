@@ -188,11 +188,11 @@ public class EnvironmentTests
         Assert.Equal(1f, fence.GetComponent<WreckMeshDeformation>()._DeformationAmount, 3);
     }
 
-    static GameObject Particle(string name)
+    static GameObject Particle(string name, bool loop = false)
     {
         var prefab = EngineHost.NewPrefab(name);
         var main = prefab.AddComponent<ParticleSystem>().main;
-        (main.duration, main.loop) = (1.5f, false);
+        (main.duration, main.loop) = (1.5f, loop);
         return prefab;
     }
 
@@ -216,8 +216,11 @@ public class EnvironmentTests
         EngineHost.Run(1.5f);
         Assert.True(fence.GetComponent<FenceController>().AlreadyCrashed);
         Assert.True(fire != null);                                      // shown for a while after its delete
+        ParticleManager.Instance.RegisterParticle(new[] { ParticleTag.StumpExplosion }, 0, 9, Particle("Smoke", true));
+        var smoke = ParticleManager.Instance.InstantiateParticle(ParticleTag.StumpExplosion, 0, fence.transform.position, Quaternion.identity);
+        ParticleManager.Instance.DeleteParticle(smoke);                 // a looping effect is stopped and removed too
         EngineHost.Run(4f);
-        Assert.True(fire == null);
+        Assert.True(fire == null && smoke.GameObject == null);
 
         DriveKit.FlatTerrain();
         var prefab = DriveKit.Tank(Vector3.zero);
