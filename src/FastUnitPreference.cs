@@ -11,6 +11,7 @@ public class FastUnitPreference {
 
     private struct RandomValue {
         public float Probability;
+        public float Weight;
         public int Value;
     }
 
@@ -87,13 +88,13 @@ public class FastUnitPreference {
                 float sum = 0;
                 for (int r = 0; r < randomValues.Length; r++) {
                     RandomValue v = randomValues[r];
-                    sum += v.Probability;
+                    sum += v.Weight;
                 }
 
                 for (int r = 0; r < randomValues.Length; r++) {
                     // A cell whose weights sum to about zero gives its entries equal chances
                     // instead of dividing by zero.
-                    if (sum > 0.001f) randomValues[r].Probability /= sum;
+                    if (sum > 0.001f) randomValues[r].Probability = randomValues[r].Weight / sum;
                     else randomValues[r].Probability = 1f / randomValues.Length;
                 }
             }
@@ -130,7 +131,7 @@ public class FastUnitPreference {
                 RandomValue[] temp = PreferenceLookup[(int)unitType, (int)mobilityType];
                 RandomValue[] n = new RandomValue[temp.Length + 1];
                 temp.CopyTo(n, 0);
-                n[n.Length - 1].Probability = preference.Weight;
+                n[n.Length - 1].Weight = preference.Weight;
                 n[n.Length - 1].Value = preference.Preference;
 
                 PreferenceLookup[(int)unitType, (int)mobilityType] = n;
@@ -152,7 +153,7 @@ public class FastUnitPreference {
                 RandomValue[] temp = PreferenceLookup[(int)unitType, (int)mobilityType];
                 RandomValue[] n = new RandomValue[temp.Length + 1];
                 temp.CopyTo(n, 0);
-                n[n.Length - 1].Probability = preference.Weight;
+                n[n.Length - 1].Weight = preference.Weight;
                 n[n.Length - 1].Value = preference.Preference;
 
                 PreferenceLookup[(int)unitType, (int)mobilityType] = n;
