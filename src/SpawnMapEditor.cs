@@ -247,7 +247,7 @@ public class SpawnMapEditor : MonoBehaviour {
                         foundIdent = true;
                         brush = someBrush;
                     } else {
-                        if ((!foundIdent && entry.UnitIdent.UnitIdent.Length == 0) || someBrush.UnitIdent.UnitIdent.Length == 0) {
+                        if (!foundIdent && (entry.UnitIdent.UnitIdent.Length == 0 || someBrush.UnitIdent.UnitIdent.Length == 0)) {
                             //found wildcard;
                             found = true;
                             foundIdent = false;

@@ -251,16 +251,19 @@ public class SandboxEditorTests : IDisposable
         var gm = Boot();
         var glocke = StartWorld.Brush(GameTeam.TeamBlue, UnitType.SpecialWeapon, 3000, 3, 3, "Die Glocke");
         var anyTank = StartWorld.Brush(GameTeam.TeamBlue, UnitType.MediumTank);
+        var tiger = StartWorld.Brush(GameTeam.TeamBlue, UnitType.MediumTank, 900, 2, 2, "Tiger");
         var map = new SpawnMap();
         map.Clear(80, 80);
         map.AddUnit(10, 10, 3, 3, new SpawnableUnitIdent(GameTeam.TeamBlue, UnitType.SpecialWeapon, "die glocke"));
         map.AddUnit(20, 20, 2, 2, new SpawnableUnitIdent(GameTeam.TeamBlue, UnitType.MediumTank, "Panther"));
         map.AddUnit(30, 30, 2, 2, new SpawnableUnitIdent(GameTeam.TeamBlue, UnitType.FighterPlane, "Yak"));   // no brush: left out
+        map.AddUnit(40, 40, 2, 2, new SpawnableUnitIdent(GameTeam.TeamBlue, UnitType.MediumTank, "Tiger"));   // exact, before the wildcard
 
         var editor = gm.BlueSandboxMapEditor;
-        editor.FromSpawnMap(map, new[] { anyTank, glocke });
+        editor.FromSpawnMap(map, new[] { tiger, anyTank, glocke });
         Assert.Same(glocke, editor.Units[0].Brush);
         Assert.Same(anyTank, editor.Units[1].Brush);
-        Assert.Equal(2, editor.Units.Count);
+        Assert.Same(tiger, editor.Units[2].Brush);
+        Assert.Equal(3, editor.Units.Count);
     }
 }
